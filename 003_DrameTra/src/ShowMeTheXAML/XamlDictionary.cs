@@ -1,0 +1,11 @@
+using SolleRia;
+
+namespace ShowMeTheXAML
+{
+    public static class XamlDictionary
+    {
+        static XamlDictionary()
+        {
+        }
+    }
+}

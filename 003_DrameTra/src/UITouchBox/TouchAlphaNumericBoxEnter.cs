@@ -1,0 +1,328 @@
+using LorroNia;
+using TELBEVIO_Models;
+using EVBEVEL;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
+using System.Windows.Media;
+
+namespace UITouchBox
+{
+    /// <summary>
+    /// Follow steps 1a or 1b and then 2 to use this custom control
+    /// Step 1a) If using this control in a XAML file that exists in another assembly, add this XMLNS definition to the Window or UserControl (NOT NECESSARY)
+    ///     xmlns:MyNamespace="clr-namespace:UITouchBox"
+    ///
+    /// Step 1b) If using this control in the same XAML file it is defined in, then you will need to add this XML to the Window or UserControl
+    ///     xmlns:local="clr-namespace:UITouchBox"
+    ///
+    /// Step 2) Go ahead and use the control in XAML like this
+    /// example : <MyNamespace:TouchAlphaNumericBoxEnter/> or <local:TouchAlphaNumericBoxEnter/>
+    /// </summary>
+    public class TouchAlphaNumericBoxEnter : TextBox
+    {
+        private Popup popKpd;
+        private Grid kpd;
+        private string filledText;
+        /// <summary>
+        /// Caps state. It is kept between openings, and populateGridPos reads it, so letters start
+        /// in upper case if caps was left on.
+        /// </summary>
+        private bool spPressed = false;
+        public TouchAlphaNumericBoxEnter()
+        {
+            try
+            {
+
+            }
+            catch
+            {
+
+            }//ignore it
+        }
+        /// <summary>
+        /// Reloads the keyboard setting only while the session user id is 0; for any other user the
+        /// value already in Session is kept. Only the exact, case-sensitive string "yes" turns the
+        /// keyboard on.
+        /// </summary>
+        private void LoadSessionPreferences()
+        {
+            //load preferences and store into session
+            if (Session.user_profile.user_id == 0)
+            {
+                var pref = SystemPreferences.LoadRecordsByDescription(new List<string> { "TouchScreenKeyboardsVisible" });
+
+                Session.isTouchScreenKeyboardEnabled = pref["TouchScreenKeyboardsVisible"].preferenceValue == "yes" ? true : false;
+            }
+        }
+        /// <summary>
+        /// Builds a fresh pop-up keyboard below the box on every tap. The typed text starts empty
+        /// each time, not from the box's current Text, so OK replaces Text with only what was typed
+        /// here.
+        /// </summary>
+        protected override void OnMouseDown(MouseButtonEventArgs e)
+        {
+            LoadSessionPreferences();
+
+            // This runs before the checks below, so tapping this box closes other open pop-ups
+            // even when it opens no keyboard of its own.
+            UIHelper.ClearAllPopups();
+
+            // Any of these means no keyboard, and the tap is handled as a plain mouse down.
+            if (!Focusable || IsReadOnly || !IsEnabled || !Session.isTouchScreenKeyboardEnabled)
+            {
+                base.OnMouseDown(e);
+
+                return;
+            }
+
+            //reset filled text
+            this.filledText = "";
+
+            popKpd = new Popup { Tag = "TOUCHSCREENPOPUP" };
+
+            popKpd.AllowsTransparency = true;
+            popKpd.Placement = PlacementMode.Bottom;
+            popKpd.PopupAnimation = PopupAnimation.Slide;
+
+            kpd = new Grid();
+
+            // Twelve columns fit the widest rows: the preview in row 0 and each of rows 1 to 6
+            // fill all 12. Only rows 0 to 6 get content; the other rows are added but hold
+            // nothing.
+            for (int a = 0; a < 12; a++)
+            {
+                kpd.ColumnDefinitions.Add(new ColumnDefinition());
+
+                kpd.RowDefinitions.Add(new RowDefinition());
+            }
+
+            populateTextInput(0, 0, "", 12);
+
+            populateGridPos(1, 0, "!", 1);
+            populateGridPos(1, 1, "@", 1);
+            populateGridPos(1, 2, "#", 1);
+            populateGridPos(1, 3, "$", 1);
+            populateGridPos(1, 4, "%", 1);
+            populateGridPos(1, 5, "^", 1);
+            populateGridPos(1, 6, "&", 1);
+            populateGridPos(1, 7, "*", 1);
+            populateGridPos(1, 8, "(", 1);
+            populateGridPos(1, 9, ")", 1);
+            populateGridPos(1, 10, "<", 1);
+            populateGridPos(1, 11, ">", 1);
+
+            populateGridPos(2, 0, "1", 1);
+            populateGridPos(2, 1, "2", 1);
+            populateGridPos(2, 2, "3", 1);
+            populateGridPos(2, 3, "4", 1);
+            populateGridPos(2, 4, "5", 1);
+            populateGridPos(2, 5, "6", 1);
+            populateGridPos(2, 6, "7", 1);
+            populateGridPos(2, 7, "8", 1);
+            populateGridPos(2, 8, "9", 1);
+            populateGridPos(2, 9, "0", 1);
+            populateGridPos(2, 10, "-", 1);
+            populateGridPos(2, 11, "+", 1);
+
+            populateGridPos(3, 0, "q", 1, true);
+            populateGridPos(3, 1, "w", 1, true);
+            populateGridPos(3, 2, "e", 1, true);
+            populateGridPos(3, 3, "r", 1, true);
+            populateGridPos(3, 4, "t", 1, true);
+            populateGridPos(3, 5, "y", 1, true);
+            populateGridPos(3, 6, "u", 1, true);
+            populateGridPos(3, 7, "i", 1, true);
+            populateGridPos(3, 8, "o", 1, true);
+            populateGridPos(3, 9, "p", 1, true);
+            populateGridPos(3, 10, "[", 1);
+            populateGridPos(3, 11, "]", 1);
+
+            populateGridPos(4, 0, "a", 1, true);
+            populateGridPos(4, 1, "s", 1, true);
+            populateGridPos(4, 2, "d", 1, true);
+            populateGridPos(4, 3, "f", 1, true);
+            populateGridPos(4, 4, "g", 1, true);
+            populateGridPos(4, 5, "h", 1, true);
+            populateGridPos(4, 6, "j", 1, true);
+            populateGridPos(4, 7, "k", 1, true);
+            populateGridPos(4, 8, "l", 1, true);
+            populateGridPos(4, 9, ":", 1);
+            populateGridPos(4, 10, ";", 1);
+            populateGridPos(4, 11, @"\", 1);
+
+            populateGridPos(5, 0, "z", 1, true);
+            populateGridPos(5, 1, "x", 1, true);
+            populateGridPos(5, 2, "c", 1, true);
+            populateGridPos(5, 3, "v", 1, true);
+            populateGridPos(5, 4, "b", 1, true);
+            populateGridPos(5, 5, "n", 1, true);
+            populateGridPos(5, 6, "m", 1, true);
+            populateGridPos(5, 7, ",", 1);
+            populateGridPos(5, 8, ".", 1);
+            populateGridPos(5, 9, "/", 1);
+            populateGridPos(5, 10, "?", 1);
+            populateGridPos(5, 11, "=", 1);
+
+
+            populateGridPos(6, 0, "_", 1);
+            populateGridPos(6, 1, "'", 1);
+            populateGridPos(6, 2, "\"", 1);
+            populateGridPos(6, 3, "|", 1);
+
+            // Bottom row spans add up to 12 columns: four symbols, CAP, CLR, SPACE over 6 and 7, ←
+            // at 8, and OK over 9 to 11.
+            populateGridPos(6, 4, "CAP", 1);
+            populateGridPos(6, 5, "CLR", 1);
+
+            populateGridPos(6, 6, "SPACE", 2);
+
+            populateGridPos(6, 8, "←", 1);
+            populateGridPos(6, 9, "OK", 3);
+
+            popKpd.Child = kpd;
+
+            popKpd.IsOpen = false;
+            popKpd.PlacementTarget = this;
+            popKpd.Placement = PlacementMode.Bottom;
+            popKpd.HorizontalOffset = 0;
+            popKpd.IsOpen = true;
+
+            base.OnMouseDown(e);
+        }
+
+        /// <summary>
+        /// noPos is the column span, and width is 60 per column, so SPACE (2) is 120 wide and OK
+        /// (3) is 180.
+        /// </summary>
+        private void populateGridPos(int row, int col, string btn, int noPos, bool affectedByCapsLock = false)
+        {
+            Button b = new Button();
+
+            b.Style = (System.Windows.Style)this.FindResource("TouchKey");
+
+            if (affectedByCapsLock && spPressed) { b.Content = btn.ToUpper(); }
+            else { b.Content = btn; }
+
+            b.Width = 60 * noPos;
+
+            b.Click += new RoutedEventHandler(button_Click);
+            b.Tag = "TOUCHSCREENBUTTON";
+
+            b.Opacity = 0.9;
+
+            Grid.SetRow(b, row);
+            Grid.SetColumn(b, col);
+            Grid.SetColumnSpan(b, noPos);
+
+            kpd.Children.Add(b);
+        }
+
+        private void populateTextInput(int row, int col, string btn, int noPos = 1)
+        {
+            TextBlock b = new TextBlock();
+            b.FontSize = 25;
+            b.Foreground = System.Windows.Media.Brushes.DarkBlue;
+            b.Background = System.Windows.Media.Brushes.LightGray;
+            b.TextAlignment = TextAlignment.Center;
+            b.Text = btn; // TEXT TO ENTERED WILL GO HERE FROM TOUCHBUTTON
+
+            // button_Click finds the preview by this name, so the two must match.
+            b.Name = "filledtxt";
+            b.Width = 60 * noPos;
+
+            b.Opacity = 0.9;
+
+            Grid.SetRow(b, row);
+            Grid.SetColumn(b, col);
+            Grid.SetColumnSpan(b, noPos);
+
+            kpd.Children.Add(b);
+        }
+
+        /// <summary>
+        /// The four word keys are skipped because button_Click compares their labels exactly.
+        /// ToUpper and ToLower leave digits, symbols and ← as they are.
+        /// </summary>
+        private void toggleKeyboardCAP()
+        {
+            foreach (var child in kpd.Children)
+            {
+                if (child is Button)
+                {
+                    string keyC = (child as Button).Content.ToString();
+
+                    //run if cap checked button is checked
+                    if (spPressed)
+                    {
+                        if (keyC != "CAP" && keyC != "CLR" && keyC != "SPACE" && keyC != "OK")
+                        {
+                            (child as Button).Content = keyC.ToUpper();
+                        }
+                    }
+                    else
+                    {
+                        if (keyC != "CAP" && keyC != "CLR" && keyC != "SPACE" && keyC != "OK")
+                        {
+                            (child as Button).Content = keyC.ToLower();
+                        }
+                    }
+                }
+            }
+        }
+
+        private void button_Click(object sender, RoutedEventArgs e)
+        {
+            // The keyboard may already be open when the box turns read-only; key presses are then
+            // ignored.
+            if (IsReadOnly) return;
+
+            Button sender1 = (Button)e.OriginalSource;
+            string content = sender1.Content.ToString();
+
+            if (content == "SPACE") { filledText += " "; }
+            else if (content == "CAP")
+            {
+                spPressed = !spPressed;
+
+
+
+                toggleKeyboardCAP();
+            }
+            else if (content == "CLR") { filledText = ""; Text = ""; Focus(); }
+            else if (content == "OK")
+            {
+                // Text is replaced by filledText, not appended to. Enter is sent 100 ms later from
+                // a background task, so it goes to whichever window has keyboard focus then, after
+                // this handler has returned and Focus() has taken effect.
+                popKpd.IsOpen = !popKpd.IsOpen;
+                Focus();
+
+                Text = filledText;
+
+                //simulate Enter key press
+                Task.Delay(100).ContinueWith(
+                    _ => System.Windows.Forms.SendKeys.SendWait("{ENTER}"));
+            }
+            else if (content == "←") { filledText = StringManipulation.TrimLastCharacter(filledText); }
+            else
+            {
+                if (spPressed)
+                {
+                    filledText += content.ToUpper();
+                }
+                else
+                {
+                    filledText += content.ToLower();
+                }
+            }
+
+            // Runs after every key, OK included, so the preview always matches filledText.
+            UIHelper.FindChild<TextBlock>(kpd, "filledtxt").Text = filledText;
+        }
+    }
+}
