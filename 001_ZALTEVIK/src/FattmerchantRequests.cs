@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using RestSharp;
 using Newtonsoft.Json;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System.Data.SqlClient;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using LorroNia;
 using SimpleLogger;
 

@@ -147,7 +147,7 @@ namespace ZALTEVIK {
             if (connToServerAvailable) {
                 return SyncAPI.GetRewardPointsBalance(clientCode);
             } else {
-                Notify("No internet connection. Previous reward points balance not fetched.", "Reward Points Info", ToastNotificationType.Info);
+                Notify("No internet connection. Previous reward points balance not fetched.", "Reward Points Info", ToastNotificationType.Information);
                 return new RewardPointsBalanceResponse();
             }
         }

@@ -5,11 +5,11 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Windows;
 using Newtonsoft.Json;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using LorroNia;
 using RestSharp;
 using SimpleLogger;
-using TELBEVIO_ENCRYPT;
+using POSSPRO_ENCRYPT;
 using System.Text;
 using RestSharp.Serialization.Json;
 

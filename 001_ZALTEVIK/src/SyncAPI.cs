@@ -82,7 +82,7 @@ namespace ZALTEVIK
 
                             if (Settings.InsertRecord(serverSetting)["number_of_affected_rows"] < 1)
                             {
-                                Message.Notify("Unable to Save Settings from the ERP", "API Error", ToastNotificationType.error);
+                                Message.Notify("Unable to Save Settings from the ERP", "API Error", ToastNotificationType.Error);
                             }
                         }
                         
@@ -103,17 +103,17 @@ namespace ZALTEVIK
                             errMsg = errMsg.Replace("</strong>", "");
                             msg = msg + errMsg + Environment.NewLine;
                         }
-                        Message.Notify(msg, "API Error", ToastNotificationType.error);
+                        Message.Notify(msg, "API Error", ToastNotificationType.Error);
                     }
                     else if (response.ContainsKey("banned"))
                     {
                         if ("1" == response["banned"])
                         {
-                            Message.Notify("The user you filled in was banned. Please try using another user", "API Error", ToastNotificationType.error);
+                            Message.Notify("The user you filled in was banned. Please try using another user", "API Error", ToastNotificationType.Error);
                         }
                         else
                         {
-                            Message.Notify("The Username and Password Combination you are using are wrong. Please try again", "API Error", ToastNotificationType.error);
+                            Message.Notify("The Username and Password Combination you are using are wrong. Please try again", "API Error", ToastNotificationType.Error);
                         }
                     }
 
@@ -122,7 +122,7 @@ namespace ZALTEVIK
             }
             else
             {
-                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.error);
+                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.Error);
                 return false;
             }
         }
@@ -149,7 +149,7 @@ namespace ZALTEVIK
                         Session.SetFlashVariable("syncErrorM", "Error Sending Data To Server");
                         currentSyncState.SetError("Error Sending Data to Server");
                         OnSyncProgressChanged(new SyncProgressEventArgs("SendDataToServer", "Failed", 15, response));
-                        Message.Notify(response, "Synchronization Information", ToastNotificationType.error);
+                        Message.Notify(response, "Synchronization Information", ToastNotificationType.Error);
                     }
                     else
                     {
@@ -168,7 +168,7 @@ namespace ZALTEVIK
                     Session.SetFlashVariable("sendDataToServerInfo", "No Response");
                     currentSyncState.SetError("No Response from Server");
                     OnSyncProgressChanged(new SyncProgressEventArgs("SendDataToServer", "Failed", 15, "No Response"));
-                    Message.Notify("No Response", "Synchronization Information", ToastNotificationType.error);
+                    Message.Notify("No Response", "Synchronization Information", ToastNotificationType.Error);
                 }
             }
             catch (Exception ex)
@@ -1067,7 +1067,7 @@ namespace ZALTEVIK
                             {
                                 msg = msg + err.Key + " " + err.Value + Environment.NewLine;
                             }
-                            Message.Notify(msg, "API Error", ToastNotificationType.error);
+                            Message.Notify(msg, "API Error", ToastNotificationType.Error);
                         }
                     }
                 }
@@ -1079,12 +1079,12 @@ namespace ZALTEVIK
                     {
                         msg = msg + err.Key + " " + err.Value + Environment.NewLine;
                     }
-                    Message.Notify(msg, "API Error", ToastNotificationType.error);
+                    Message.Notify(msg, "API Error", ToastNotificationType.Error);
                 }
             }
             else
             {
-                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.error);
+                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.Error);
             }
 
             return saveResult;
@@ -1117,12 +1117,12 @@ namespace ZALTEVIK
                     {
                         msg = msg + err.Key + " " + err.Value + Environment.NewLine;
                     }
-                    Message.Notify(msg, "API Error", ToastNotificationType.error);
+                    Message.Notify(msg, "API Error", ToastNotificationType.Error);
                 }
             }
             else
             {
-                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.error);
+                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.Error);
             }
 
             return saveResult;
@@ -1148,12 +1148,12 @@ namespace ZALTEVIK
                 }
                 else
                 {
-                    Message.Notify("Discount cannot be Deleted", "API Error", ToastNotificationType.error);
+                    Message.Notify("Discount cannot be Deleted", "API Error", ToastNotificationType.Error);
                 }
             }
             else
             {
-                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.error);
+                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.Error);
             }
 
             return saveResult;
@@ -1188,12 +1188,12 @@ namespace ZALTEVIK
                 else
                 {
                     string msg = response["Error"];
-                    Message.Notify(msg, "API Error", ToastNotificationType.error);
+                    Message.Notify(msg, "API Error", ToastNotificationType.Error);
                 }
             }
             else
             {
-                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.error);
+                Message.Notify("Error Communicating with API", "API Error", ToastNotificationType.Error);
             }
 
             return saveResult;
@@ -1239,7 +1239,7 @@ namespace ZALTEVIK
             }
             else
             {
-                Message.Notify("List of Negative Inventory cannot be received from Online System", "API Error", ToastNotificationType.error);
+                Message.Notify("List of Negative Inventory cannot be received from Online System", "API Error", ToastNotificationType.Error);
             }
 
             return negativeInventoryList;

@@ -11,7 +11,7 @@ namespace POSSPRO_Notifications
     /// <summary>
     /// Interaction logic for ToastNotificationWindow.xaml
     /// </summary>
-    internal partial class ToastNotificationWindow : Window
+    public partial class ToastNotificationWindow : Window
     {
         private IntPtr _hwnd;
 

@@ -1,8 +1,6 @@
 using FontAwesome.WPF;
 using Notification.Wpf;
 using Notification.Wpf.Controls;
-using Notification.Wpf.Base;
-using Notification.Wpf.Base.Options;
 using Notification.Wpf.Constants;
 using System;
 using System.Windows.Media;

@@ -7,7 +7,6 @@ using LorroNia;
 
 using static POSSPRO_Notifications.Message;
 using static LorroNia.Log;
-using static LorroNia.General;
 using System.Linq;
 using System.Data.SQLite;
 using System.Data;

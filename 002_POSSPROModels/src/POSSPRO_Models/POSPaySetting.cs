@@ -9,7 +9,6 @@ using System.Linq.Expressions;
 using System.Printing;
 using System.Windows.Media.Effects;
 using Microsoft.Reporting.WinForms;
-using ExtKeys;
 using System.Data.SQLite;
 using System.Security.Permissions;
 

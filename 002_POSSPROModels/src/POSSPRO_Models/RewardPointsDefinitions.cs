@@ -9,8 +9,6 @@ using System.Deployment.Application;
 using LorroNia;
 using POSSPRO_Notifications;
 using POSSPRO_Models;
-using POSSPRO_Models.DataEntry;
-using POSSPRO_Models.UserManagement;
 
 namespace POSSPRO_Models
 {

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static LorroNia.ApplicationFunctionsClass;
 
 namespace POSSPRO_Models
 {
@@ -161,13 +160,13 @@ namespace POSSPRO_Models
             }
         }
 
-        public static List<SalesDetailNonScannableItemHold> LoadDetailsByHeaderID(long header_id)
+        public static List<SalesDetailNonScannableItemHold> LoadDetailsByHeaderID(long id)
         {
             try
             {
                 string query_string = "SELECT * FROM [" + table_name + "] WHERE header_id = @header_id";
 
-                Dictionary<string, string> parameters_dictionary = new Dictionary<string, string>() { { "@header_id", header_id.ToString() } };
+                Dictionary<string, string> parameters_dictionary = new Dictionary<string, string>() { { "@header_id", id.ToString() } };
                 using (System.Data.SQLite.SQLiteDataReader rdr = DBConnect.GetDatareaderFromQueryString(query_string, parameters_dictionary))
                 {
                     // A sale with no held lines returns an empty list, the same as on failure.

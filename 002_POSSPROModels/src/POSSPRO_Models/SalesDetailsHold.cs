@@ -69,7 +69,7 @@ namespace POSSPRO_Models
         /// Loads the lines of one held sale, each joined to any mix-and-match offer for its item
         /// that is valid on today's date.
         /// </summary>
-        public static List<SalesDetailHold> LoadDetailsByHeaderID(Int64 header_id)
+        public static List<SalesDetailHold> LoadDetailsByHeaderID(Int64 id)
         {
             try
             {
@@ -81,7 +81,7 @@ namespace POSSPRO_Models
                     "].item_id AND mmi.fromDate <= @currentDate AND mmi.toDate >= @currentDate WHERE header_id = @header_id";
                 Dictionary<string, string> dic = new Dictionary<string, string>
                 {
-                    { "@header_id", header_id.ToString() },
+                    { "@header_id", id.ToString() },
                     { "@currentDate", ToDBDateTime.FormatDateAsString(DateTime.Now) }
                 };
                 using (var myDBReader = DBConnect.GetDatareaderFromQueryString(sql, dic))

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using LorroNia;
+using Validation = LorroNia.Validation;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
 

@@ -1,5 +1,4 @@
 using Microsoft.Reporting.WinForms;
-using POSSPRO_Models.BaseModels;
 using System.Threading.Tasks;
 
 namespace SolleRia

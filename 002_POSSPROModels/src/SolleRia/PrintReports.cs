@@ -61,7 +61,7 @@ namespace SolleRia
             try
             {
 
-                SystemPreferences systemPreference = SystemPreferences.LoadRecordByDescription("PrintLoginSlip");
+                SystemPreference systemPreference = SystemPreferences.LoadRecordByDescription("PrintLoginSlip");
                 // If no PrintLoginSlip record loads, reading preferenceValue throws and the user
                 // sees the error dialog.
                 string printLoginSlipOnLoginPref = systemPreference.preferenceValue;

@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using Microsoft.Reporting.WinForms;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 
 namespace SolleRia
 {
@@ -348,7 +348,7 @@ namespace SolleRia
 
                     // For non-snack setups the printer name stays empty. For snack setups a
                     // missing or unset register printer also gives an empty name.
-                    string registerPrinterName = !Session.isSnackRestaurantInstallation ? "" : ((PrinterSetup)salesMetaData["registerPrinter"])?.printerName ?? "";
+                    string registerPrinterName = !Session.isSnackRestaurantInstallation ? "" : ((POSSPRO_Models.PrinterSetup)salesMetaData["registerPrinter"])?.printerName ?? "";
                     if (Session.isSnackRestaurantInstallation && registerPrinterName == "")
                     {
                         // This only shows a notice. Printing still goes ahead below with the empty
@@ -473,8 +473,8 @@ namespace SolleRia
                 // flag true), with no enabled check.
                 if (Session.GetSessionVariable("snackRestaurantPrintAllItemsToAllPrinters") == "yes")
                 {
-                    List<PrinterSetup> allPrinters = PrinterSetups.LoadAllRecordsToList(true);
-                    foreach (PrinterSetup kitchenPrinter in allPrinters)
+                    List<POSSPRO_Models.PrinterSetup> allPrinters = POSSPRO_Models.PrinterSetups.LoadAllRecordsToList(true);
+                    foreach (POSSPRO_Models.PrinterSetup kitchenPrinter in allPrinters)
                     {
                         {
                             // A separate DataTable is built for each printer, so each background
@@ -493,8 +493,8 @@ namespace SolleRia
                 else
                 {
                     // These are the distinct printers for the items in this sale.
-                    List<PrinterSetup> rewardPointsPrinters = SalesDetails.GetSnackSalesDistinctPrinters(header_id, false);
-                    foreach (PrinterSetup kitchenPrinter in rewardPointsPrinters)
+                    List<POSSPRO_Models.PrinterSetup> rewardPointsPrinters = SalesDetails.GetSnackSalesDistinctPrinters(header_id, false);
+                    foreach (POSSPRO_Models.PrinterSetup kitchenPrinter in rewardPointsPrinters)
                     {
                         // Check kitchenPrinter.enabled
                         if (kitchenPrinter.enabled == "1")

@@ -59,7 +59,7 @@ namespace SolleRia
         {
             try
             {
-                var result = PrinterSetups.DeleteRecord(recordId);
+                var result = POSSPRO_Models.PrinterSetups.DeleteRecord(recordId);
                 // Zero affected rows, as for an id that does not exist, counts as failure just
                 // like an exception.
                 return result["number_of_affected_rows"] > 0;
@@ -86,7 +86,7 @@ namespace SolleRia
 
                 // The duplicate test uses selectedPrinter, not a field of record, so the two must
                 // agree for the check to mean anything.
-                if (PrinterSetups.RecordHasFieldWithValue("printerName", selectedPrinter, recordId))
+                if (POSSPRO_Models.PrinterSetups.RecordHasFieldWithValue("printerName", selectedPrinter, recordId))
                 {
                     return new Dictionary<string, string> { { "saved", "false" }, { "error", "Printer Already Exists" } };
 
@@ -95,7 +95,7 @@ namespace SolleRia
 
                 if (IsAddMode(recordId))
                 {
-                    Dictionary<string, long> myresult = PrinterSetups.InsertRecord(record);
+                    Dictionary<string, long> myresult = POSSPRO_Models.PrinterSetups.InsertRecord(record);
                     if (myresult["number_of_affected_rows"] > 0)
                     {
                         // On insert the new key comes from "inserted_id"; on update the caller's
@@ -109,7 +109,7 @@ namespace SolleRia
                 }
                 else
                 {
-                    Dictionary<string, long> myresult = PrinterSetups.UpdateRecord(recordId, record);
+                    Dictionary<string, long> myresult = POSSPRO_Models.PrinterSetups.UpdateRecord(recordId, record);
                     if (myresult["number_of_affected_rows"] > 0)
                     {
                         return new Dictionary<string, string> { { "saved", "true" }, { "id", recordId.ToString() } };

@@ -60,7 +60,7 @@ namespace SolleRia {
         /// Both the printer name and the description must be unique. If both clash, the description
         /// message overwrites the printer one, so only one error is shown.
         /// </summary>
-        public static Dictionary<string, string> ValidateDuplicates(PrinterSetup record) {
+        public static Dictionary<string, string> ValidateDuplicates(POSSPRO_Models.PrinterSetup record) {
             try {
                 Dictionary<string, string> transaction_result = new Dictionary<string, string>() { { "error", "" } };
                 if (POSSPRO_Models.PrinterSetups.RecordHasFieldWithValue("printerName", record.printerName, record.id)) {
@@ -78,7 +78,7 @@ namespace SolleRia {
         /// <summary>
         /// Returns "saved" as text, plus "id" on success or "error" on failure.
         /// </summary>
-        public static Dictionary<string, string> SaveRecord(PrinterSetup record) {
+        public static Dictionary<string, string> SaveRecord(POSSPRO_Models.PrinterSetup record) {
             try {
                 Dictionary<string, string> transaction_result = new Dictionary<string, string>();
                 var validation_result = ValidateDuplicates(record);

@@ -7,13 +7,13 @@ using System.Reflection;
 
 namespace SolleRia
 {
-    public class permissions
+    public static class permissions
     {
         /// <summary>
         /// An action and permission pair that is not found is denied. Only an allowed value of
         /// exactly "1" grants, and Find uses the first match.
         /// </summary>
-        public static bool SearchForPermission(List<UserPermission> permissions_list, string action, string permission)
+        public static bool SearchForPermission(this List<UserPermission> permissions_list, string action, string permission)
         {
             try
             {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// The model mapper for table_name
@@ -65,7 +65,7 @@ namespace WelmeVex
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null,
+                POSSPRO_Notifications.Message.Show(null,
                                                          ex.ToString(),
                                                          "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod()?.Name,
                                                          System.Windows.MessageBoxButton.OK,
@@ -107,7 +107,7 @@ namespace WelmeVex
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null,
+                POSSPRO_Notifications.Message.Show(null,
                                                          ex.ToString(),
                                                          "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod()?.Name,
                                                          System.Windows.MessageBoxButton.OK,
@@ -180,7 +180,7 @@ namespace WelmeVex
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null,
+                POSSPRO_Notifications.Message.Show(null,
                                                          ex.ToString(),
                                                          "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod()?.Name,
                                                          System.Windows.MessageBoxButton.OK,
@@ -236,7 +236,7 @@ namespace WelmeVex
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null,
+                POSSPRO_Notifications.Message.Show(null,
                                                          ex.ToString(),
                                                          "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod()?.Name,
                                                          System.Windows.MessageBoxButton.OK,

@@ -1,4 +1,4 @@
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     public class CashOutHeader
     {

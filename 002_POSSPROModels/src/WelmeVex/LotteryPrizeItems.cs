@@ -7,7 +7,7 @@ using System.Windows;
 using System.Data.SQLite;
 using System.Data;
 
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     public class LotteryPrizeItems
     {

@@ -1,4 +1,4 @@
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// Plain data holder with no validation. The constructor gives every field a defined starting

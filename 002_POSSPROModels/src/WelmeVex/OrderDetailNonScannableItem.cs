@@ -1,4 +1,4 @@
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// One order line for an item that cannot be scanned, carrying its code, description, quantity,

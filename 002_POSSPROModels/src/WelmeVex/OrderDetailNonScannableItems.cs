@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 
 
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// Repository for order lines of items without barcodes. Every method logs and shows its own

@@ -1,5 +1,5 @@
 using System.Runtime.CompilerServices;
-namespace WelmeVex {
+namespace POSSPRO_Models {
     /// <summary>
     /// A flat holder with no logic of its own. Prices and costs are kept as three parallel FC/LC/SC
     /// values that nothing here keeps in step.

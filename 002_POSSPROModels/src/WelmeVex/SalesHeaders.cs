@@ -2,11 +2,11 @@ using System;
 using System.Windows;
 using LorroNia;
 using System.Collections.Generic;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System.Reflection;
 using System.Linq;
 
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// Static data access for sale headers. Every method catches its own exceptions, logs them,
@@ -654,10 +654,10 @@ namespace WelmeVex
                         if (
 
                                 // check if property is flagged as allowing null
-                                (WelmeVex.SalesHeaders.numeric_fields_allowed_null.Contains(col.Name) && Convert.ToDouble(col.GetValue(salesHeader)) == 0)
+                                (POSSPRO_Models.SalesHeaders.numeric_fields_allowed_null.Contains(col.Name) && Convert.ToDouble(col.GetValue(salesHeader)) == 0)
                                 ||
                                 (   // check if property is flagged as allowing null
-                                    WelmeVex.SalesHeaders.string_fields_allowed_null.Contains(col.Name) &&
+                                    POSSPRO_Models.SalesHeaders.string_fields_allowed_null.Contains(col.Name) &&
                                     (
                                         // is empty string
                                         string.IsNullOrEmpty(col.GetValue(salesHeader).ToString()) ||
@@ -774,10 +774,10 @@ namespace WelmeVex
                         // check if property is allowed to be null
                         if (
                                 // check if property is flagged as allowing null
-                                (WelmeVex.SalesHeaders.numeric_fields_allowed_null.Contains(col.Name) && Convert.ToDouble(col.GetValue(salesHeader)) == 0) 
+                                (POSSPRO_Models.SalesHeaders.numeric_fields_allowed_null.Contains(col.Name) && Convert.ToDouble(col.GetValue(salesHeader)) == 0) 
                                 || 
                                 (   // check if property is flagged as allowing null
-                                    WelmeVex.SalesHeaders.string_fields_allowed_null.Contains(col.Name) && 
+                                    POSSPRO_Models.SalesHeaders.string_fields_allowed_null.Contains(col.Name) && 
                                     (
                                         // is empty string
                                         string.IsNullOrEmpty(col.GetValue(salesHeader).ToString()) ||

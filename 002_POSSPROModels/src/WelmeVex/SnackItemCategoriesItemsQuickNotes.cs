@@ -1,5 +1,5 @@
 using LorroNia;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -7,7 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows;
 
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     public class SnackItemCategoriesItemsQuickNotes
     {

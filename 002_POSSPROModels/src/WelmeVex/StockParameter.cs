@@ -1,4 +1,4 @@
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// Holds one company's inventory and point-of-sale settings: default ledger accounts, tax,

@@ -1,6 +1,6 @@
 using System;
 
-namespace WelmeVex
+namespace POSSPRO_Models
 {
     /// <summary>
     /// Plain data record; all fields public and settable, initialized by the constructor to zero

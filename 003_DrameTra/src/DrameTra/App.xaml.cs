@@ -90,7 +90,7 @@ namespace DrameTra
             try
             {
                 // Skip processing for toast and loader windows
-                if (sender.ToString() == "TELBEVIO_Notifications.ToastNotificationWindow" ||
+                if (sender.ToString() == "POSSPRO_Notifications.ToastNotificationWindow" ||
                     sender.ToString() == "DrameTra.Forms.Loaders.Loader")
                 {
                     // Closing one of these windows leaves its owner as it is.

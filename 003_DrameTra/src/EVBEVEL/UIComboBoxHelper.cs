@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using LorroNia;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 
 namespace EVBEVEL
 {
@@ -24,7 +24,7 @@ namespace EVBEVEL
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -37,7 +37,7 @@ namespace EVBEVEL
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -55,7 +55,7 @@ namespace EVBEVEL
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -72,7 +72,7 @@ namespace EVBEVEL
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -96,7 +96,7 @@ namespace EVBEVEL
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
                 // Callers cannot tell a failure from a field whose value is empty.
                 return string.Empty;
             }

@@ -141,7 +141,7 @@ namespace EVBEVEL
                     if (show_information_for_each_form)
                     {
                         string information = "Title: " + ((Window)window).Title + System.Environment.NewLine + "Name: " + ((Window)window).Name + System.Environment.NewLine + "Type: " + window.GetType().ToString() + System.Environment.NewLine + "Found in Exceptions: " + found_in_exceptions;
-                        APINotification.ShowMessageBox(null, information, "Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "Yes", "No", true);
+                        UINotification.ShowMessageBox(null, information, "Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "Yes", "No", true);
                     }
 
                     if (window_type_exceptions != null)

@@ -14,11 +14,19 @@ namespace EVBEVEL
         /// Keeps at most one window per type name. An open window of that type is reused; otherwise
         /// a new one is built by reflection. Any failure is logged and returns null. The dynamic
         /// result is converted to the caller's concrete type at run time.
+        /// show false and isDialog true open the window modally, as ShowDialog does; ownerInvisible
+        /// hides the owner until the window closes; reload closes an open window of that type and
+        /// builds a new one; a transient window stays out of the taskbar.
         /// </summary>
-        public static dynamic OpenForm(string formName, dynamic formOwner, bool Maximize, bool ShowDialog = false)
+        public static dynamic OpenForm(string formName, dynamic formOwner = null, bool Maximize = false, bool ShowDialog = false, bool show = true, bool ownerInvisible = false, bool reload = false, bool isTransient = false, bool isDialog = false)
         {
             try
             {
+                ShowDialog = ShowDialog || isDialog || !show;
+                if (reload)
+                {
+                    CloseOpenWindowInstance(formName);
+                }
                 var checkWindow = GetOpenWindowInstance(formName);
 
                 if (checkWindow != null)
@@ -58,6 +66,16 @@ namespace EVBEVEL
                         {
                             PropertyInfo propInfo = type.GetProperty("Owner");
                             propInfo.SetValue(newinstance, formOwner, null);
+                            if (ownerInvisible)
+                            {
+                                Window owner = (Window)formOwner;
+                                owner.Visibility = Visibility.Hidden;
+                                ((Window)newinstance).Closed += (s, e) => owner.Visibility = Visibility.Visible;
+                            }
+                        }
+                        if (isTransient)
+                        {
+                            ((Window)newinstance).ShowInTaskbar = false;
                         }
 
                         if (ShowDialog == true)
@@ -141,7 +159,7 @@ namespace EVBEVEL
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return false;
             }
         }
@@ -175,7 +193,7 @@ namespace EVBEVEL
                             "Type: " + win.GetType().ToString() + Environment.NewLine +
                             "Found in Exceptions: " + inexceptions;
 
-                        TELBEVIO_Notifications.Message.Show(null, moreInfo);
+                        POSSPRO_Notifications.Message.Show(null, moreInfo);
                     }
 
                     if (window_type_exceptions == null || (window_type_exceptions != null && window_type_exceptions.Contains(win.GetType().ToString()) == false))

@@ -8,7 +8,7 @@ using System.Windows.Media;
 
 namespace EVBEVEL
 {
-    public class UIHelper
+    public static class UIHelper
     {
 
         /// <summary>
@@ -16,7 +16,7 @@ namespace EVBEVEL
         /// name when childName is null or empty. A T with a different name is not searched below.
         /// Returns null when parent is null or nothing matches.
         /// </summary>
-        public static T FindChild<T>(DependencyObject parent, string childName) where T : DependencyObject
+        public static T FindChild<T>(this DependencyObject parent, string childName) where T : DependencyObject
         {
             if (parent == null)
                 return null;

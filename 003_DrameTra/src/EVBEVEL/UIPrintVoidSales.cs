@@ -14,6 +14,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using Validation = LorroNia.Validation;
 
 namespace EVBEVEL
 {
@@ -279,7 +280,7 @@ namespace EVBEVEL
                 DateTime invoiceTime = Convert.ToDateTime(header.created);
                 UIReportHelper.SendParameterToReport("invoice_time", UIDateTime.FormatTimeAsString(invoiceTime), report);
 
-                Client invoiceClient = Clients.LoadRecordByID(header.cashClient_id);
+                Client invoiceClient = POSSPRO_Models.Clients.LoadRecordByID(header.cashClient_id);
                 UIReportHelper.SendParameterToReport("client_name", invoiceClient.name, report);
 
                 Salesman salesman = Salesmen.LoadRecordByID(Convert.ToInt64(header.salesman_id));
@@ -339,8 +340,8 @@ namespace EVBEVEL
                     UIReportHelper.SendParameterToReport("salesType", header.vatSuppNb, report);
                 }
 
-                List<PrinterSetup> ps = PrinterSetups.LoadAllRecordsToList(true, false);
-                PrinterSetup registerPrinter = ps.Where(x => x.printerType == 1).FirstOrDefault();
+                List<POSSPRO_Models.PrinterSetup> ps = POSSPRO_Models.PrinterSetups.LoadAllRecordsToList(true, false);
+                POSSPRO_Models.PrinterSetup registerPrinter = ps.Where(x => x.printerType == 1).FirstOrDefault();
 
                 // Only snack/restaurant installations target the first printer of type 1. Retail
                 // always passes an empty printer name.

@@ -10,11 +10,11 @@ namespace EVBEVEL
         /// Passes exactly one value for the named parameter. The name is not checked against the
         /// report first.
         /// </summary>
-        public static void SendParameterToReport(string parameter_name, string parameter_value, LocalReport report)
+        public static void SendParameterToReport(string name, string value, LocalReport report)
         {
             ReportParameter param = new ReportParameter();
-            param.Name = parameter_name;
-            param.Values.Add(parameter_value);
+            param.Name = name;
+            param.Values.Add(value);
 
             report.SetParameters(param);
         }

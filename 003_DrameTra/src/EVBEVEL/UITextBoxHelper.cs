@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using LorroNia;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 
 namespace EVBEVEL
 {

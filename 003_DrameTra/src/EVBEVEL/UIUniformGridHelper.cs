@@ -28,7 +28,7 @@ namespace EVBEVEL
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return 0;
             }
         }
@@ -56,7 +56,7 @@ namespace EVBEVEL
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(null, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

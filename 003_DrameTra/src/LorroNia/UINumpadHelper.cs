@@ -63,7 +63,7 @@ namespace LorroNia
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
             return 0;
@@ -87,7 +87,7 @@ namespace LorroNia
             catch (Exception exc)
             {
                 Log.LogError(exc);
-                TELBEVIO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(null, exc.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

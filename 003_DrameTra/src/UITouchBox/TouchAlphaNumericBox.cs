@@ -39,7 +39,7 @@ namespace UITouchBox
             // held is used.
             if (LorroNia.Session.user_profile.user_id == 0)
             {
-                var load_preferences = TELBEVIO_Models.SystemPreferences.LoadRecordsByDescription(new List<string>()
+                var load_preferences = POSSPRO_Models.SystemPreferences.LoadRecordsByDescription(new List<string>()
                 { 
                     "TouchScreenKeyboardsVisible"
                 });

@@ -1,5 +1,5 @@
 using LorroNia;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;

@@ -38,7 +38,7 @@ namespace UITouchBox
             // held is used.
             if (LorroNia.Session.user_profile.user_id == 0)
             {
-                var load_preferences = TELBEVIO_Models.SystemPreferences.LoadRecordsByDescription(new List<string>()
+                var load_preferences = POSSPRO_Models.SystemPreferences.LoadRecordsByDescription(new List<string>()
                 { 
                     "TouchScreenKeyboardsVisible"
                 });
@@ -169,6 +169,13 @@ namespace UITouchBox
             kpd.Children.Add(b);
         }
 
+        /// <summary>
+        /// Runs after OK on the keypad has written the entry into the box.
+        /// </summary>
+        protected virtual void OnKeypadConfirmed()
+        {
+        }
+
         private void button_Click(object sender, RoutedEventArgs e)
         {
             if (IsReadOnly)
@@ -197,6 +204,7 @@ namespace UITouchBox
                 // An empty entry is written as "0.00", never as an empty string.
                 this.Text = (String.IsNullOrEmpty(filledText) ? "0.00" : filledText); // assign back on textbox
                 this.Focus();
+                OnKeypadConfirmed();
             }
             else
             {

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using LorroNia;
 using SolleRia;
 using POSSPRO_Models;
-using POSSPRO_Models_Online;
 using System.Reflection;
 using System.Windows.Media.Animation;
 using POSSPRO_Notifications;

@@ -95,7 +95,7 @@ namespace DrameTra.Forms.BasicInformation.Clients
         {
             try
             {
-                ClientsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(Clients.GetDataGridSQL(Search_string), true);
+                ClientsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.Clients.GetDataGridSQL(Search_string), true);
                 DBConnect.CloseDBConnection();
                 SetDataGridHeaders(ClientsDataGrid);
                 // For example, 12 rows give "Cash Customers List - 12 Record(s)".
@@ -139,7 +139,7 @@ namespace DrameTra.Forms.BasicInformation.Clients
                 DataRowView row = (DataRowView)ClientsDataGrid.SelectedItems[0];
                 string row_id = row["ID"].ToString();
 
-                Client client = Clients.LoadRecordByID(Convert.ToInt64(row_id));
+                Client client = POSSPRO_Models.Clients.LoadRecordByID(Convert.ToInt64(row_id));
                 dynamic frm = UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.Clients.Clients", this);
                 frm.cash_client_id = client.id;
                 // A null client_id is passed on as 0.
@@ -244,7 +244,7 @@ namespace DrameTra.Forms.BasicInformation.Clients
                 // along with the ID.
                 string row_name = row["Name"].ToString();
 
-                Client clients = Clients.LoadRecordByID(Convert.ToInt64(row_id));
+                Client clients = POSSPRO_Models.Clients.LoadRecordByID(Convert.ToInt64(row_id));
                 // A priority of "0" marks a blocked customer. The owner's client is reset to the
                 // default cash client with an empty name, and this list stays open so another
                 // customer can be picked.

@@ -1,6 +1,5 @@
 using ZALTEVIK;
 using SolleRia;
-using DrameTra.Forms.InformationControls.ClientSelection;
 using DrameTra.Forms.Loaders;
 using LorroNia;
 using POSSPRO_Models;
@@ -735,7 +734,7 @@ namespace DrameTra.Forms.BasicInformation.Clients
                     POSSPRO_Notifications.Message.Notify("Delete Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                 }
 
-                ((DrameTra.Forms.InformationControls.ClientSelection.ClientsList)this.Owner).FillDataGrid(list_search_string);
+                ((DrameTra.Forms.BasicInformation.Clients.ClientsList)this.Owner).FillDataGrid(list_search_string);
                 this.Close();
                 if (this.Owner != null)
                 {

@@ -70,7 +70,7 @@ namespace DrameTra.Forms.BasicInformation.GasolineItems {
 
         private void FillItemCombo() {
             try {
-                string sSQL = Items.GetComboSQL(Session.company.id);
+                string sSQL = POSSPRO_Models.Items.GetComboSQL(Session.company.id);
 
                 // The placeholder text is handed to the dataset builder, and index 0 below selects
                 // the first row of the resulting view.

@@ -6,16 +6,16 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using static SolleRia.GasolinePumps;
 using static LorroNia.DBConnect;
 using static LorroNia.Log;
 using static LorroNia.Session;
-using static TELBEVIO_Models.GasolineItems;
-using static TELBEVIO_Models.GasolinePumps;
-using static TELBEVIO_Models.GasolinePumpMixedItems;
-using static TELBEVIO_Models.UserPermissions;
-using static TELBEVIO_Notifications.Message;
+using static POSSPRO_Models.GasolineItems;
+using static POSSPRO_Models.GasolinePumps;
+using static POSSPRO_Models.GasolinePumpMixedItems;
+using static POSSPRO_Models.UserPermissions;
+using static POSSPRO_Notifications.Message;
 using static EVBEVEL.UIComboBoxHelper;
 using static EVBEVEL.UIFormsHelper;
 using static EVBEVEL.UITextBoxHelper;
@@ -55,7 +55,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -68,17 +68,17 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
                 // components until the record has been saved.
                 if (gasoline_pump_id != 0)
                 {
-                    GasolinePump pump = TELBEVIO_Models.GasolinePumps.LoadRecordById(gasoline_pump_id);
+                    GasolinePump pump = POSSPRO_Models.GasolinePumps.LoadRecordById(gasoline_pump_id);
                     // pump.item_id holds the item_id column value that GetFormRecord saves. Here
                     // it is mapped back to the gasoline item's own record id before loading the
                     // item.
-                    long item_id = TELBEVIO_Models.GasolineItems.GetIdByFieldValue(LorroNia.Session.company.id, "item_id", pump.item_id.ToString());
-                    GasolineItem item = TELBEVIO_Models.GasolineItems.LoadRecordById(item_id);
+                    long item_id = POSSPRO_Models.GasolineItems.GetIdByFieldValue(LorroNia.Session.company.id, "item_id", pump.item_id.ToString());
+                    GasolineItem item = POSSPRO_Models.GasolineItems.LoadRecordById(item_id);
                     // isMixed is compared as text, so only the exact string "1" counts as a mixed
                     // item.
                     if (item.isMixed == "1")
                     {
-                        DataGrid.ItemsSource = GenerateDataGridSource(TELBEVIO_Models.GasolinePumpMixedItems.GetDataGridSQL(settings.pos_id, "", pump.id), true, false, "");
+                        DataGrid.ItemsSource = GenerateDataGridSource(POSSPRO_Models.GasolinePumpMixedItems.GetDataGridSQL(settings.pos_id, "", pump.id), true, false, "");
                         // GenerateDataGridSource leaves the shared connection open, so it is
                         // closed here before the header setup.
                         CloseDBConnection();
@@ -106,7 +106,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -121,7 +121,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -134,7 +134,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -142,7 +142,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
         {
             try
             {
-                string sql = TELBEVIO_Models.GasolineItems.GetComboSQL(LorroNia.Session.company.id);
+                string sql = POSSPRO_Models.GasolineItems.GetComboSQL(LorroNia.Session.company.id);
 
                 using (DataSet ds = GenerateComboDataset(sql, "name", "--- Select Gasoline Item ---", true, "id"))
                 {
@@ -156,7 +156,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
             finally
             {
@@ -172,7 +172,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             {
                 // Only zones under the configured gasoline warehouse are offered as tanks. A
                 // warehouse id that does not convert to Int64 throws here and is reported.
-                string sql = TELBEVIO_Models.Zones.GetComboSQL(LorroNia.Session.company.id, Convert.ToInt64(settings.gasoline_warehouse_id));
+                string sql = POSSPRO_Models.Zones.GetComboSQL(LorroNia.Session.company.id, Convert.ToInt64(settings.gasoline_warehouse_id));
 
                 using (DataSet ds = GenerateComboDataset(sql, "name", "--- Select Tank ---", true, "id"))
                 {
@@ -184,7 +184,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
             finally
             {
@@ -212,7 +212,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -222,7 +222,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             {
                 // The record is loaded first so that fields not on the form keep their stored
                 // values. Only description, item, zone and pos warehouse are overwritten.
-                GasolinePump result = TELBEVIO_Models.GasolinePumps.LoadRecordById(gasoline_pump_id);
+                GasolinePump result = POSSPRO_Models.GasolinePumps.LoadRecordById(gasoline_pump_id);
 
                 result.description = this.description_txt.Text;
 
@@ -243,7 +243,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
                 return new GasolinePump();
             }
         }
@@ -252,7 +252,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
         {
             try
             {
-                List<TELBEVIO_Models.UserPermission> permissions = TELBEVIO_Models.UserPermissions.LoadRecordsByUserIdandAction("gasoline_pumps_nozzles", 0);
+                List<POSSPRO_Models.UserPermission> permissions = POSSPRO_Models.UserPermissions.LoadRecordsByUserIdandAction("gasoline_pumps_nozzles", 0);
 
                 bool add_permission = SolleRia.permissions.SearchForPermission(permissions, "gasoline_pumps_nozzles", "add");
                 bool edit_permission = SolleRia.permissions.SearchForPermission(permissions, "gasoline_pumps_nozzles", "edit");
@@ -297,7 +297,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -321,7 +321,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
                 // On failure an empty dictionary is returned, but the caller reads the field, not
                 // this value.
                 return new Dictionary<string, string>();
@@ -339,7 +339,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -370,7 +370,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -393,7 +393,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -408,7 +408,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
                 {
                     items_save.IsEnabled = false;
 
-                    string val = TELBEVIO_Notifications.Message.Show(this, "Are you sure you want to Save?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
+                    string val = POSSPRO_Notifications.Message.Show(this, "Are you sure you want to Save?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
 
                     if (val == "No")
                     {
@@ -435,21 +435,21 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
                             // On insert the last argument is 0, and on update it is
                             // gasoline_pump_id. Any nonzero count refuses the save, so an item and
                             // description pair cannot appear twice for this pos_id.
-                            long records = TELBEVIO_Models.GasolinePumps.CountItemsForPump(LorroNia.Session.settings.pos_id, pump.item_id, pump.description, 0);
+                            long records = POSSPRO_Models.GasolinePumps.CountItemsForPump(LorroNia.Session.settings.pos_id, pump.item_id, pump.description, 0);
                             if (records != 0)
                             {
                                 string message;
                                 message = "Pump / Nozzle Desciption and Item Selection already found" + Environment.NewLine + "Same Item cannot exist under the same Pump / Nozzle Description" + Environment.NewLine + "Please Consider Detailing the Nozzles and Items sold Per Nozzle";
-                                TELBEVIO_Notifications.Message.Notify(message, "Save Not Allowed", TELBEVIO_Notifications.ToastNotificationType.Error);
+                                POSSPRO_Notifications.Message.Notify(message, "Save Not Allowed", POSSPRO_Notifications.ToastNotificationType.Error);
                                 items_save.IsEnabled = true;
                                 return;
                             }
 
-                            Dictionary<string, long> result = TELBEVIO_Models.GasolinePumps.InsertRecord(pump);
+                            Dictionary<string, long> result = POSSPRO_Models.GasolinePumps.InsertRecord(pump);
 
                             if (result["number_of_affected_rows"] <= 0)
                             {
-                                TELBEVIO_Notifications.Message.Notify("Insert Operation Failed", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                                POSSPRO_Notifications.Message.Notify("Insert Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                             }
 
                             // The new id is stored before ApplyPermissions and ShowHideDataGrid
@@ -460,21 +460,21 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
                         }
                         else
                         {
-                            long records = TELBEVIO_Models.GasolinePumps.CountItemsForPump(LorroNia.Session.settings.pos_id, pump.item_id, pump.description, gasoline_pump_id);
+                            long records = POSSPRO_Models.GasolinePumps.CountItemsForPump(LorroNia.Session.settings.pos_id, pump.item_id, pump.description, gasoline_pump_id);
                             if (records != 0)
                             {
                                 string message;
                                 message = "Pump / Nozzle Desciption and Item Selection already found" + Environment.NewLine + "Same Item cannot exist under the same Pump / Nozzle Description" + Environment.NewLine + "Please Consider Detailing the Nozzles and Items sold Per Nozzle";
-                                TELBEVIO_Notifications.Message.Notify(message, "Save Not Allowed", TELBEVIO_Notifications.ToastNotificationType.Error);
+                                POSSPRO_Notifications.Message.Notify(message, "Save Not Allowed", POSSPRO_Notifications.ToastNotificationType.Error);
                                 items_save.IsEnabled = true;
                                 return;
                             }
 
-                            Dictionary<string, long> result = TELBEVIO_Models.GasolinePumps.UpdateRecord(gasoline_pump_id, pump);
+                            Dictionary<string, long> result = POSSPRO_Models.GasolinePumps.UpdateRecord(gasoline_pump_id, pump);
 
                             if (result["number_of_affected_rows"] <= 0)
                             {
-                                TELBEVIO_Notifications.Message.Notify("Edit Operation Failed", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                                POSSPRO_Notifications.Message.Notify("Edit Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                             }
                         }
 
@@ -484,8 +484,8 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
 
                         ShowHideDataGrid();
 
-                        long item_id = TELBEVIO_Models.GasolineItems.GetIdByFieldValue(LorroNia.Session.company.id, "item_id", pump.item_id.ToString());
-                        GasolineItem item = TELBEVIO_Models.GasolineItems.LoadRecordById(item_id);
+                        long item_id = POSSPRO_Models.GasolineItems.GetIdByFieldValue(LorroNia.Session.company.id, "item_id", pump.item_id.ToString());
+                        GasolineItem item = POSSPRO_Models.GasolineItems.LoadRecordById(item_id);
                         // A mixed item keeps the form open so components can be added at once.
                         // mixture_add_btn passes gasoline_pump_id, which is only nonzero after the
                         // first save. A plain item closes the form.
@@ -511,7 +511,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
                             message += pair.Value.ToString() + Environment.NewLine;
                         }
 
-                        TELBEVIO_Notifications.Message.Notify(message, "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify(message, "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     }
 
                     items_save.IsEnabled = true;
@@ -520,7 +520,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
                 items_save.IsEnabled = true;
             }
         }
@@ -533,7 +533,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
                 {
                     items_delete.IsEnabled = false;
 
-                    string val = TELBEVIO_Notifications.Message.Show(this, "Are you sure you want to Delete?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
+                    string val = POSSPRO_Notifications.Message.Show(this, "Are you sure you want to Delete?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
 
                     if (val == "No")
                     {
@@ -543,15 +543,15 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
 
                     // The form closes after a delete whether or not a row was affected; the toast
                     // reports which.
-                    Dictionary<string, long> result = TELBEVIO_Models.GasolinePumps.DeleteRecord(gasoline_pump_id);
+                    Dictionary<string, long> result = POSSPRO_Models.GasolinePumps.DeleteRecord(gasoline_pump_id);
 
                     if (result["number_of_affected_rows"] > 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Record Deleted!", "Success", TELBEVIO_Notifications.ToastNotificationType.Information);
+                        POSSPRO_Notifications.Message.Notify("Record Deleted!", "Success", POSSPRO_Notifications.ToastNotificationType.Information);
                     }
                     else
                     {
-                        TELBEVIO_Notifications.Message.Notify("Delete Operation Failed", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify("Delete Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                     }
 
                     ((GasolinePumpsList)Owner).FillDataGrid(list_search_string);
@@ -572,7 +572,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
                 items_delete.IsEnabled = true;
             }
         }
@@ -594,7 +594,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -617,7 +617,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -637,7 +637,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -653,7 +653,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -666,7 +666,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -679,7 +679,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -697,7 +697,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 
@@ -717,7 +717,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
 
                 string row_id = row["id"].ToString();
 
-                GasolinePumpMixedItem mix = TELBEVIO_Models.GasolinePumpMixedItems.LoadRecordById(Convert.ToInt64(row_id));
+                GasolinePumpMixedItem mix = POSSPRO_Models.GasolinePumpMixedItems.LoadRecordById(Convert.ToInt64(row_id));
 
                 // The form is found by its full type name as a string and driven through dynamic,
                 // so renaming or moving GasolinePumpsMixedItems, or its
@@ -731,7 +731,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             catch (Exception ex)
             {
                 LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
             }
         }
 

@@ -1,9 +1,8 @@
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
-using EVBEVEL_Functions;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -11,7 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using static LorroNia.Log;
-using static TELBEVIO_Models.GasolinePumps;
+using static POSSPRO_Models.GasolinePumps;
 
 namespace DrameTra.Forms.BasicInformation.GasolinePumps
 {
@@ -48,7 +47,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
             try
             {
                 // Rows are limited to the current till through Session.settings.pos_id.
-                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.GasolinePumps.GetDataGridSQL(Search_string, Session.settings.pos_id));
+                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.GasolinePumps.GetDataGridSQL(Search_string, Session.settings.pos_id));
                 // The connection is closed once the grid source has been built.
                 DBConnect.CloseDBConnection();
 
@@ -120,7 +119,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
         {
             try
             {
-                List<TELBEVIO_Models.UserPermission> p = TELBEVIO_Models.UserPermissions.LoadRecordsByUserIdandAction("gasoline_pumps_nozzles");
+                List<POSSPRO_Models.UserPermission> p = POSSPRO_Models.UserPermissions.LoadRecordsByUserIdandAction("gasoline_pumps_nozzles");
 
                 if (permissions.SearchForPermission(p, "gasoline_pumps_nozzles", "add") == false)
                 {

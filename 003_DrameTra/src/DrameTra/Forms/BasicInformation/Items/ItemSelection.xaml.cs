@@ -46,7 +46,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -58,11 +58,11 @@ namespace DrameTra.Forms.BasicInformation.Items
                 var groupOfFilter = 0L;
                 if(filterByGroup)
                 {
-                    var groupName = TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("SnackRestaurantAddOnItemGroup").preferenceValue ?? "";
-                    groupOfFilter = TELBEVIO_Models.Groups.GetIdByName(groupName);
+                    var groupName = POSSPRO_Models.SystemPreferences.LoadRecordByDescription("SnackRestaurantAddOnItemGroup").preferenceValue ?? "";
+                    groupOfFilter = POSSPRO_Models.Groups.GetIdByName(groupName);
                 }
 
-                string sql_string = TELBEVIO_Models.Items.GetDataGridSQL(Session.company.id, Search_string, groupOfFilter);
+                string sql_string = POSSPRO_Models.Items.GetDataGridSQL(Session.company.id, Search_string, groupOfFilter);
 
                 #region Databindings
                 ItemsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(sql_string, true);
@@ -76,7 +76,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         #region DataGrid
@@ -95,7 +95,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -121,7 +121,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -149,8 +149,8 @@ namespace DrameTra.Forms.BasicInformation.Items
                         return;
                     }
                     DataRowView row = (DataRowView)ItemsDataGrid.SelectedItems[0];
-                    ((SnackItemCategoriesItems)Owner).SetSelectedItem(Convert.ToInt64(row["id"].ToString()));
-                    ((SnackItemCategoriesItems)Owner).printer_cmb.Focus();
+                    ((SnackItemCategoriesItems.SnackItemCategoriesItems)Owner).SetSelectedItem(Convert.ToInt64(row["id"].ToString()));
+                    ((SnackItemCategoriesItems.SnackItemCategoriesItems)Owner).printer_cmb.Focus();
                     CloseForm();
                 }
                 else if (Session.GetSessionVariable("ItemSelectionMode") == "SnackItemCategoriesAddOns")
@@ -160,8 +160,8 @@ namespace DrameTra.Forms.BasicInformation.Items
                         return;
                     }
                     DataRowView row = (DataRowView)ItemsDataGrid.SelectedItems[0];
-                    ((SnackItemCategoriesAddOns)Owner).SetSelectedItem(Convert.ToInt64(row["id"].ToString()));
-                    ((SnackItemCategoriesAddOns)Owner).select_item_btn.Focus();
+                    ((SnackItemCategoriesAddOns.SnackItemCategoriesAddOns)Owner).SetSelectedItem(Convert.ToInt64(row["id"].ToString()));
+                    ((SnackItemCategoriesAddOns.SnackItemCategoriesAddOns)Owner).select_item_btn.Focus();
                     CloseForm();
                 }
                 else if (Session.GetSessionVariable("ItemSelectionMode") == "PinnedItems")
@@ -197,7 +197,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -205,7 +205,7 @@ namespace DrameTra.Forms.BasicInformation.Items
         {
             try
             {
-                var idToModelDictionary = TELBEVIO_Models.Items.GetRecordsByListOfIds(itemIds);
+                var idToModelDictionary = POSSPRO_Models.Items.GetRecordsByListOfIds(itemIds);
                 string newSkus = String.Empty;
                 foreach(var id in itemIds)
                 {
@@ -217,7 +217,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -234,7 +234,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -251,7 +251,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void search_items_txt_KeyUp(object sender, KeyEventArgs e)
@@ -267,7 +267,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         #endregion
@@ -294,7 +294,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     
@@ -312,7 +312,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -335,7 +335,7 @@ namespace DrameTra.Forms.BasicInformation.Items
             catch (Exception Ex)
             {
                 Log.LogError(Ex);
-                TELBEVIO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, Ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 save_button.IsEnabled = true;
             }
         }

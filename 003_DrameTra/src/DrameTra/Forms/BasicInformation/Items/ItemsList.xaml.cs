@@ -1,7 +1,7 @@
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;
@@ -46,8 +46,8 @@ namespace DrameTra.Forms.BasicInformation.Items
         /// <summary>
         /// A blank CorrectionItemSku preference means no correction item is excluded (id 0).
         /// </summary>
-        private long correctionItem = (String.IsNullOrEmpty(SystemPreferences.LoadRecordByDescription("CorrectionItemSku").preferenceValue) ? 0 : TELBEVIO_Models.Items.LoadRecordBySKU(SystemPreferences.LoadRecordByDescription("CorrectionItemSku").preferenceValue).id);
-        private long storeCreditReceiptItem = (String.IsNullOrEmpty(SystemPreferences.LoadRecordByDescription("StoreCreditReceiptItemSku").preferenceValue) ? 0 : TELBEVIO_Models.Items.LoadRecordBySKU(SystemPreferences.LoadRecordByDescription("StoreCreditReceiptItemSku").preferenceValue).id);
+        private long correctionItem = (String.IsNullOrEmpty(SystemPreferences.LoadRecordByDescription("CorrectionItemSku").preferenceValue) ? 0 : POSSPRO_Models.Items.LoadRecordBySKU(SystemPreferences.LoadRecordByDescription("CorrectionItemSku").preferenceValue).id);
+        private long storeCreditReceiptItem = (String.IsNullOrEmpty(SystemPreferences.LoadRecordByDescription("StoreCreditReceiptItemSku").preferenceValue) ? 0 : POSSPRO_Models.Items.LoadRecordBySKU(SystemPreferences.LoadRecordByDescription("StoreCreditReceiptItemSku").preferenceValue).id);
 
         public ItemsList()
         {
@@ -101,7 +101,7 @@ namespace DrameTra.Forms.BasicInformation.Items
         {
             try
             {
-                ItemsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.Items.GetDataGridSQL(Session.company.id, Search_string), true);
+                ItemsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.Items.GetDataGridSQL(Session.company.id, Search_string), true);
                 DBConnect.CloseDBConnection();
 
                 SetDataGridHeaders(ItemsDataGrid);
@@ -148,7 +148,7 @@ namespace DrameTra.Forms.BasicInformation.Items
                 DataRowView dr = (DataRowView)ItemsDataGrid.SelectedItems[0];
                 string record_id = dr["ID"].ToString();
 
-                Item item = TELBEVIO_Models.Items.LoadRecordByID(Convert.ToInt64(record_id));
+                Item item = POSSPRO_Models.Items.LoadRecordByID(Convert.ToInt64(record_id));
 
                 // The form is resolved by type name and used through dynamic. item_id and
                 // FillFormRecord are therefore bound at run time, and renaming them in the Items
@@ -206,11 +206,11 @@ namespace DrameTra.Forms.BasicInformation.Items
                 long lotteryItemID = (Session.stock_parameters.lotteryItem_id == null) ? 0 : Convert.ToInt32(Session.stock_parameters.lotteryItem_id);
 
                 // If this throws, lotteryItem keeps the instance created by the field initializer.
-                this.lotteryItem = TELBEVIO_Models.Items.LoadRecordByID(lotteryItemID);
+                this.lotteryItem = POSSPRO_Models.Items.LoadRecordByID(lotteryItemID);
 
                 // If this load throws, gasolineItems stays null. The Find in ItemCanBeAddedToSales
                 // then throws, its catch shows the error, and the item is refused.
-                this.gasolineItems = GasolineItems.LoadAllGasolineItems(Session.company.id);
+                this.gasolineItems = POSSPRO_Models.GasolineItems.LoadAllGasolineItems(Session.company.id);
             }
             catch (Exception ex)
             {
@@ -456,7 +456,7 @@ namespace DrameTra.Forms.BasicInformation.Items
                     // catch below.
                     if (ItemCanBeAddedToSales(Convert.ToInt64(record_id), Convert.ToInt64(dr["sub_group_id"].ToString())))
                     {
-                        Item item = TELBEVIO_Models.Items.LoadRecordByID(Convert.ToInt64(record_id));
+                        Item item = POSSPRO_Models.Items.LoadRecordByID(Convert.ToInt64(record_id));
 
                         if (Session.GetSessionVariable("selectItemInSales") == "true")
                         {
@@ -535,7 +535,7 @@ namespace DrameTra.Forms.BasicInformation.Items
 
                     if (ItemCanBeAddedToSales(Convert.ToInt64(record_id), Convert.ToInt64(dr["sub_group_id"].ToString())))
                     {
-                        Item item = TELBEVIO_Models.Items.LoadRecordByID(Convert.ToInt64(record_id));
+                        Item item = POSSPRO_Models.Items.LoadRecordByID(Convert.ToInt64(record_id));
 
                         if (Session.GetSessionVariable("selectItemInSales") == "true")
                         {

@@ -4,19 +4,17 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using static EVBEVEL.UIComboBoxHelper;
 using static EVBEVEL.UITextBoxHelper;
 using static SolleRia.PrinterSetups;
 using static LorroNia.Dictionary;
-using static LorroNia.General;
 using SolleRia;
 using LorroNia;
-using static LorroNia.Settings;
 using static LorroNia.DBConnect;
 using System.Data.SqlClient;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using System.Printing;
 using System.Linq.Expressions;
 
@@ -47,7 +45,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -60,14 +58,14 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         /// <summary>
         /// A printerType of 1 shows as Receipt Printer and any other value as Kitchen Printer. Only
         /// the string "1" checks Enabled. Any other value, null included, leaves it unchecked.
         /// </summary>
-        public void FillFormRecord(PrinterSetup record)
+        public void FillFormRecord(POSSPRO_Models.PrinterSetup record)
         {
             try
             {
@@ -83,18 +81,18 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         /// <summary>
         /// Starts from the stored record so fields this window does not show keep their saved
         /// values. SaveRecord calls this only after ValidateForm reports no errors.
         /// </summary>
-        public PrinterSetup GetFormRecord()
+        public POSSPRO_Models.PrinterSetup GetFormRecord()
         {
             try
             {
-                PrinterSetup record = TELBEVIO_Models.PrinterSetups.LoadRecordById(record_id);
+                POSSPRO_Models.PrinterSetup record = POSSPRO_Models.PrinterSetups.LoadRecordById(record_id);
                 record.printerName = printer_cmb.SelectedValue.ToString();
                 // Writes 1 or 2 only, so a stored type other than 1 is saved back as 2. The
                 // strings must match the items added in FillPrinterTypeCombo.
@@ -106,8 +104,8 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new PrinterSetup();
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                return new POSSPRO_Models.PrinterSetup();
             }
         }
         private void FillDefaultValues()
@@ -119,7 +117,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         /// <summary>
@@ -144,7 +142,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         /// <summary>
@@ -165,7 +163,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return new Dictionary<string, string>();
             }
         }
@@ -180,7 +178,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         /// <summary>
@@ -216,7 +214,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return true;
             }
         }
@@ -229,7 +227,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void ShowValidationErrorNotification(List<KeyValuePair<string, string>> validationErrors)
@@ -251,7 +249,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void save_btn_Click(object sender, RoutedEventArgs e)
@@ -270,7 +268,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 save_btn.IsEnabled = true;
             }
         }
@@ -290,7 +288,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
                         Message.Notify(LorroNia.Dictionary.GetDictionaryEntry(dictionary, "error"), "Error", ToastNotificationType.Warning);
                         return;
                     }
-                    Message.Notify("Saved", "Success", ToastNotificationType.OK);
+                    Message.Notify("Saved", "Success", ToastNotificationType.Success);
                     // Taking the returned id before ApplyPermissions moves a new record onto edit
                     // and delete rights.
                     record_id = Convert.ToInt64(LorroNia.Dictionary.GetDictionaryEntry(dictionary, "id"));
@@ -304,7 +302,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void delete_btn_Click(object sender, RoutedEventArgs e)
@@ -321,7 +319,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 delete_btn.IsEnabled = true;
             }
         }
@@ -338,7 +336,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 delete_btn.IsEnabled = true;
             }
         }
@@ -358,7 +356,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
                 // "error" as the message text.
                 if (dictionary["success"])
                 {
-                    Message.Notify("Record Deleted!", "Success", ToastNotificationType.OK);
+                    Message.Notify("Record Deleted!", "Success", ToastNotificationType.Success);
                     ReloadList();
                     CloseForm();
                 }
@@ -371,7 +369,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         /// <summary>
@@ -394,7 +392,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -412,7 +410,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void FillPrinterTypeCombo()
@@ -431,7 +429,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
                 catch (Exception ex)
                 {
                     Log.LogError(ex);
-                    TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                    POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 }
             }
             finally
@@ -459,7 +457,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

@@ -7,8 +7,8 @@ using System.Windows.Input;
 using SolleRia;
 using DrameTra.Forms.BasicInformation.PrinterSetups;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 
 namespace DrameTra.Forms.BasicInformation.PrinterSetups
@@ -44,7 +44,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
         {
             try
             {
-                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.PrinterSetups.GetDataGridSQL(searchString));
+                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.PrinterSetups.GetDataGridSQL(searchString));
                 DBConnect.CloseDBConnection();
                 SetDataGridHeaders(DataGrid);
                 // The count is the number of rows the search returned, e.g. 3 matching setups give
@@ -108,7 +108,7 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
                     // Relies on the query returning a column named "ID". A non-numeric value makes
                     // Convert.ToInt64 throw into the catch below.
                     string id_string = dataRowView["ID"].ToString();
-                    PrinterSetup record = TELBEVIO_Models.PrinterSetups.LoadRecordById(Convert.ToInt64(id_string));
+                    POSSPRO_Models.PrinterSetup record = POSSPRO_Models.PrinterSetups.LoadRecordById(Convert.ToInt64(id_string));
                     //Show the Maintenance Form
                     PrinterSetups frm = UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.PrinterSetups.PrinterSetups", this, false, false);
                     // The form receives the id of the record as reloaded from the database, not

@@ -8,8 +8,8 @@ using System.Data;
 using LorroNia;
 using EVBEVEL;
 using SolleRia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 
 namespace DrameTra.Forms.BasicInformation.SalesTypes
 {
@@ -49,7 +49,7 @@ namespace DrameTra.Forms.BasicInformation.SalesTypes
         {
             try
             {
-                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.SalesTypes.GetDataGridSQL(searchString), true, false, "");
+                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SalesTypes.GetDataGridSQL(searchString), true, false, "");
                 DBConnect.CloseDBConnection();
 
                 // This runs after ItemsSource is set because the indexed columns are generated
@@ -103,7 +103,7 @@ namespace DrameTra.Forms.BasicInformation.SalesTypes
 
                 // The ID cell must convert to Int64, or the catch below logs and reports the
                 // failure.
-                SalesType st = TELBEVIO_Models.SalesTypes.LoadRecordById(Convert.ToInt64(id));
+                SalesType st = POSSPRO_Models.SalesTypes.LoadRecordById(Convert.ToInt64(id));
 
                 // The form opened here receives the record id before it is filled, so edits target
                 // the existing record.

@@ -5,9 +5,9 @@ using DrameTra.Forms.BasicInformation.SnackItemCategoriesItems;
 using DrameTra.Forms.BasicInformation.SnackItemCategoriesList;
 using LorroNia;
 using EVBEVEL;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using SolleRia;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System.Data;
 using System.Collections.Generic;
 using System.Windows.Input;
@@ -130,7 +130,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
                 // The connection is closed right after the source is built. The headers are set
                 // only once ItemsSource is assigned, because before that only the template column
                 // exists.
-                Items_DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.SnackItemCategoriesItems.GetDataGridSQL(searchString, this.record_id));
+                Items_DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SnackItemCategoriesItems.GetDataGridSQL(searchString, this.record_id));
                 DBConnect.CloseDBConnection();
                 SetItemsDataGridHeaders(Items_DataGrid);
                 // CanUserAddRows is False, so Items holds no placeholder row and the count equals
@@ -148,7 +148,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
         {
             try
             {
-                AddOns_DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.SnackItemCategoriesAddOns.GetDataGridSQL(searchString, this.record_id));
+                AddOns_DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SnackItemCategoriesAddOns.GetDataGridSQL(searchString, this.record_id));
                 DBConnect.CloseDBConnection();
                 SetAddOnsDataGridHeaders(AddOns_DataGrid);
                 addOns_lbl.Content = "AddOns List - " + AddOns_DataGrid.Items.Count.ToString() + " Record(s)";
@@ -173,7 +173,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
                 var record_id = dataRow["ID"].ToString();
                 // The record is reloaded from the database by its ID rather than built from the
                 // grid cells. For example, a row whose ID is "42" loads record 42.
-                SnackItemCategoriesItem record = TELBEVIO_Models.SnackItemCategoriesItems.LoadRecordById(Convert.ToInt64(record_id));
+                SnackItemCategoriesItem record = POSSPRO_Models.SnackItemCategoriesItems.LoadRecordById(Convert.ToInt64(record_id));
                 SnackItemCategoriesItems.SnackItemCategoriesItems item = UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.SnackItemCategoriesItems.SnackItemCategoriesItems", this, true, false);
                 // The category id comes from the stored item record, not from this window's
                 // record_id.
@@ -197,7 +197,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
                 }
                 DataRowView dataRow = (DataRowView)AddOns_DataGrid.SelectedItems[0];
                 var record_id = dataRow["ID"].ToString();
-                SnackItemCategoriesAddOn record = TELBEVIO_Models.SnackItemCategoriesAddOns.LoadRecordById(Convert.ToInt64(record_id));
+                SnackItemCategoriesAddOn record = POSSPRO_Models.SnackItemCategoriesAddOns.LoadRecordById(Convert.ToInt64(record_id));
                 SnackItemCategoriesAddOns.SnackItemCategoriesAddOns item = UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.SnackItemCategoriesAddOns.SnackItemCategoriesAddOns", this, false, false);
                 item.SetRecordIdCategoryId(record.id, record.snack_item_categories_id);
                 item.FillFormRecord(record);
@@ -253,7 +253,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
             {
                 // Starts from the stored record and overwrites only the two edited fields, so
                 // columns this form does not show keep their saved values.
-                SnackItemCategory record = TELBEVIO_Models.SnackItemCategories.LoadRecordById(this.record_id);
+                SnackItemCategory record = POSSPRO_Models.SnackItemCategories.LoadRecordById(this.record_id);
                 record.description = description_txt.Text;
                 // Convert.ToInt64 throws on empty or non-numeric text, for example "abc", while
                 // "12" becomes 12. SaveRecord runs validation before calling this.

@@ -6,8 +6,8 @@ using System.Windows.Input;
 using SolleRia;
 using DrameTra.Forms.BasicInformation.SnackItemCategories;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 
 namespace DrameTra.Forms.BasicInformation.SnackItemCategoriesList
@@ -43,7 +43,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategoriesList
         {
             try
             {
-                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(TELBEVIO_Models.SnackItemCategories.GetDataGridSQL(searchString));
+                DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SnackItemCategories.GetDataGridSQL(searchString));
                 DBConnect.CloseDBConnection();
                 SetDataGridHeaders(DataGrid);
                 // Terminals where Session._POSMaster is false get a suffix, e.g. "Categories List
@@ -105,7 +105,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategoriesList
                     // Relies on the query returning a column named "ID". A non-numeric value makes
                     // Convert.ToInt64 throw into the catch below.
                     string id_string = dataRowView["ID"].ToString();
-                    SnackItemCategory record = TELBEVIO_Models.SnackItemCategories.LoadRecordById(Convert.ToInt64(id_string));
+                    SnackItemCategory record = POSSPRO_Models.SnackItemCategories.LoadRecordById(Convert.ToInt64(id_string));
                     //Show the Maintenance Form
                     SnackItemCategories.SnackItemCategories frm = (SnackItemCategories.SnackItemCategories)EVBEVEL.UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.SnackItemCategories.SnackItemCategories", this, true, false);
                     // The form receives the id of the record as reloaded from the database, not

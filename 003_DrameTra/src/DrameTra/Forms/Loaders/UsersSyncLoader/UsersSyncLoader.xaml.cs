@@ -42,7 +42,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -181,7 +181,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             {
 
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -236,7 +236,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             {
 
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -282,7 +282,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -372,7 +372,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -424,7 +424,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -438,7 +438,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -458,7 +458,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -488,7 +488,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -515,7 +515,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), $"TELBEVIO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

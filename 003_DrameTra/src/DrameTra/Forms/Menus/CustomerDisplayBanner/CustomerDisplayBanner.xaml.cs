@@ -10,7 +10,6 @@ using EVBEVEL;
 using POSSPRO_Models;
 using LorroNia;
 using SolleRia;
-using POSSPRO_Models_Transaction;
 using DrameTra.Forms.Transactions.Sales;
 using System.Reflection;
 using System.Windows.Threading;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 using LorroNia;
 using EVBEVEL;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using Microsoft.Reporting.WinForms;
 
 namespace DrameTra.Forms.Reports.OpenCashDrawer
@@ -26,7 +26,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         #endregion
@@ -51,7 +51,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -73,7 +73,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
                     // parsing.
                     if (String.IsNullOrEmpty(from_date_dtpckr.Text))
                     {
-                        TELBEVIO_Notifications.Message.Notify("Please Select From Date", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Please Select From Date", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                         show_report_btn.IsEnabled = true;
                         return;
                     }
@@ -83,7 +83,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
                     #region To Date
                     if (String.IsNullOrEmpty(to_date_dtpckr.Text))
                     {
-                        TELBEVIO_Notifications.Message.Notify("Please Select To Date", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);                        
+                        POSSPRO_Notifications.Message.Notify("Please Select To Date", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);                        
                         show_report_btn.IsEnabled = true;
                         return;
                     }                    
@@ -98,7 +98,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 show_report_btn.IsEnabled = true;
             }
             finally
@@ -127,7 +127,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
             finally
             {

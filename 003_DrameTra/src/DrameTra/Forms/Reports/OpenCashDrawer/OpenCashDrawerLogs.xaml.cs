@@ -6,7 +6,7 @@ using System.Windows.Documents;
 
 using LorroNia;
 using EVBEVEL;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using Microsoft.Reporting.WinForms;
 using System.Data;
 
@@ -39,12 +39,12 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
                 this.toDate += " 23:59:59";
 
                 if (!string.IsNullOrEmpty(this.fromDate) && !string.IsNullOrEmpty(this.toDate)) this.BindReportViewer();
-                else TELBEVIO_Notifications.Message.Notify("Missing From Date and To Date", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                else POSSPRO_Notifications.Message.Notify("Missing From Date and To Date", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
             }
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
             finally
             {
@@ -124,7 +124,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
                 // The loader variable is out of scope here, so the open loader window is looked up
                 // by name. It may already be closed, hence the null-conditional call.
                 UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader")?.Close();
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
             finally
             {
@@ -146,7 +146,7 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         #endregion

@@ -1,7 +1,7 @@
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;

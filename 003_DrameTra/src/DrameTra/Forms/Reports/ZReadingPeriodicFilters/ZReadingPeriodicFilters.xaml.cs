@@ -6,7 +6,7 @@ using System.Windows.Documents;
 
 using LorroNia;
 using EVBEVEL;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using Microsoft.Reporting.WinForms;
 
 namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
@@ -27,7 +27,7 @@ namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         #endregion
@@ -53,7 +53,7 @@ namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -78,7 +78,7 @@ namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
                     // is parsed or the database is queried.
                     if (String.IsNullOrEmpty(from_date_dtpckr.Text))
                     {
-                        TELBEVIO_Notifications.Message.Notify("Please Select From Date", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Please Select From Date", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                         show_report_btn.IsEnabled = true;
                         return;
                     }
@@ -88,7 +88,7 @@ namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
                     #region To Date
                     if (String.IsNullOrEmpty(to_date_dtpckr.Text))
                     {
-                        TELBEVIO_Notifications.Message.Notify("Please Select To Date", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Please Select To Date", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                         show_report_btn.IsEnabled = true;
                         return;
                     }
@@ -104,7 +104,7 @@ namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 show_report_btn.IsEnabled = true;
             }
             finally
@@ -136,13 +136,13 @@ namespace DrameTra.Forms.Reports.ZReadingPeriodicFilters
                 }
                 else
                 {
-                    TELBEVIO_Notifications.Message.Notify("No Day Closing Between Selected Dates", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("No Day Closing Between Selected Dates", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                 }
             }
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
             finally
             {

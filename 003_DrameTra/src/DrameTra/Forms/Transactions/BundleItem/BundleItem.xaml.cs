@@ -1,10 +1,8 @@
 using LorroNia;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using DrameTra.Forms.Transactions.Sales;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using EVBEVEL;
-using TELBEVIO_Verifone_Integration;
-using TELBEVIO_Verifone_Integration.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Deployment.Application;
@@ -75,7 +73,7 @@ namespace DrameTra.Forms.Transactions.BundleItem
                 selling_price_lbl.Content = "Selling Price: " + item.sellingPriceSc.ToString("N2") + " " + Session.primary_currency.code;
                 discount_lbl.Content = "Discount: " + bundledItemDiscount.ToString("N2") + " %";
 
-                bundleIds = TELBEVIO_Models.BundleItems.GetBundleIdsByItemId(item.id);
+                bundleIds = POSSPRO_Models.BundleItems.GetBundleIdsByItemId(item.id);
             }
             catch (Exception ex)
             {
@@ -94,7 +92,7 @@ namespace DrameTra.Forms.Transactions.BundleItem
 
                 foreach (var bundleId in bundleIds)
                 {
-                    var bundle = TELBEVIO_Models.BundleItems.LoadBundleById(bundleId);
+                    var bundle = POSSPRO_Models.BundleItems.LoadBundleById(bundleId);
 
                     DrawBundle(bundle);
                 }
@@ -112,7 +110,7 @@ namespace DrameTra.Forms.Transactions.BundleItem
         /// Builds one row and a separator for a bundle. The 200/130/130 widths match the header
         /// labels in the XAML so the columns line up.
         /// </summary>
-        private void DrawBundle(TELBEVIO_Models.Bundle bundle)
+        private void DrawBundle(POSSPRO_Models.Bundle bundle)
         {
             try
             {
@@ -341,7 +339,7 @@ namespace DrameTra.Forms.Transactions.BundleItem
                     // box at 3.00 adds 6 of that item.
                     var bundle_multiplier = Convert.ToDouble(bundle_txt.Text);
 
-                    var bundleItems = TELBEVIO_Models.BundleItems.GetBundleItemsByBundleId(bundle_id);
+                    var bundleItems = POSSPRO_Models.BundleItems.GetBundleItemsByBundleId(bundle_id);
                    
                     // Read once, outside the loop, so every item of this bundle is passed the same
                     // number.
@@ -349,7 +347,7 @@ namespace DrameTra.Forms.Transactions.BundleItem
                     
                     foreach (var bundleItem in bundleItems){
                         // One record load per bundle line.
-                        var tmpItem = TELBEVIO_Models.Items.LoadRecordByID(bundleItem.item_id);
+                        var tmpItem = POSSPRO_Models.Items.LoadRecordByID(bundleItem.item_id);
                         ((Sales.Sales)Owner).AddBundledItemToGrid(tmpItem, bundleItem.qty * bundle_multiplier, bundleItem.discount,bundleItem.bundleName, nextBundledItemNumber);
                     }
 

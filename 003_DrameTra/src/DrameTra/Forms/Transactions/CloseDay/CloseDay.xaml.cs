@@ -6,8 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using DrameTra.Forms.Loaders;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 
 namespace DrameTra.Forms.Transactions.CloseDay
@@ -31,7 +31,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         #region Functions
@@ -78,7 +78,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -92,7 +92,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -117,7 +117,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
                     innerException = "An unclosed shift with " + Environment.NewLine + "Date " + UIDateTime.FormatStringDashSeperatedAsDateString(ourShift.openedOnDate, "yyyy-MM-dd") + " Time " + UIDateTime.FormatStringAsTimeString(ourShift.openedOnTime) + " Number: " + ourShift.shiftNumber + " is not yet Closed" + Environment.NewLine + "Please close the above shift before closing day";
                     if (ShowWarningMessage)
                     {
-                        Message.Notify(innerException, "Error", ToastNotificationType.error);
+                        Message.Notify(innerException, "Error", ToastNotificationType.Error);
                     }
                 }
 
@@ -126,7 +126,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return string.Empty;
             }
         }
@@ -140,13 +140,13 @@ namespace DrameTra.Forms.Transactions.CloseDay
             try
             {
                 string innerException = string.Empty;
-                List<TELBEVIO_Models.PosShift> shifts = PosShifts.LoadUnclosedDayShiftsForCurrentPOSandRegister(Session.company.id, Session.settings.pos_id, Session.settings.register_number);
+                List<POSSPRO_Models.PosShift> shifts = PosShifts.LoadUnclosedDayShiftsForCurrentPOSandRegister(Session.company.id, Session.settings.pos_id, Session.settings.register_number);
                 if (shifts.Count <= 0)
                 {
                     innerException = "Cannot find any shifts requiring close day";
                     if (ShowWarningMessage)
                     {
-                        Message.Notify(innerException, "Error", ToastNotificationType.error);
+                        Message.Notify(innerException, "Error", ToastNotificationType.Error);
                     }
                 }
 
@@ -155,7 +155,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return string.Empty;
             }
         }
@@ -180,7 +180,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -206,7 +206,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
                     // A salesman id of 0 means the user has no linked salesperson.
                     if (Session.user_salesman.id == 0)
                     {
-                        Message.Notify("User not linked to salesperson", "Error", ToastNotificationType.error);
+                        Message.Notify("User not linked to salesperson", "Error", ToastNotificationType.Error);
                         close_day_btn.IsEnabled = true;
                         UILoader.CloseLoader(this, loader);
                         return;
@@ -224,10 +224,10 @@ namespace DrameTra.Forms.Transactions.CloseDay
                     // The list is loaded again rather than reused from the check above, and its
                     // count is tested again, so only shifts that are still eligible at this moment
                     // get stamped.
-                    List<TELBEVIO_Models.PosShift> shifts = PosShifts.LoadUnclosedDayShiftsForCurrentPOSandRegister(Session.company.id, Session.settings.pos_id, Session.settings.register_number);
+                    List<POSSPRO_Models.PosShift> shifts = PosShifts.LoadUnclosedDayShiftsForCurrentPOSandRegister(Session.company.id, Session.settings.pos_id, Session.settings.register_number);
                     if (shifts.Count <= 0)
                     {
-                        Message.Notify("Cannot find any shifts requiring close day", "Error", ToastNotificationType.error);
+                        Message.Notify("Cannot find any shifts requiring close day", "Error", ToastNotificationType.Error);
                         close_day_btn.IsEnabled = true;
                         UILoader.CloseLoader(this, loader);
                         return;
@@ -236,7 +236,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
                     // One timestamp is captured so every shift in this close gets the same
                     // day-closed date and time.
                     DateTime closingDayTime = DateTime.Now;
-                    foreach (TELBEVIO_Models.PosShift shiftToClose in shifts)
+                    foreach (POSSPRO_Models.PosShift shiftToClose in shifts)
                     {
                         shiftToClose.dayClosedOnDate = ToDBDateTime.FormatDateAsString(closingDayTime);
                         shiftToClose.dayClosedOnTime = ToDBDateTime.FormatTimeAsString(closingDayTime, "HH:mm:ss");
@@ -246,7 +246,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
                         PosShifts.UpdateRecord(shiftToClose.id, shiftToClose);
                     }
 
-                    Message.Notify("Day Closed!", "Success", ToastNotificationType.success);
+                    Message.Notify("Day Closed!", "Success", ToastNotificationType.Success);
                     // Any value other than "yes", including an empty one, lets the sync run.
                     if (SystemPreferences.LoadRecordByDescription("SyncPaused").preferenceValue != "yes")
                     {
@@ -267,7 +267,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
                         syncNowloader.ShowDialog();
                     }
                     else
-                        Message.Notify("Sync with Server was Paused!", "Warning", ToastNotificationType.warning);
+                        Message.Notify("Sync with Server was Paused!", "Warning", ToastNotificationType.Warning);
 
                     loader.SetDescription("Generating Z-Reading View ...");
                     // ShowZReading runs off the UI thread and routes all window work through the
@@ -280,12 +280,12 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 close_day_btn.IsEnabled = true;
             }
         }
 
-        private void ShowZReading(List<TELBEVIO_Models.PosShift> z_reading_shifts, Loader loader)
+        private void ShowZReading(List<POSSPRO_Models.PosShift> z_reading_shifts, Loader loader)
         {
             try
             {
@@ -342,7 +342,7 @@ namespace DrameTra.Forms.Transactions.CloseDay
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         #endregion

@@ -24,7 +24,7 @@ namespace DrameTra.Forms.Transactions.EBTBalanceSelection
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -43,7 +43,7 @@ namespace DrameTra.Forms.Transactions.EBTBalanceSelection
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -96,7 +96,7 @@ namespace DrameTra.Forms.Transactions.EBTBalanceSelection
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -121,7 +121,7 @@ namespace DrameTra.Forms.Transactions.EBTBalanceSelection
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void ChangeButtonsColors(object sender)
@@ -145,7 +145,7 @@ namespace DrameTra.Forms.Transactions.EBTBalanceSelection
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -162,7 +162,7 @@ namespace DrameTra.Forms.Transactions.EBTBalanceSelection
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

@@ -1,13 +1,13 @@
 using FontAwesome.WPF;
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
-using Notifications = TELBEVIO_Notifications;
+using Notifications = POSSPRO_Notifications;
 
 namespace DrameTra.Forms.Transactions.GiftCardSales
 {
@@ -285,7 +285,7 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
                         "Average Key Stroke: " + averageKeyStroke + System.Environment.NewLine +
                         "Allowed: " + CardInputScannedOrAllowed;
 
-                        TELBEVIO_Notifications.Message.Show(this, message, "Statistics", MessageBoxButton.OK, MessageBoxImage.Information, "OK");
+                        POSSPRO_Notifications.Message.Show(this, message, "Statistics", MessageBoxButton.OK, MessageBoxImage.Information, "OK");
                     }
                 }
             }
@@ -312,7 +312,7 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
                     // box stays silent.
                     if (countNumberInText > 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Keyboard Input not allowed. Please Scan the Loyalty Card Using a Scanner or Try Again if you are using a Barcode Scanner", "Warning", Notifications.ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Keyboard Input not allowed. Please Scan the Loyalty Card Using a Scanner or Try Again if you are using a Barcode Scanner", "Warning", Notifications.ToastNotificationType.Warning);
                     }
 
                 }

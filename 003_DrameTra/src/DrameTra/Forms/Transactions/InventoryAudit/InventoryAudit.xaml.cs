@@ -1,7 +1,7 @@
 using DrameTra.Forms.Loaders;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 
 using EVBEVEL;
 using System;
@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using static ZALTEVIK.RequestController;
+using Validation = LorroNia.Validation;
 
 namespace DrameTra.Forms.Transactions.InventoryAudit
 {
@@ -127,7 +128,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
             {
                 Loader loader = UILoader.OpenLoader(this, "Saving Data ...");
 
-                List<TELBEVIO_Models.InventoryAudit> inventoryAuditList = new List<TELBEVIO_Models.InventoryAudit>();
+                List<POSSPRO_Models.InventoryAudit> inventoryAuditList = new List<POSSPRO_Models.InventoryAudit>();
                 foreach (InventoryAuditLine line in InventoryAuditLines)
                 {
                     inventoryAuditList.Add(ConvertInventoryAuditLinetoInventoryAuditRecord(line));
@@ -135,11 +136,11 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
 
                 if (!InventoryAudits.UpdateBatch(inventoryAuditList))
                 {
-                    Message.Notify("Update Operation for Audit Inventory Failed", "Error", ToastNotificationType.ERROR);
+                    Message.Notify("Update Operation for Audit Inventory Failed", "Error", ToastNotificationType.Error);
                 }
                 else
                 {
-                    Message.Notify("Inventory Audit Saved!", "Success", ToastNotificationType.SUCCESS);
+                    Message.Notify("Inventory Audit Saved!", "Success", ToastNotificationType.Success);
                 }
 
                 InventoryAuditLines = InventoryAudits.LoadRecordsForShift(ShiftId);
@@ -155,7 +156,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
             }
         }
 
-        private TELBEVIO_Models.InventoryAudit ConvertInventoryAuditLinetoInventoryAuditRecord(InventoryAuditLine line)
+        private POSSPRO_Models.InventoryAudit ConvertInventoryAuditLinetoInventoryAuditRecord(InventoryAuditLine line)
         {
             try
             {
@@ -178,7 +179,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                 }
 
                 // qohDateTime is rewritten in a 12-hour format with an AM/PM marker.
-                TELBEVIO_Models.InventoryAudit inventoryAudit = new TELBEVIO_Models.InventoryAudit()
+                POSSPRO_Models.InventoryAudit inventoryAudit = new POSSPRO_Models.InventoryAudit()
                 {
 
                     company_id = Session.company.id,
@@ -202,7 +203,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new TELBEVIO_Models.InventoryAudit();
+                return new POSSPRO_Models.InventoryAudit();
             }
         }
 
@@ -238,7 +239,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                 {
                     if (!Validation.StringIsNumeric(selected_line.QTYCounted))
                     {
-                        Message.Notify("Physical QTY Should be Numeric", "Warning", ToastNotificationType.WARNING);
+                        Message.Notify("Physical QTY Should be Numeric", "Warning", ToastNotificationType.Warning);
                         // A non-numeric count is replaced with "0" and still sent on as a count of
                         // zero.
                         selected_line.QTYCounted = "0";
@@ -276,11 +277,11 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                     int number_of_affected_rows = Convert.ToInt32(InventoryAudits.UpdateRecord(Convert.ToInt64(selected_line.ID), ConvertInventoryAuditLinetoInventoryAuditRecord(selected_line))["number_of_affected_rows"]);
                     if (number_of_affected_rows <= 0)
                     {
-                        Message.Notify("Update Operation Failed", "Error", ToastNotificationType.ERROR);
+                        Message.Notify("Update Operation Failed", "Error", ToastNotificationType.Error);
                     }
                     else
                     {
-                        Message.Notify("Saved!", "Success", ToastNotificationType.SUCCESS);
+                        Message.Notify("Saved!", "Success", ToastNotificationType.Success);
                     }
                     
                 }
@@ -295,7 +296,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                     string uniqueKey = shift.warehouse_id.ToString()+"-"+shift.registerNumber.ToString().PadLeft(3,'0') + "-" + shift.user_o_id.ToString()+"-" + shift.openedOnDate+" " + shift.openedOnTime;
                     // The warehouse sent comes from the session settings, not from the shift.
                     var result = ZALTEVIK.RequestController.SaveLocalPosShiftInventory(Session.settings.warehouse_id, Convert.ToInt64(selected_line.ItemID), Convert.ToDouble(selected_line.QTYCounted),uniqueKey);
-                    if (result["shiftInventorySaved"])
+                    if (Convert.ToBoolean(result["shiftInventorySaved"]))
                     {
 
                         
@@ -309,11 +310,11 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                         int number_of_affected_rows = Convert.ToInt32(InventoryAudits.UpdateRecord(Convert.ToInt64(selected_line.ID), ConvertInventoryAuditLinetoInventoryAuditRecord(selected_line))["number_of_affected_rows"]);
                         if (number_of_affected_rows <= 0)
                         {
-                            Message.Notify("Update Operation Failed", "Error", ToastNotificationType.ERROR);
+                            Message.Notify("Update Operation Failed", "Error", ToastNotificationType.Error);
                         }
                         else
                         {
-                            Message.Notify("Saved!", "Success", ToastNotificationType.SUCCESS);
+                            Message.Notify("Saved!", "Success", ToastNotificationType.Success);
                         }
                     }
                     else

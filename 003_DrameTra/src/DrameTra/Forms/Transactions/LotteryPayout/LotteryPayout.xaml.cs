@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using LorroNia;
 using POSSPRO_Models;
+using Validation = LorroNia.Validation;
 
 namespace DrameTra.Forms.Transactions.LotteryPayout
 {

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using LorroNia;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
+using Validation = LorroNia.Validation;
 
 namespace DrameTra.Forms.Transactions.LotterySales
 {

@@ -1,7 +1,7 @@
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;
@@ -62,13 +62,13 @@ namespace DrameTra.Forms.Transactions.MiscSales
                 if (selectionType == 1)
                 {
                     //Load Item for Taxable
-                    item = Items.LoadRecordBySKU(preferences["TaxableMiscellaneousItemSku"].preferenceValue);
+                    item = POSSPRO_Models.Items.LoadRecordBySKU(preferences["TaxableMiscellaneousItemSku"].preferenceValue);
                     item_txt.Text = item.name;
                 }
                 else if (selectionType == 2)
                 {
                     //Load Item for Non-Taxable
-                    item = Items.LoadRecordBySKU(preferences["NonTaxableMiscellaneousItemSku"].preferenceValue);
+                    item = POSSPRO_Models.Items.LoadRecordBySKU(preferences["NonTaxableMiscellaneousItemSku"].preferenceValue);
                     item_txt.Text = item.name;
                 }
             }

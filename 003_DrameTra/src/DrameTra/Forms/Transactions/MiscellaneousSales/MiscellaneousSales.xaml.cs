@@ -77,12 +77,12 @@ namespace DrameTra.Forms.Transactions.MiscellaneousSales
                 // Any other selectionType leaves item and item_txt unchanged.
                 if (selectionType == 1)
                 {
-                    item = Items.LoadRecordBySKU(preferences["TaxableMiscellaneousItemSku"].preferenceValue);
+                    item = POSSPRO_Models.Items.LoadRecordBySKU(preferences["TaxableMiscellaneousItemSku"].preferenceValue);
                     item_txt.Text = item.name;
                 }
                 else if (selectionType == 2)
                 {
-                    item = Items.LoadRecordBySKU(preferences["NonTaxableMiscellaneousItemSku"].preferenceValue);
+                    item = POSSPRO_Models.Items.LoadRecordBySKU(preferences["NonTaxableMiscellaneousItemSku"].preferenceValue);
                     item_txt.Text = item.name;
                 }
             }

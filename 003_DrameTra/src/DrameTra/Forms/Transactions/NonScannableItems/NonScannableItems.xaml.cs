@@ -1,6 +1,6 @@
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.Reflection;
@@ -213,7 +213,7 @@ namespace DrameTra.Forms.Transactions.NonScannableItems
                     };
 
                     // The record is stored with toSync "1" and no quantity.
-                    TELBEVIO_Models.NonScannableItems.InsertRecord(nonScannableItem);
+                    POSSPRO_Models.NonScannableItems.InsertRecord(nonScannableItem);
                 }
                 else
                 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TELBEVIO_ClassLibrary.EnumGlobal;
 using System.Reflection;
 using System.Windows;
 
@@ -8,8 +7,8 @@ namespace DrameTra.Forms.Transactions.OnlineSales
 {
     public partial class OnlineSales : Window
     {
-        TELBEVIO_Models.Item item = new TELBEVIO_Models.Item();
-        Dictionary<string, TELBEVIO_Models.SystemPreference> preferences = new Dictionary<string, TELBEVIO_Models.SystemPreference>();
+        POSSPRO_Models.Item item = new POSSPRO_Models.Item();
+        Dictionary<string, POSSPRO_Models.SystemPreference> preferences = new Dictionary<string, POSSPRO_Models.SystemPreference>();
 
         public OnlineSales()
         {
@@ -18,7 +17,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
                 InitializeComponent();
 
                 // Only the preference that names the online-sales item's SKU is loaded.
-                preferences = TELBEVIO_Models.SystemPreferences.LoadRecordsByDescription(new List<string>() { "SnackRestaurantOnlineSalesItemSku" });
+                preferences = POSSPRO_Models.SystemPreferences.LoadRecordsByDescription(new List<string>() { "SnackRestaurantOnlineSalesItemSku" });
 
                 amount_txt.Focus();
 
@@ -27,7 +26,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -37,13 +36,13 @@ namespace DrameTra.Forms.Transactions.OnlineSales
             {
                 // If that preference is absent, the lookup throws and the error is shown. Save
                 // then refuses a zero item id.
-                item = TELBEVIO_Models.Items.LoadRecordBySKU(preferences["SnackRestaurantOnlineSalesItemSku"].preferenceValue);
+                item = POSSPRO_Models.Items.LoadRecordBySKU(preferences["SnackRestaurantOnlineSalesItemSku"].preferenceValue);
                 item_txt.Text = item.name;
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void back_btn_Click(object sender, RoutedEventArgs e)
@@ -55,7 +54,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -72,7 +71,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
                 if (item.id == 0)
                 {
                     amount_txt.Focus();
-                    TELBEVIO_Notifications.Message.Notify("Online Sales Item Not Defined", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                    POSSPRO_Notifications.Message.Notify("Online Sales Item Not Defined", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                     return;
                 }
 
@@ -80,21 +79,21 @@ namespace DrameTra.Forms.Transactions.OnlineSales
                 if (item.id != 0 && item.isActive != "1")
                 {
                     amount_txt.Focus();
-                    TELBEVIO_Notifications.Message.Notify("Online Sales Item Not Active", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                    POSSPRO_Notifications.Message.Notify("Online Sales Item Not Active", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                     return;
                 }
 
                 if (amount_txt.Text.Length <= 0)
                 {
                     amount_txt.Focus();
-                    TELBEVIO_Notifications.Message.Notify("Fill Online Sales Amount", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Fill Online Sales Amount", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     return;
                 }
 
                 if (tax_txt.Text.Length <= 0)
                 {
                     tax_txt.Focus();
-                    TELBEVIO_Notifications.Message.Notify("Fill Online Tax Amount", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Fill Online Tax Amount", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     return;
                 }
 
@@ -103,14 +102,14 @@ namespace DrameTra.Forms.Transactions.OnlineSales
                 if (!LorroNia.Validation.StringIsNumeric(amount_txt.Text) || !LorroNia.Validation.StringIsNumericAndLargerThanZero(amount_txt.Text))
                 {
                     amount_txt.Focus();
-                    TELBEVIO_Notifications.Message.Notify("Online Sales Amount Invalid", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Online Sales Amount Invalid", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     return;
                 }
 
                 if (!LorroNia.Validation.StringIsNumeric(tax_txt.Text) || !LorroNia.Validation.StringIsNumericAndLargerThanZero(tax_txt.Text))
                 {
                     tax_txt.Focus();
-                    TELBEVIO_Notifications.Message.Notify("Online Tax Amount Invalid", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Online Tax Amount Invalid", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     return;
                 }
 
@@ -125,7 +124,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -147,7 +146,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -164,7 +163,7 @@ namespace DrameTra.Forms.Transactions.OnlineSales
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using WindowsInput;
 using SolleRia;
-using DrameTra.Modules;
 using LorroNia;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
@@ -133,7 +132,7 @@ namespace DrameTra.Forms.Transactions.Order
 
                 foreach (OrderDetail item in stock_mvtdetails)
                 {
-                    Item item_item = Items.LoadRecordByID(item.item_id);
+                    Item item_item = POSSPRO_Models.Items.LoadRecordByID(item.item_id);
 
                     // A blank or whitespace vat counts as "No", which also forces VATRate to "0"
                     // below.
@@ -233,7 +232,7 @@ namespace DrameTra.Forms.Transactions.Order
 
                 foreach (var item in stock_mvtdetails_nonscannable)
                 {
-                    Item item_item = Items.LoadRecordByID(item.item_id);
+                    Item item_item = POSSPRO_Models.Items.LoadRecordByID(item.item_id);
 
                     // Taxable here means only that vat is non-blank; the text itself is not
                     // compared, unlike for grid lines.
@@ -313,7 +312,7 @@ namespace DrameTra.Forms.Transactions.Order
                     sender,
                     (sender as TextBox).Text,
                     result_stack_pnl,
-                    Clients.LoadClientsList(),
+                    POSSPRO_Models.Clients.LoadClientsList(),
                     ref order_client_id,
                     upc_txt
                 );
@@ -381,7 +380,7 @@ namespace DrameTra.Forms.Transactions.Order
 
                 if (PinnedItemsAllowed && PinnedItemsExpanded)
                 {
-                    AnimatePinnedItems();
+                    AnimatePinnedItems(true);
                     DrawPinnedItemCategories(false);
                 }
                 else

@@ -1,6 +1,5 @@
 using System;
 using LorroNia;
-using POSSPRO_Files;
 using EVBEVEL;
 using POSSPRO_Models;
 using System.Windows;
@@ -10,7 +9,6 @@ using System.Linq;
 using POSSPRO_Notifications;
 using System.Reflection;
 using WindowsInput;
-using WindowsInput.Native;
 using System.Windows.Media.Animation;
 
 namespace DrameTra.Forms.Transactions.Order
@@ -64,7 +62,7 @@ namespace DrameTra.Forms.Transactions.Order
                 if (discount < 0 || discount > 100)
                 {
                     e.Cancel = true;
-                    Message.Notify("Discount Not Allowed", "Warning", POSSPRO_Notifications.ToastNotificationType.warning);
+                    Message.Notify("Discount Not Allowed", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     orderline.Discount = "0.00";
                     return;
                 }
@@ -138,7 +136,7 @@ namespace DrameTra.Forms.Transactions.Order
                     // missing setup leaves the order unchanged.
                     if (GasolineItems.Count(Session.company.id) <= 0)
                     {
-                        Message.Notify("Cannot Add Gasoline Items to the Order. Contact your system administrator." + Environment.NewLine + "Gasoline Items are Not Defined", "Error", POSSPRO_Notifications.ToastNotificationType.error);
+                        Message.Notify("Cannot Add Gasoline Items to the Order. Contact your system administrator." + Environment.NewLine + "Gasoline Items are Not Defined", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         gasoline_order_btn.IsEnabled = true;
                         return;
                     }
@@ -168,7 +166,7 @@ namespace DrameTra.Forms.Transactions.Order
                     // A lotteryItem_id of zero or less means no lottery item is configured.
                     if (Session.stock_parameters.lotteryItem_id <= 0)
                     {
-                        Message.Notify("Cannot Add Lottery to the Order. Contact your system administrator." + Environment.NewLine + "Lottery Item was Not Defined", "Error", POSSPRO_Notifications.ToastNotificationType.error);
+                        Message.Notify("Cannot Add Lottery to the Order. Contact your system administrator." + Environment.NewLine + "Lottery Item was Not Defined", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         lottery_order_btn.IsEnabled = true;
                         return;
                     }
@@ -197,7 +195,7 @@ namespace DrameTra.Forms.Transactions.Order
                     // company.
                     if (Items.CountItemsBySubgroupId(Session.company.id, Session.lotteryPrizeSubGroup) <= 0)
                     {
-                        Message.Notify("Cannot Add Lottery Payout to the Order. Contact your system administrator." + Environment.NewLine + "Lottery Payout Items were Not Defined or Not Found", "Error", POSSPRO_Notifications.ToastNotificationType.error);
+                        Message.Notify("Cannot Add Lottery Payout to the Order. Contact your system administrator." + Environment.NewLine + "Lottery Payout Items were Not Defined or Not Found", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         lottery_payout_btn.IsEnabled = true;
                         return;
                     }
@@ -224,7 +222,7 @@ namespace DrameTra.Forms.Transactions.Order
                     AnimateCloseSliders();
                     if (Items.CountItemsBySubgroupId(Session.company.id, Session.scratchPrizeTicketSubGroup) <= 0)
                     {
-                        Message.Notify("Cannot Add Scratch Ticket Payout to the Order. Contact your system administrator." + Environment.NewLine + "Scratch Ticket Payout Items were Not Defined or Not Found", "Error", POSSPRO_Notifications.ToastNotificationType.error);
+                        Message.Notify("Cannot Add Scratch Ticket Payout to the Order. Contact your system administrator." + Environment.NewLine + "Scratch Ticket Payout Items were Not Defined or Not Found", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         upc_txt.Focus();
                         scratch_ticket_payout_btn.IsEnabled = true;
                         return;
@@ -275,7 +273,7 @@ namespace DrameTra.Forms.Transactions.Order
                 // keeps the card box from being typed in.
                 if (orderlines.Count > 0)
                 {
-                    Message.Notify("Customer Selection Cannot be Changed. Items Already Exist in the Order", "Warning", POSSPRO_Notifications.ToastNotificationType.warning);
+                    Message.Notify("Customer Selection Cannot be Changed. Items Already Exist in the Order", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                     upc_txt.Focus();
                 }
             }
@@ -389,7 +387,7 @@ namespace DrameTra.Forms.Transactions.Order
                         // nothing was entered.
                         if (len > 0)
                         {
-                            Message.Notify("Keyboard Input not allowed. Please Scan the Loyalty Card Using a Scanner or Try Again if you are using a Barcode Scanner", "Warning", POSSPRO_Notifications.ToastNotificationType.warning);
+                            Message.Notify("Keyboard Input not allowed. Please Scan the Loyalty Card Using a Scanner or Try Again if you are using a Barcode Scanner", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                         }
                         return;
                     }
@@ -407,7 +405,7 @@ namespace DrameTra.Forms.Transactions.Order
                             // orderLoyaltyCard is reset on every rejection so a card from an
                             // earlier attempt is not kept.
                             orderLoyaltyCard = new LoyaltyCardAllocation();
-                            Message.Notify("Loyalty Card Number Not Found or was Deactivated", "Error", POSSPRO_Notifications.ToastNotificationType.error);
+                            Message.Notify("Loyalty Card Number Not Found or was Deactivated", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                             return;
                         }
 
@@ -418,7 +416,7 @@ namespace DrameTra.Forms.Transactions.Order
                         {
                             loyalty_card_number_txt.Text = "";
                             orderLoyaltyCard = new LoyaltyCardAllocation();
-                            Message.Notify("Customer is Blocked from Order", "Error", POSSPRO_Notifications.ToastNotificationType.error);
+                            Message.Notify("Customer is Blocked from Order", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                             return;
                         }
                         // The client is selected first and orderLoyaltyCard is set afterwards. The

@@ -3,17 +3,8 @@ using Microsoft.Reporting.WinForms;
 using Newtonsoft.Json;
 using ZALTEVIK;
 using SolleRia;
-using SolleRia.Transactions;
-using DrameTra.Forms.Lookups.CreditCards;
-using DrameTra.Forms.Lookups.Customers;
-using DrameTra.Forms.Lookups.GiftCards;
-using DrameTra.Forms.Lookups.Items;
-using DrameTra.Forms.UserManagement.Managers;
-using DrameTra.Forms.Utilities;
-using POSSPRO_ClassLibrary;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
-using POSSPRO_Reports;
 using EVBEVEL;
 using POSSPRO_Verifone;
 using System;
@@ -387,7 +378,7 @@ namespace DrameTra.Forms.Transactions.Order
 
 
 
-                List<string> categories = PinnedItems.GetListofDistinctCategories();
+                List<string> categories = POSSPRO_Models.PinnedItems.GetListofDistinctCategories();
 
                 long index = 0;
 

@@ -7,20 +7,9 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using ZALTEVIK;
-using POSSPRO_BusinessLogic;
-using POSSPRO_BusinessLogic.Lookups;
-using DrameTra.Forms.CustomerMonitor;
-using DrameTra.Forms.ItemsMatrix;
-using DrameTra.Forms.NumericPad;
-using DrameTra.Forms.Transactions.Client;
-using DrameTra.Forms.Transactions.ExtraDetailOrder;
-using DrameTra.Forms.Transactions.InRegister;
-using DrameTra.Forms.Transactions.Order.BarCode;
-using DrameTra.Forms.Transactions.ReturnMerchandise;
 using DrameTra.Forms.Transactions.Sales;
 using DrameTra.Forms.Transactions.OrderCustomerDisplay;
 using POSSPRO_Models;
-using DrameTra.Forms.Security;
 using Client = POSSPRO_Models.Client;
 
 namespace DrameTra.Forms.Transactions.Order

@@ -1,7 +1,5 @@
-using Interop.CoreScanner;
 using ZALTEVIK;
 using SolleRia;
-using POSSPRO_ClassLibrary.Transactions.ItemsTransactions;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;
@@ -13,23 +11,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using DrameTra.Functions.Strings;
-using DrameTra.Functions;
-using QRCGen;
-using SolleRia.UtilityControllers;
-using POSSPRO_Models.BusinessModels.NFC;
-using static POSSPRO_Models.BusinessModels.NFC.NFCDetails;
-using SolleRia.BusinessControllers.GamingControllers;
-using POSSPRO_Models.BusinessModels.Gaming;
-using static POSSPRO_Models.BusinessModels.Gaming.ProgressiveAllocationDetails;
-using SolleRia.BusinessControllers.EmployeeControllers;
-using POSSPRO_Models.BusinessModels.PoS;
-using SolleRia.BusinessControllers.CRM;
-using POSSPRO_Models.BusinessModels.CRM;
-using SolleRia.PointOfSaleControllers;
-using POSSPRO_Models.BusinessModels.POSS_Cash_Management;
-using LorroNia.Controllers.Transporter;
-using SolleRia.BusinessControllers.Accounts.AccountManagers;
 
 namespace DrameTra.Forms.Transactions.Order
 {

@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Validation = LorroNia.Validation;
 
 namespace DrameTra.Forms.Transactions.OrderCustomerDisplay
 {

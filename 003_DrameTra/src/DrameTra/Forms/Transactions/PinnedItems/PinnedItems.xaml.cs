@@ -1,7 +1,7 @@
 using DrameTra.Forms.Transactions.Sales;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;
@@ -22,7 +22,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
         /// An id of 0 means a new pin. A non-zero id, set through FillFormRecord, makes Save update
         /// instead of insert.
         /// </summary>
-        public TELBEVIO_Models.PinnedItem pinnedItem = new TELBEVIO_Models.PinnedItem();
+        public POSSPRO_Models.PinnedItem pinnedItem = new POSSPRO_Models.PinnedItem();
         DataRowView item_data_row = null;
         /// <summary>
         /// True only after SetMultipleItemsMode reads the flash flag. The constructor and
@@ -68,7 +68,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
             // The finally block closes the DB connection even when loading fails.
             try
             {
-                string sql = TELBEVIO_Models.PinnedItems.GetCategoriesComboSQL(Session.company.id);
+                string sql = POSSPRO_Models.PinnedItems.GetCategoriesComboSQL(Session.company.id);
                 using (var dataset = DBConnect.GenerateComboDataset(sql, "name", "--- Select Category ---", true, "name"))
                 {
                     this.category_cmb.ItemsSource = dataset.Tables[0].DefaultView;
@@ -106,11 +106,11 @@ namespace DrameTra.Forms.Transactions.PinnedItems
         /// Builds the record for a single-item insert or update. On error it shows the message and
         /// returns an empty PinnedItem.
         /// </summary>
-        public TELBEVIO_Models.PinnedItem GetFormRecord()
+        public POSSPRO_Models.PinnedItem GetFormRecord()
         {
             try
             {
-                TELBEVIO_Models.PinnedItem Rcd = new TELBEVIO_Models.PinnedItem();
+                POSSPRO_Models.PinnedItem Rcd = new POSSPRO_Models.PinnedItem();
 
                 if (this.pinnedItem.id != 0)
                 {
@@ -138,17 +138,17 @@ namespace DrameTra.Forms.Transactions.PinnedItems
 
                 return Rcd;
             }
-            catch (Exception ex) { Log.LogError(ex); Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error); return new TELBEVIO_Models.PinnedItem(); }
+            catch (Exception ex) { Log.LogError(ex); Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error); return new POSSPRO_Models.PinnedItem(); }
         }
 
-        public void FillFormRecord(TELBEVIO_Models.PinnedItem recordPinnedItem)
+        public void FillFormRecord(POSSPRO_Models.PinnedItem recordPinnedItem)
         {
             try
             {
                 // Editing always works on a single item, so multiple mode is cleared here and its
                 // button is disabled below.
                 this.SetSingleItemMode();
-                var item = TELBEVIO_Models.Items.LoadRecordByID(recordPinnedItem.item_id);
+                var item = POSSPRO_Models.Items.LoadRecordByID(recordPinnedItem.item_id);
                 this.item_id = recordPinnedItem.item_id;
                 this.pinnedItem = recordPinnedItem;
                 this.item_txt.Text = "SKU: " + item.code + System.Environment.NewLine +
@@ -183,7 +183,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
 
                 foreach (var itemId in itemIds)
                 {
-                    var item = TELBEVIO_Models.Items.LoadRecordByID(itemId);
+                    var item = POSSPRO_Models.Items.LoadRecordByID(itemId);
 
                     SKUs += item.code + ",";
                 }
@@ -274,7 +274,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                         // Records for all selected ids are fetched in one call and then looked up
                         // by id inside the loop.
                         var items = (List<long>)Session.GetFlashObject("ListOfSelectedPinnedItems");
-                        var itemsRecords = TELBEVIO_Models.Items.GetRecordsByListOfIds(items);
+                        var itemsRecords = POSSPRO_Models.Items.GetRecordsByListOfIds(items);
                         foreach (var itemId in items)
                         {
                             var item = itemsRecords[itemId];
@@ -282,13 +282,13 @@ namespace DrameTra.Forms.Transactions.PinnedItems
 
                             // An item already pinned to this category is skipped with a warning,
                             // and the rest of the list is still saved.
-                            if (TELBEVIO_Models.PinnedItems.ItemExistsInCategory(category, itemId, 0))
+                            if (POSSPRO_Models.PinnedItems.ItemExistsInCategory(category, itemId, 0))
                             {
                                 Message.Notify("Selected Item [" + item.name + "] Already Exists in Selected Category", "Warning", ToastNotificationType.Warning);
                                 continue;
                             }
 
-                            var Rcd = new TELBEVIO_Models.PinnedItem();
+                            var Rcd = new POSSPRO_Models.PinnedItem();
 
                             // Rcd.category comes from the same control as the category checked
                             // above. Multiple-item pins get no display number.
@@ -302,7 +302,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                                 Rcd.category = dr["name"].ToString();
                             }
                             Rcd.item_id = item.id;
-                            var data = TELBEVIO_Models.PinnedItems.InsertRecord(Rcd);
+                            var data = POSSPRO_Models.PinnedItems.InsertRecord(Rcd);
                         }
                     }
                     else
@@ -311,7 +311,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                         {
                             // The third argument is the item the pin held when it was loaded,
                             // where the insert paths pass 0.
-                            if (TELBEVIO_Models.PinnedItems.ItemExistsInCategory(category, item_id, this.pinnedItem.item_id))
+                            if (POSSPRO_Models.PinnedItems.ItemExistsInCategory(category, item_id, this.pinnedItem.item_id))
                             {
                                 UILoader.CloseLoader(this, loader);
                                 Message.Notify("Selected Item Already Exists in Selected Category", "Error", ToastNotificationType.Error);
@@ -319,7 +319,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                                 return;
                             }
 
-                            var result = TELBEVIO_Models.PinnedItems.UpdateRecord(this.GetFormRecord());
+                            var result = POSSPRO_Models.PinnedItems.UpdateRecord(this.GetFormRecord());
                             // Zero affected rows is reported as a failure, but the window still
                             // closes and the sales screen is still redrawn.
                             if (result["number_of_affected_rows"] <= 0)
@@ -333,7 +333,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                         }
                         else
                         {
-                            if (TELBEVIO_Models.PinnedItems.ItemExistsInCategory(category, item_id, 0))
+                            if (POSSPRO_Models.PinnedItems.ItemExistsInCategory(category, item_id, 0))
                             {
                                 UILoader.CloseLoader(this, loader);
                                 Message.Notify("Selected Item Already Exists in Selected Category", "Error", ToastNotificationType.Error);
@@ -341,7 +341,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                                 return;
                             }
 
-                            var result = TELBEVIO_Models.PinnedItems.InsertRecord(this.GetFormRecord());
+                            var result = POSSPRO_Models.PinnedItems.InsertRecord(this.GetFormRecord());
                             if (result["number_of_affected_rows"] <= 0)
                             {
                                 Message.Notify("Insert Operation Failed", "Error", ToastNotificationType.Error);
@@ -452,7 +452,7 @@ namespace DrameTra.Forms.Transactions.PinnedItems
             {
                 // The item is looked up by the row's SKU to get its id. The text below comes from
                 // the row's SKU, UPC and Description columns.
-                var item = TELBEVIO_Models.Items.LoadRecordBySKU(row["SKU"].ToString());
+                var item = POSSPRO_Models.Items.LoadRecordBySKU(row["SKU"].ToString());
 
                 this.item_id = item.id;
                 if (row != null)

@@ -5,9 +5,9 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using LorroNia;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System.Reflection;
 
 namespace DrameTra.Forms.Transactions.PlaceOnHold
@@ -118,13 +118,13 @@ namespace DrameTra.Forms.Transactions.PlaceOnHold
         {
             try
             {
-                TELBEVIO_Models.Client client = new TELBEVIO_Models.Client();
-                TELBEVIO_Models.Client cash_client = new TELBEVIO_Models.Client();
+                POSSPRO_Models.Client client = new POSSPRO_Models.Client();
+                POSSPRO_Models.Client cash_client = new POSSPRO_Models.Client();
 
-                client = TELBEVIO_Models.Clients.LoadRecordByID(sales_payment_client_id);
+                client = POSSPRO_Models.Clients.LoadRecordByID(sales_payment_client_id);
                 // This is a second lookup, keyed by the first record's client_id. The header
                 // currency comes from this second record.
-                cash_client = TELBEVIO_Models.Clients.LoadRecordByID(Convert.ToInt64(client.client_id));
+                cash_client = POSSPRO_Models.Clients.LoadRecordByID(Convert.ToInt64(client.client_id));
 
                 SalesHeaderHold header = new SalesHeaderHold();
                 header.company_id = Session.company.id;
@@ -259,11 +259,11 @@ namespace DrameTra.Forms.Transactions.PlaceOnHold
             }
         }
 
-        private SalesPayment LoadPaymentData(Int64 header_id, double amount, string cltPaymentType, string cltPaymentNumber, string cltBankName)
+        private POSSPRO_Models.SalesPayment LoadPaymentData(Int64 header_id, double amount, string cltPaymentType, string cltPaymentNumber, string cltBankName)
         {
             try
             {
-                SalesPayment line = new SalesPayment();
+                POSSPRO_Models.SalesPayment line = new POSSPRO_Models.SalesPayment();
                 line.company_id = Session.company.id;
                 line.stock_mvtheader_id = header_id;
                 line.account_id = 0;
@@ -280,7 +280,7 @@ namespace DrameTra.Forms.Transactions.PlaceOnHold
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new SalesPayment();
+                return new POSSPRO_Models.SalesPayment();
             }
         }
 

@@ -31,7 +31,7 @@ namespace DrameTra.Forms.Transactions.ReturnVisual
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -47,7 +47,7 @@ namespace DrameTra.Forms.Transactions.ReturnVisual
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -67,7 +67,7 @@ namespace DrameTra.Forms.Transactions.ReturnVisual
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return 0.00;
             }
         }
@@ -239,7 +239,7 @@ namespace DrameTra.Forms.Transactions.ReturnVisual
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
         private void back_btn_Click(object sender, RoutedEventArgs e)
@@ -252,7 +252,7 @@ namespace DrameTra.Forms.Transactions.ReturnVisual
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }

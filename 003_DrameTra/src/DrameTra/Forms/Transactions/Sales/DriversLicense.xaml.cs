@@ -1,6 +1,6 @@
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using System;
 using System.Collections.Generic;
 using System.Threading;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Net.NetworkInformation;
 using System.Windows.Documents;
 using LorroNia;
-using POSSPRO_Utils;
 using SolleRia;
 using POSSPRO_Models;
 using System.Reflection;

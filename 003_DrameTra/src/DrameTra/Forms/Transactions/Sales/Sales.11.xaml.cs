@@ -235,7 +235,7 @@ namespace DrameTra.Forms.Transactions.Sales
                     CalculateTotals(true);
 
                     Session.SetFlashVariable("ebtSkipNewSalesAfterPayment", "true");
-                    POSSPRO_Notifications.Message.Notify("Please Proceed with EBT Items Payment", "EBT Items Loaded", ToastNotificationType.Info);
+                    POSSPRO_Notifications.Message.Notify("Please Proceed with EBT Items Payment", "EBT Items Loaded", ToastNotificationType.Information);
                     OpenPaymentForm();
 
 
@@ -265,7 +265,7 @@ namespace DrameTra.Forms.Transactions.Sales
                         CalculateTotals(true);
 
 
-                        POSSPRO_Notifications.Message.Notify("Please Proceed with Normal Payment", "NON EBT Items Loaded", ToastNotificationType.Info);
+                        POSSPRO_Notifications.Message.Notify("Please Proceed with Normal Payment", "NON EBT Items Loaded", ToastNotificationType.Information);
                         // The second payment switches from the card mode used for the EBT half to
                         // cash with no EBT mode.
                         Session.SetFlashVariable("paymentModeSelected", "cash");
@@ -341,7 +341,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 RemoveEmptyDatagridSalesLine();
                 CalculateTotals(false);
 
-                POSSPRO_Notifications.Message.Notify("All Items Restored to Sales", "Split Cancelled", ToastNotificationType.Info);
+                POSSPRO_Notifications.Message.Notify("All Items Restored to Sales", "Split Cancelled", ToastNotificationType.Information);
             }
             catch (Exception err)
             {

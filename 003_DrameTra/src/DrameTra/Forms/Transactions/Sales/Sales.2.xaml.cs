@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using LorroNia;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using SolleRia;
 using System.Windows.Interop;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System.Windows.Controls;
 using EVBEVEL;
 using System.Threading.Tasks;
@@ -122,8 +122,8 @@ namespace DrameTra.Forms.Transactions.Sales
                 giftCardSalesAccNum = Convert.ToInt64(Session.stock_parameters.prepaidSalesAccForGiftCard);
                 // A null lottery item id loads record 0.
                 Int64 lottery_item_id = Session.stock_parameters.lotteryItem_id == null ? 0 : Convert.ToInt32(Session.stock_parameters.lotteryItem_id);
-                lotteryItem = Items.LoadRecordByID(lottery_item_id);
-                gasolineItems = GasolineItems.LoadAllGasolineItems(Session.company.id);
+                lotteryItem = POSSPRO_Models.Items.LoadRecordByID(lottery_item_id);
+                gasolineItems = POSSPRO_Models.GasolineItems.LoadAllGasolineItems(Session.company.id);
             }
             catch (Exception ex)
             {
@@ -199,7 +199,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 sales_client_id = client_id;
                 // When a name is passed in, the database load is skipped and the empty Client is
                 // only a placeholder. The displayed and stored name then come from the argument.
-                Client client = string.IsNullOrEmpty(client_name) ? Clients.LoadRecordByID(sales_client_id) : new Client();
+                Client client = string.IsNullOrEmpty(client_name) ? POSSPRO_Models.Clients.LoadRecordByID(sales_client_id) : new Client();
                 sales_client_name = string.IsNullOrEmpty(client_name) ? client.name : client_name;
                 customer_txt.Text = string.IsNullOrEmpty(client_name) ? client.name : client_name;
                 salesLoyaltyCard = LoyaltyCardAllocations.LoadActiveLoyaltyCardAllocationByClient(client_id);
@@ -220,11 +220,11 @@ namespace DrameTra.Forms.Transactions.Sales
             {
                 // An id of 0, or a loaded record with id 0, is treated as not found.
                 if (clientId == 0) { return false; }
-                Client client = Clients.LoadRecordByID(clientId);
+                Client client = POSSPRO_Models.Clients.LoadRecordByID(clientId);
                 if (client.id == 0) { return false; }
                 // Unless client_id is 0, the record it points to must also load with a non-zero
                 // id. Otherwise the client counts as missing.
-                if ((long)0 != client.client_id && Clients.LoadRecordByID(client.client_id.GetValueOrDefault()).id == 0) { return false; }
+                if ((long)0 != client.client_id && POSSPRO_Models.Clients.LoadRecordByID(client.client_id.GetValueOrDefault()).id == 0) { return false; }
                 return true;
             }
             catch (Exception ex)
@@ -273,7 +273,12 @@ namespace DrameTra.Forms.Transactions.Sales
             }
         }
 
-        private void CalculateTotals(bool OverrideEbtTax = false)
+        /// <summary>
+        /// scrollToEnd scrolls the grid to the last line after the totals are shown; callers that
+        /// scroll the grid themselves pass false. loadingSalesFromExistingTransticket is passed as
+        /// false by its only caller, and the calculation is the same for either value.
+        /// </summary>
+        private void CalculateTotals(bool OverrideEbtTax = false, bool scrollToEnd = false, bool loadingSalesFromExistingTransticket = false)
         {
             try
             {
@@ -421,6 +426,9 @@ namespace DrameTra.Forms.Transactions.Sales
                         total_txt.Text, discount_txt.Text, tips1_txt.Text, total_after_discount_txt.Text, tax_txt.Text,
                         general_total_txt.Text, credit_card_general_total_txt.Text, total_items_txt.Text, total_qty_txt.Text
                     );
+
+                if (scrollToEnd && saleslines != null && saleslines.Count > 0)
+                    UIDatagridHelper.ScrollDatagridIntoView(SalesDataGrid, saleslines.Count - 1);
             }
             catch (Exception ex)
             {
@@ -491,7 +499,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 if (inputText.StartsWith("►◄"))
                 {
                     string[] likeClientIDAndName = inputText.Split(new char[] { '►', '◄' }, StringSplitOptions.RemoveEmptyEntries);
-                    Client client = Clients.LoadRecordByID(Convert.ToInt64(likeClientIDAndName[0]));
+                    Client client = POSSPRO_Models.Clients.LoadRecordByID(Convert.ToInt64(likeClientIDAndName[0]));
                     // A client with priority "0" is blocked, so the sale falls back to the default
                     // cash client.
                     if (client.priority == "0")

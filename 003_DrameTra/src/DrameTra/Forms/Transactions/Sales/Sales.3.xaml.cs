@@ -1,6 +1,5 @@
 using LorroNia;
 using POSSPRO_Models;
-using POSSPRO_Notification;
 using DrameTra.Forms.Loaders.IdleSyncLoader;
 using POSSPRO_Notifications;
 using EVBEVEL;
@@ -15,7 +14,6 @@ using System.Reflection;
 using MP7000;
 using System.Resources;
 using System.Collections.ObjectModel;
-using DrameTra.Forms.Signoff.SignoffOptions;
 using UITouchBox;
 using ZALTEVIK;
 using System.Dynamic;
@@ -23,9 +21,6 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using DrameTra.Forms.Transactions.SalesCustomerDisplay;
 using POSSPRO_Verifone;
-using CentralEmployees = DrameTra.Forms.Central.Employees.Employees;
-using DrameTra.Forms.Transactions.SalesSplitPayment;
-using Newtonsoft.Json.Serialization;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Media;
@@ -38,40 +33,6 @@ namespace DrameTra.Forms.Transactions.Sales
     /// </summary>
     public partial class Sales : Window
     {
-        public MP7000.MP7000ScannerScale mp700ScannerScale = null;
-
-        private bool ClientSelectionBarcodeOnly;
-        private bool AllowClientChangeAfterItemsAreFilled;
-
-        private bool manager_can_select_client_without_barcode;
-
-        private bool PinnedItemsExpanded;
-        private bool PinnedItemsAllowed;
-        private bool windowLoaded = false; // to indicate if the window has been loaded
-        private DispatcherTimer idleTimer;
-        private DateTime lastActivityTime;
-        private int syncIdleTimeoutMinutes;
-        private Dictionary<string, SystemPreference> preferences;
-
-        /// <summary>
-        /// These collections are static, so they outlive a single Sales window. Each Set… method
-        /// clears its list before filling it, so loads do not pile up.
-        /// </summary>
-        public static ObservableCollection<SalesLine> saleslines = new ObservableCollection<SalesLine>();
-        public static List<SalesDetailExtra> listSalesDetailExtra = new List<SalesDetailExtra>();
-        public static List<NonScannableItemLine> nonScannableItemLines = new List<NonScannableItemLine>();
-
-        /// <summary>
-        /// Shared across windows like the lines above, and updated by the customer autocomplete.
-        /// </summary>
-        public static long sales_client_id = 0;
-        private static SalesCustomerDisplay.SalesCustomerDisplay customerDisplay;
-        /// <summary>
-        /// Also read when the window closes to decide whether the idle timer has to be detached.
-        /// </summary>
-        public static bool syncPaused = false;
-
-
         /// <summary>
         /// Replaces the static sale lines with the held sale's details. Items that fail
         /// IsLegalAgeValidated are left out silently, so the grid can hold fewer lines than
@@ -559,7 +520,7 @@ namespace DrameTra.Forms.Transactions.Sales
                     {
                         // On success the toast is optional, but the result is true either way.
                         if (showSuccessNotification)
-                            Application.Current.Dispatcher.Invoke(() => { Message.Notify(Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT"), Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS")); });
+                            Application.Current.Dispatcher.Invoke(() => { Message.Notify(Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT"), Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS"), ToastNotificationType.Success); });
 
                         return true;
                     }

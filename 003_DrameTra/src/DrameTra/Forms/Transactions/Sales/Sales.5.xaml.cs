@@ -1,14 +1,9 @@
 using ZALTEVIK;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
-using TELBEVIO_Repositories;
-using TELBEVIO_Resources.NonScannableItems;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
-using EVBEVEL.UIAnimatedSliders;
-using EVBEVEL.UIDatagridRelated;
-using TELBEVIO_Verifone;
-using TELBEVIO_Verifone.Domain;
+using POSSPRO_Verifone;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -28,33 +23,6 @@ namespace DrameTra.Forms.Transactions.Sales
     /// </summary>
     public partial class Sales : Window
     {
-        #region Sales Variables
-
-        private Dictionary<string, SystemPreference> preferences;
-
-        /// <summary>
-        /// The grid lines are static, so every Sales window reads and changes the same collection.
-        /// </summary>
-        public static ObservableCollection<SalesLine> saleslines;
-
-        public static List<NonScannableItemLine> nonScannableItemLines;
-
-        public static long sales_client_id = 0;
-
-        public static double sales_general_total = 0;
-
-        private static SalesCustomerDisplay.SalesCustomerDisplay customerDisplay;
-
-        /// <summary>
-        /// This amount is added to the general total before the negative-total check in
-        /// OpenPaymentForm.
-        /// </summary>
-        public static double amountAllowedNegativeToReachPayment;
-
-        public static LoyaltyCardAllocation salesLoyaltyCard;
-
-        #endregion Sales Variables
-
         #region Sales Functions
 
         public void AddGiftCardItemToGrid(string cardNumber, double cardAmount)

@@ -1,44 +1,18 @@
-using POSS_CSharp.Classes.UI;
-using ZALTEVIK.Functions;
-using DrameTra.Classes;
-using DrameTra.Extensions;
-using DrameTra.Forms.Administrative.Approvals;
-using DrameTra.Forms.BasicInformation.Customers;
-using DrameTra.Forms.BasicInformation.RateCertificates;
-using DrameTra.Forms.Common;
 using DrameTra.Forms.DescriptionInputBox;
 using DrameTra.Forms.Reports;
-using DrameTra.Forms.Reports.Templates;
-using DrameTra.Forms.SupervisorPasswordConfirmation;
-using DrameTra.Forms.Transactions.ApplyRateCertificate;
-using DrameTra.Forms.Transactions.CreditCard;
-using DrameTra.Forms.Transactions.FundTransfer;
 using DrameTra.Forms.Transactions.GasolineSales;
-using DrameTra.Forms.Transactions.GasolineSales.TELBEVIO_Verifone;
 using DrameTra.Forms.Transactions.LotteryPayout;
 using DrameTra.Forms.Transactions.LotterySales;
-using DrameTra.Forms.Transactions.LotterySales.TELBEVIO_Verifone;
-using DrameTra.Forms.Transactions.MixAndMatch;
 using DrameTra.Forms.Transactions.NonScannableItems;
-using DrameTra.Forms.Transactions.PayInPayOutMoney;
 using DrameTra.Forms.Transactions.PlaceOnHold;
-using DrameTra.Forms.Transactions.QueryIdCard;
-using DrameTra.Forms.Transactions.QueryPriceCheck;
 using DrameTra.Forms.Transactions.ReprintSales;
-using DrameTra.Forms.Transactions.ReturnSales;
 using DrameTra.Forms.Transactions.SalesCustomerDisplay;
 using DrameTra.Forms.Transactions.ScratchTicketPayout;
-using DrameTra.Forms.Transactions.VoidSale;
-using TELBEVIO_ClassLibrary.Classes;
-using TELBEVIO_ClassLibrary.Classes.General;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
-using TELBEVIO_Notifications.Classes.TELBEVIO_Notifications;
-using TELBEVIO_PaymentProcessor;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
-using TELBEVIO_Verifone;
-using TELBEVIO_Verifone.Fuelman;
+using POSSPRO_Verifone;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,7 +51,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                 MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -95,7 +69,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 var i = 0;
                 foreach (KeyValuePair<string, object> keyValuePair in mixMatchItemsResults)
                 {
-                    if (keyValuePair.Value.GetType().ToString() == "TELBEVIO_Models.SalesLine")
+                    if (keyValuePair.Value.GetType().ToString() == "POSSPRO_Models.SalesLine")
                     {
                         SalesLine sl = (SalesLine)keyValuePair.Value;
                         if (i == 0) UPCs += sl.UPC; else UPCs += ("," + sl.UPC);
@@ -107,7 +81,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // The sales notes are set before the question is asked, so they name the
                 // mix-and-match items even if the cashier declines.
                 SetSalesNotes("Mix and Match Items: " + UPCs);
-                var question = TELBEVIO_Notifications.Message.Show(this, "Mix and Match Items Found! Apply for Below Items?" +
+                var question = POSSPRO_Notifications.Message.Show(this, "Mix and Match Items Found! Apply for Below Items?" +
                     Environment.NewLine + UPCs, "Apply Mix and Match?",
                         MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
                 if (question == "No") return false;
@@ -116,7 +90,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 return false;
             }
@@ -138,9 +112,9 @@ namespace DrameTra.Forms.Transactions.Sales
                 foreach (KeyValuePair<string, object> keyValuePair in mixMatchItemsResults)
                 {
                     // The exact runtime type name is compared, so only objects whose type is
-                    // exactly TELBEVIO_Models.SalesLine count as lines. Anything else, including a
+                    // exactly POSSPRO_Models.SalesLine count as lines. Anything else, including a
                     // subclass, is treated as a discount value.
-                    if (keyValuePair.Value.GetType().ToString() == "TELBEVIO_Models.SalesLine")
+                    if (keyValuePair.Value.GetType().ToString() == "POSSPRO_Models.SalesLine")
                     {
                         appliedSalesLine = (SalesLine)keyValuePair.Value;
                         // The entry's SalesLine is looked up in saleslines by IndexOf, so it must
@@ -176,7 +150,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -224,7 +198,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -251,7 +225,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                 MessageBoxButton.OK, MessageBoxImage.Error);
                 payment_btn.IsEnabled = true;
             }
@@ -298,7 +272,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 return "Error";
             }
@@ -320,7 +294,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 discard_btn.IsEnabled = true;
             }
@@ -340,7 +314,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 await Task.Run(() => Application.Current.Dispatcher.Invoke(() => AnimateCloseSliders()));
                 if (!ClientIsValid())
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cusomter Selection is not Valid. Please select an existing Customer", "Error",
+                    POSSPRO_Notifications.Message.Notify("Cusomter Selection is not Valid. Please select an existing Customer", "Error",
                   ToastNotificationType.Error);
                     customer_txt.Focus();
                     sales_place_on_hold_btn.IsEnabled = true;
@@ -348,7 +322,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 }
                 if (!(saleslines.Count > 0))
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Continue with Empty Sales", "Error",
+                    POSSPRO_Notifications.Message.Notify("Cannot Continue with Empty Sales", "Error",
                   ToastNotificationType.Error);
                     upc_txt.Focus();
                     sales_place_on_hold_btn.IsEnabled = true;
@@ -360,7 +334,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 sales_place_on_hold_btn.IsEnabled = true;
             }
@@ -379,7 +353,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 await Task.Run(() => Application.Current.Dispatcher.Invoke(() => AnimateCloseSliders()));
                 if (Convert.ToDouble(sales_general_total) > 0)
                 {
-                    var messageResult = TELBEVIO_Notifications.Message.Show(this, "Are you sure to discard the current sales and restore another sales?",
+                    var messageResult = POSSPRO_Notifications.Message.Show(this, "Are you sure to discard the current sales and restore another sales?",
                     "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question,
                     "", "", "Yes", "No", false);
 
@@ -396,7 +370,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 restore_sales_btn.IsEnabled = true;
             }
@@ -419,7 +393,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 if (newDiscount < 0 || newDiscount > 100)
                 {
                     e.Cancel = true;
-                    TELBEVIO_Notifications.Message.Notify("Discount Not Allowed", "Error",
+                    POSSPRO_Notifications.Message.Notify("Discount Not Allowed", "Error",
                   ToastNotificationType.Error);
                     sl.Discount = "0.00";
                     return;
@@ -432,7 +406,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -450,7 +424,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -470,7 +444,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 gift_card_sales_btn.IsEnabled = true;
             }
@@ -486,7 +460,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // Refuses fuel sales when no gasoline items exist for the session company.
                 if (!(GasolineItems.Count(Session.company.id) > 0))
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Add Gasoline Items to the Sales. Contact your system administrator."
+                    POSSPRO_Notifications.Message.Notify("Cannot Add Gasoline Items to the Sales. Contact your system administrator."
                         + Environment.NewLine + "Gasoline Items are Not Defined", "Error",
                  ToastNotificationType.Error);
                     gasoline_sales_btn.IsEnabled = true;
@@ -499,7 +473,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 gasoline_sales_btn.IsEnabled = true;
             }
@@ -516,7 +490,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // not opened.
                 if (Session.stock_parameters.lotteryItem_id <= 0)
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Add Lottery to the Sales. Contact your system administrator."
+                    POSSPRO_Notifications.Message.Notify("Cannot Add Lottery to the Sales. Contact your system administrator."
                         + Environment.NewLine + "Lottery Item was Not Defined", "Error",
                  ToastNotificationType.Error);
                     lottery_sales_btn.IsEnabled = true;
@@ -529,7 +503,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 lottery_sales_btn.IsEnabled = true;
             }
@@ -546,7 +520,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // company.
                 if (!(Items.CountItemsBySubgroupId(Session.company.id, Session.lotteryPrizeSubGroup) > 0))
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Add Lottery Payout to the Sales. Contact your system administrator."
+                    POSSPRO_Notifications.Message.Notify("Cannot Add Lottery Payout to the Sales. Contact your system administrator."
                         + Environment.NewLine + "Lottery Payout Items were Not Defined or Not Found", "Error",
                  ToastNotificationType.Error);
                     lottery_payout_btn.IsEnabled = true;
@@ -559,7 +533,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 lottery_payout_btn.IsEnabled = true;
             }
@@ -575,7 +549,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // Same check as lottery payout, using the scratch ticket prize subgroup.
                 if (!(Items.CountItemsBySubgroupId(Session.company.id, Session.scratchPrizeTicketSubGroup) > 0))
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Add Scratch Ticket Payout to the Sales. Contact your system administrator."
+                    POSSPRO_Notifications.Message.Notify("Cannot Add Scratch Ticket Payout to the Sales. Contact your system administrator."
                         + Environment.NewLine + "Scratch Ticket Payout Items were Not Defined or Not Found", "Error",
                  ToastNotificationType.Error);
                     upc_txt.Focus();
@@ -589,7 +563,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 scratch_ticket_payout_btn.IsEnabled = true;
             }
@@ -609,7 +583,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 nonscannable_item_btn.IsEnabled = true;
             }
@@ -626,7 +600,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 await Task.Run(() => Application.Current.Dispatcher.Invoke(() => AnimateCloseSliders()));
                 if (saleslines.Count > 0)
                 {
-                    TELBEVIO_Notifications.Message.Notify("Customer Selection Cannot be Changed Since Items Already Exist in the Sales", "Warning",
+                    POSSPRO_Notifications.Message.Notify("Customer Selection Cannot be Changed Since Items Already Exist in the Sales", "Warning",
                   ToastNotificationType.Warning);
                     upc_txt.Focus();
                 }
@@ -634,7 +608,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -648,7 +622,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
@@ -680,7 +654,7 @@ namespace DrameTra.Forms.Transactions.Sales
                     // non-scannable items form.
                     if (item.id == 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify(upcsku + " NOT FOUND", "Error",
+                        POSSPRO_Notifications.Message.Notify(upcsku + " NOT FOUND", "Error",
                  ToastNotificationType.Error);
                         Session.SetFlashVariable("UPCNonScannableItem", upcsku);
                         Session.SetFlashVariable("NonScannableItemWithoutSales", "yes");
@@ -702,7 +676,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
                 scan_item_btn.IsEnabled = true;
             }
@@ -722,7 +696,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
-                TELBEVIO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, err.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                  MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }

@@ -6,7 +6,6 @@ using POSSPRO_Models;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Linq;
-using POSSPRO_Interface;
 using System.Windows.Media.Effects;
 using System.Threading.Tasks;
 using POSSPRO_Notifications;

@@ -246,7 +246,7 @@ namespace DrameTra.Forms.Transactions.Sales
 
                 categories_grid.Children.Clear();
 
-                var categories = PinnedItems.GetListofDistinctCategories();
+                var categories = POSSPRO_Models.PinnedItems.GetListofDistinctCategories();
 
                 long unique_color_selection_tracker_id = 0;
                 
@@ -408,7 +408,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // not just the button.
                 if (messageResult == "Yes")
                 {
-                    PinnedItems.DeleteRecordsUnderCategory((sender as Button).Tag.ToString());
+                    POSSPRO_Models.PinnedItems.DeleteRecordsUnderCategory((sender as Button).Tag.ToString());
                     // Redrawing with the default argument leaves remove mode, so one removal needs
                     // one click.
                     await Task.Run(() => Application.Current.Dispatcher.Invoke((Action)(() => DrawPinnedItemCategories())));

@@ -73,14 +73,14 @@ namespace DrameTra.Forms.Transactions.Sales
                 pinned_items_grid.Children.Add(back_btn);
 
                 // Records are drawn in the order this dictionary enumerates them.
-                Dictionary<string, PinnedItem> pinnedItems = PinnedItems.LoadRecordsByCategory(category);
+                Dictionary<string, PinnedItem> pinnedItems = POSSPRO_Models.PinnedItems.LoadRecordsByCategory(category);
                 List<long> PinnedItemIds = new List<long>();
                 foreach (KeyValuePair<string, PinnedItem> kvp in pinnedItems)
                 {
                     PinnedItemIds.Add(kvp.Value.item_id);
                 }
                 // Item details are fetched in one call for all pinned ids, not once per button.
-                Dictionary<long, Item> itemsInfo = Items.GetRecordsByListOfIds(PinnedItemIds);
+                Dictionary<long, Item> itemsInfo = POSSPRO_Models.Items.GetRecordsByListOfIds(PinnedItemIds);
                 foreach (KeyValuePair<string, PinnedItem> kvp in pinnedItems)
                 {
                     // A pinned record whose item is not returned gets no button, but it is still
@@ -400,12 +400,12 @@ namespace DrameTra.Forms.Transactions.Sales
                 String removePinnedItem = Message.Show(this, "Are you sure you want to remove pinned item?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
                 if (removePinnedItem == "Yes")
                 {
-                    PinnedItem record = PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
+                    PinnedItem record = POSSPRO_Models.PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
                     // A category always keeps at least one pinned item. The last one is refused
                     // with a notice instead of being deleted.
-                    if (PinnedItems.CountPinnedItemsInCategory(Session.GetSessionVariable("pinnedItemsCategory")) > 1)
+                    if (POSSPRO_Models.PinnedItems.CountPinnedItemsInCategory(Session.GetSessionVariable("pinnedItemsCategory")) > 1)
                     {
-                        PinnedItems.DeleteRecord(record.id);
+                        POSSPRO_Models.PinnedItems.DeleteRecord(record.id);
                     }
                     else
                     {
@@ -430,7 +430,7 @@ namespace DrameTra.Forms.Transactions.Sales
             {
                 // Loaded before the form opens so FillFormRecord gets the stored values, not the
                 // values shown on the button.
-                PinnedItem pinnedItemToEdit = PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
+                PinnedItem pinnedItemToEdit = POSSPRO_Models.PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
 
                 DrameTra.Forms.Transactions.PinnedItems.PinnedItems form = (DrameTra.Forms.Transactions.PinnedItems.PinnedItems)UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.PinnedItems.PinnedItems", this, true);
 
@@ -451,7 +451,7 @@ namespace DrameTra.Forms.Transactions.Sales
         {
             try
             {
-                this.pinnedItemToOrder = PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
+                this.pinnedItemToOrder = POSSPRO_Models.PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
                 DrawPinnedItems(Session.GetSessionVariable("pinnedItemsCategory"), false, false, true);
             }
             catch (Exception err)
@@ -470,10 +470,10 @@ namespace DrameTra.Forms.Transactions.Sales
         {
             try
             {
-                this.pinnedItemOrderToPosition = PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
+                this.pinnedItemOrderToPosition = POSSPRO_Models.PinnedItems.LoadRecordByid(Convert.ToInt64((sender as Button).Tag));
                 // The category is taken from the target record. The item being moved is expected
                 // to be in the same category.
-                Dictionary<string, PinnedItem> pinnedItemsCategory = PinnedItems.LoadRecordsByCategory(pinnedItemOrderToPosition.category);
+                Dictionary<string, PinnedItem> pinnedItemsCategory = POSSPRO_Models.PinnedItems.LoadRecordsByCategory(pinnedItemOrderToPosition.category);
                 List<PinnedItem> pinnedItemsToUpdate = new List<PinnedItem>();
                 if (pinnedItemToOrder.itemOrder < pinnedItemOrderToPosition.itemOrder)
                 {
@@ -540,7 +540,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // and the grid is not redrawn.
                 foreach (PinnedItem i in pinnedItemsToUpdate)
                 {
-                    PinnedItems.UpdateRecord(i);
+                    POSSPRO_Models.PinnedItems.UpdateRecord(i);
                 }
                 // Returns to first-step reorder mode so another move can be made. The flag is set
                 // after the redraw because DrawPinnedItems clears it.

@@ -2,8 +2,8 @@ using DrameTra.Forms.Transactions.SalesCustomerDisplay;
 using DrameTra.Forms.Transactions.ScaleACS15JZS;
 using DrameTra.Forms.Transactions.ScaleZebraMP7000;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.CodeDom;
@@ -439,7 +439,7 @@ namespace DrameTra.Forms.Transactions.Sales
                                 ownerInvisible: true
                             );
                         }
-                        else if (TELBEVIO_Models.BundleItems.ItemExistsInBundles(item.id))
+                        else if (POSSPRO_Models.BundleItems.ItemExistsInBundles(item.id))
                         {
                             Session.SetFlashObject("bundledItemSelected", item);
                             Session.SetFlashVariable("bundledItemDiscount", discSellpriceMatrix.discount.GetValueOrDefault().ToString());

@@ -1,38 +1,6 @@
 using FontAwesome.WPF;
-using Interop.CoreScanner;
-using Loyalty.Loyalty;
 using MP7000;
 using Newtonsoft.Json;
-using ZALTEVIK.APIs.POSV4.Configuration;
-using ZALTEVIK.APIs.POSV4.Payment;
-using POSSPRO_ClassLibrary;
-using DrameTra.Forms.Items.EBTBalance;
-using DrameTra.Forms.Items.LotteryPayout;
-using DrameTra.Forms.Items.ScratchTicketPayout;
-using DrameTra.Forms.Payment;
-using DrameTra.Forms.Transactions.Cashouts;
-using DrameTra.Forms.Transactions.Orders;
-using DrameTra.Forms.Transactions.PayHourlyEmployees;
-using DrameTra.Forms.Transactions.SalesChangeUser;
-using DrameTra.Forms.Transactions.SalesDiscount;
-using DrameTra.Forms.Transactions.SalesEBTBalance;
-using DrameTra.Forms.Transactions.SalesEditLine;
-using DrameTra.Forms.Transactions.SalesEditQty;
-using DrameTra.Forms.Transactions.SalesGasPump;
-using DrameTra.Forms.Transactions.SalesGiftCard;
-using DrameTra.Forms.Transactions.SalesItems;
-using DrameTra.Forms.Transactions.SalesItemSearch;
-using DrameTra.Forms.Transactions.SalesItemsPendingPrice;
-using DrameTra.Forms.Transactions.SalesLimit;
-using DrameTra.Forms.Transactions.SalesLocations;
-using DrameTra.Forms.Transactions.SalesLoyalty;
-using DrameTra.Forms.Transactions.SalesLoyaltyPrice;
-using DrameTra.Forms.Transactions.SalesLoyaltyPriceOffer;
-using DrameTra.Forms.Transactions.SalesNonScannable;
-using DrameTra.Forms.Transactions.SalesPayments;
-using DrameTra.Forms.Transactions.SalesPinnedItems;
-using DrameTra.Forms.Transactions.SalesPriceCheck;
-using DrameTra.Forms.Transactions.SalesReport;
 using LorroNia;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
@@ -45,28 +13,16 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Markup;
-using Weight = POSSPRO_Models.Weight;
-using DrameTra.Forms.ItemSales;
 using System.Security.Policy;
 using System.Windows.Media.Effects;
-using DrameTra.Forms.Transactions.Sales.SalesCustomerDisplay;
 using System.Windows.Threading;
-using DrameTra.Forms.Transactions.SalesDiscount.SalesDiscountForItemOnSale;
 using WindowsInput;
 using System.Threading.Tasks;
-using DrameTra.Helpers;
-using DrameTra.Forms.Parameters.ItemManagement.Departments;
-using ZALTEVIK.APIs.Order;
 
 namespace DrameTra.Forms.Transactions.Sales
 {
     public partial class Sales : Window
     {
-        public static ObservableCollection<SalesLine> saleslines;
-        public static ObservableCollection<SalesLine> saleslines_ebt;
-        public static ObservableCollection<SalesLine> saleslines_non_ebt;
-        public static ObservableCollection<SalesLine> salesLinesBeforeMixAndMatch;
-
         public long SalesMainLineNbr = 0;
 
         Item lotteryItem = new Item();
@@ -80,16 +36,8 @@ namespace DrameTra.Forms.Transactions.Sales
         long correctionItem = 0;
         long storeCreditReceiptItem = 0;
 
-        public static List<NonScannableItemLine> nonScannableItemLines;
-        public static string sales_notes;
-
         public MP7000.MP7000ScannerScale mp700ScannerScale;
         static UIElement lastFocusedInputElement;
-
-        static DrameTra.Forms.Transactions.SalesCustomerDisplay.SalesCustomerDisplay customerDisplay;
-        public static List<UserPermission> permissions;
-
-        public static long posted_order_id;
 
         bool ClientSelectionBarcodeOnly = true;
         bool AllowClientChangeAfterItemsAreFilled = false;
@@ -99,14 +47,6 @@ namespace DrameTra.Forms.Transactions.Sales
         bool PinnedItemsExpanded = false;
 
         bool PinnedItemsAllowed = false;
-        public static bool syncPaused = false;
-
-        public static bool logSalesPayments = false;
-        public static bool dualPricingEnabled = false;
-        public static double dualPricingPercentage = 0;
-        public static double dualPricingAmount = 0;
-        public static long dualPricingProcessingFeesAccountId = 0;
-        public static long dualPricingExtraHeight = 0;
 
         bool windowLoaded = false;
 
@@ -123,8 +63,6 @@ namespace DrameTra.Forms.Transactions.Sales
         private DispatcherTimer idleTimer = new DispatcherTimer();
         private DateTime lastActivityTime = DateTime.Now;
         private int syncIdleTimeoutMinutes = 30;
-
-        public static bool isReturnMode;
 
         #region Keypad
 

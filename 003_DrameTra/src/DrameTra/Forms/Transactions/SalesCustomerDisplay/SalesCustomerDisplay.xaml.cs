@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using  DrameTra.Classes;
 using LorroNia;
 using POSSPRO_Models;
 using POSSPRO_Notifications;

@@ -1,13 +1,9 @@
 using FontAwesome.WPF;
-using MaterialDesignThemes.Wpf;
 using Microsoft.Win32;
-using DrameTra.Configuration;
 using DrameTra.Forms.Loaders;
-using DrameTra.Forms.Transactions.CreditCardInformation;
 using SolleRia;
 using LorroNia;
 using POSSPRO_Models;
-using POSSPRO_Models.Models.Garlario_Models;
 using POSSPRO_Notifications;
 using EVBEVEL;
 using POSSPRO_Verifone;

@@ -5,20 +5,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
-using DrameTra.Forms.Transactions.DemoSales;
-using DrameTra.Forms.TELBEVIO_Setup.Users;
-using TELBEVIO_Models;
-using TELBEVIO_DataSets.Tables;
+using POSSPRO_Models;
 using System.Net.NetworkInformation;
 using ZALTEVIK;
-using ZALTEVIK_Data;
-using System.Printing;
 using System.Windows.Media.Animation;
 using System.Drawing.Printing;
-using Settings = DrameTra.Properties.Settings;
 using Microsoft.Reporting.WinForms;
 using Newtonsoft.Json;
-using static ZALTEVIK.ApiFarm;
 using System.Windows.Forms;
 
 namespace DrameTra.Forms.Transactions.SalesPayment

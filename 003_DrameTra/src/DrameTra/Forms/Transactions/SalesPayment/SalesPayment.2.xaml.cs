@@ -3,9 +3,9 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using LorroNia;
-using TELBEVIO_Models;
+using POSSPRO_Models;
 using SolleRia;
-using TELBEVIO_Notifications;
+using POSSPRO_Notifications;
 using System.Linq;
 using EVBEVEL;
 using System.Reflection;
@@ -42,7 +42,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -70,11 +70,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                         //eligibility is only guaranteed if internet is available (balance is checked with the server via api)
                         if (LorroNia.Internet.IsConnectionToServerAvailable() && !syncPaused)
                         {
-                            if (TELBEVIO_Models.RewardPointsDefinitions.RewardPointsDefinitionsExist())
+                            if (POSSPRO_Models.RewardPointsDefinitions.RewardPointsDefinitionsExist())
                             {
                                 //get the minimum balance needed to allow this button to be shown
-                                TELBEVIO_Models.SystemPreference minimumRewardPointsBalanceForPayment = TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("minimumRewardPointsBalanceForPayment");
-                                TELBEVIO_Models.SystemPreference rewardPointsPaymentAccountNumber = TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("rewardPointsPaymentAccountNumber");
+                                POSSPRO_Models.SystemPreference minimumRewardPointsBalanceForPayment = POSSPRO_Models.SystemPreferences.LoadRecordByDescription("minimumRewardPointsBalanceForPayment");
+                                POSSPRO_Models.SystemPreference rewardPointsPaymentAccountNumber = POSSPRO_Models.SystemPreferences.LoadRecordByDescription("rewardPointsPaymentAccountNumber");
 
                                 // A preference record with id 0 is treated as not configured.
                                 if (minimumRewardPointsBalanceForPayment.id > 0
@@ -142,7 +142,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -174,7 +174,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -188,7 +188,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -227,7 +227,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -257,7 +257,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     // transactions are removed.
                     if (header_query["number_of_affected_rows"] <= 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Delete Temporary Data Operation Failed", "Warning", ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Delete Temporary Data Operation Failed", "Warning", ToastNotificationType.Warning);
                         return;
                     }
 
@@ -267,13 +267,13 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 }
                 else
                 {
-                    TELBEVIO_Notifications.Message.Notify("Delete Temporary Data Operation Failed", "Error", ToastNotificationType.Error);
+                    POSSPRO_Notifications.Message.Notify("Delete Temporary Data Operation Failed", "Error", ToastNotificationType.Error);
                 }
             }
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -329,7 +329,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 return string.Empty;
             }
@@ -391,14 +391,14 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 }
                 else
                 {
-                    TELBEVIO_Notifications.Message.Notify("Insert Operation Failed", "Error", ToastNotificationType.Error);
+                    POSSPRO_Notifications.Message.Notify("Insert Operation Failed", "Error", ToastNotificationType.Error);
                     return;
                 }
             }
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -512,7 +512,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     DateTime valueDate = rewardDate.AddDays(activationDaysValue);
 
                     // Get client info for cashClientCode
-                    Client client = Clients.LoadRecordByID(sales_payment_client_id);
+                    Client client = POSSPRO_Models.Clients.LoadRecordByID(sales_payment_client_id);
 
                     // Create reward points transaction
                     RewardPointsTransaction transaction = new RewardPointsTransaction
@@ -596,7 +596,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -614,7 +614,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -655,7 +655,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -676,7 +676,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -723,7 +723,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -775,7 +775,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     // tender whose account is missing.
                     if (errors != "")
                     {
-                        TELBEVIO_Notifications.Message.Notify(errors, "Error - Account(s) Not Set", ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify(errors, "Error - Account(s) Not Set", ToastNotificationType.Error);
 
                         HideAllPaymentOptions();
                         pay_with_cash_btn.IsEnabled = false;
@@ -787,7 +787,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -817,7 +817,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -845,7 +845,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
@@ -859,8 +859,8 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             try
             {
                 UpdateClassVariables();
-                client = Clients.LoadRecordByID(sales_payment_client_id);
-                cash_group = Clients.LoadRecordByID(Convert.ToInt64(client.client_id));
+                client = POSSPRO_Models.Clients.LoadRecordByID(sales_payment_client_id);
+                cash_group = POSSPRO_Models.Clients.LoadRecordByID(Convert.ToInt64(client.client_id));
 
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -882,7 +882,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                                       MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }

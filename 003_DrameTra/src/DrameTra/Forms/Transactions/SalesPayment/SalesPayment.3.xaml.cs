@@ -1,6 +1,6 @@
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -89,9 +89,9 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     sales_payment_general_total = Convert.ToDouble(salesMetaData["salesGeneralTotal"]);
                     sales_payment_client_name = salesMetaData["salesClientName"].ToString();
                     sales_number = Convert.ToInt64(salesMetaData["salesNumber"]);
-                    saleslines = (ObservableCollection<TELBEVIO_Models.SalesLine>)Session.GetFlashObject("snackSalesLines");
+                    saleslines = (ObservableCollection<POSSPRO_Models.SalesLine>)Session.GetFlashObject("snackSalesLines");
                     listSalesDetailExtra = new List<SalesDetailExtra>();
-                    listSalesDetailExtraItem = (List<TELBEVIO_Models.SalesDetailExtraItem>)Session.GetFlashObject("snackSalesLinesExtraItems");
+                    listSalesDetailExtraItem = (List<POSSPRO_Models.SalesDetailExtraItem>)Session.GetFlashObject("snackSalesLinesExtraItems");
                     nonScannableItemLines = new List<NonScannableItemLine>();
                     sales_date = salesMetaData["salesDate"].ToString();
                     sales_time = salesMetaData["salesTime"].ToString();
@@ -101,7 +101,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     sales_payment_percentage_applied = 0.0;
                     sales_payment_posted_order_id = 0;
                     logFileName = salesMetaData["logFileName"].ToString();
-                    permissions = (List<TELBEVIO_Models.UserPermission>)salesMetaData["permissions"];
+                    permissions = (List<POSSPRO_Models.UserPermission>)salesMetaData["permissions"];
 
                     // Dual pricing is on only when the stored value is exactly "yes".
                     dualPricingEnabled = "yes" == salesMetaData["dualPricingEnabled"].ToString();
@@ -279,7 +279,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             try
             {
                 Application.Current.Dispatcher.Invoke((Action)(() => {
-                    String sql = TELBEVIO_Models.ScmCreditCardAccounts.GetComboSQL();
+                    String sql = POSSPRO_Models.ScmCreditCardAccounts.GetComboSQL();
                     using (DataSet ds = LorroNia.DBConnect.GenerateComboDataset(sql, "cardType", "--- Select Credit Card Processor ---", true))
                     {
                         // Disposing the DataSet does not clear its tables, so the bound
@@ -313,8 +313,8 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             {
                 Application.Current.Dispatcher.Invoke((Action)(() => {
                     string sql = storeCreditItem ?
-                        TELBEVIO_Models.PosOtherPaymentOptions.GetComboSQLStoreCredit(preferences["StoreCreditOtherPaymentMethod"].preferenceValue.ToString()) :
-                        TELBEVIO_Models.PosOtherPaymentOptions.GetComboSQL();
+                        POSSPRO_Models.PosOtherPaymentOptions.GetComboSQLStoreCredit(preferences["StoreCreditOtherPaymentMethod"].preferenceValue.ToString()) :
+                        POSSPRO_Models.PosOtherPaymentOptions.GetComboSQL();
 
                     // For store credit the list is loaded without the added prompt option, so
                     // index 0 below selects a real payment type.
@@ -520,11 +520,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
         /// <summary>
         /// Builds the sale header from the session, the current client and the loaded totals.
         /// </summary>
-        private TELBEVIO_Models.SalesHeader LoadHeaderData()
+        private POSSPRO_Models.SalesHeader LoadHeaderData()
         {
             try
             {
-                TELBEVIO_Models.SalesHeader curr_sales_header = new TELBEVIO_Models.SalesHeader();
+                POSSPRO_Models.SalesHeader curr_sales_header = new POSSPRO_Models.SalesHeader();
 
                 Application.Current.Dispatcher.Invoke((Action)(() => {
                     // A client from another company is replaced by the default cash client, and
@@ -532,8 +532,8 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     if (client.company_id != Session.company.id)
                     {
                         sales_payment_client_id = Session.settings.default_cash_client_id;
-                        client = TELBEVIO_Models.Clients.LoadRecordByID(sales_payment_client_id);
-                        cash_group = TELBEVIO_Models.Clients.LoadRecordByID(Convert.ToInt64(client.client_id));
+                        client = POSSPRO_Models.Clients.LoadRecordByID(sales_payment_client_id);
+                        cash_group = POSSPRO_Models.Clients.LoadRecordByID(Convert.ToInt64(client.client_id));
                     }
 
                     curr_sales_header.company_id = Session.company.id;
@@ -588,7 +588,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                             true);
 
                 // On failure an empty header is returned, so this method never returns null.
-                return new TELBEVIO_Models.SalesHeader();
+                return new POSSPRO_Models.SalesHeader();
             }
         }
     }

@@ -6,8 +6,8 @@ using System.Threading;
 using System.Windows;
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using ZALTEVIK;
 
@@ -34,7 +34,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -58,7 +58,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -72,7 +72,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 {
                     if (preferences["ShowConfirmationForSaveAndSaveAndPrintInSalesPayment"].preferenceValue == "yes")
                     {
-                        bool userResponse = TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Save?", this);
+                        bool userResponse = POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Save?", this);
 
                         if (!userResponse)
                         {
@@ -94,7 +94,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                         // abandoned before any record is written.
                         if (System.Convert.ToDouble(received_gift_card_txt.Text) > giftCardBalance)
                         {
-                            TELBEVIO_Notifications.Message.Notify("Amount Filled is Greater Than Gift Card Balance", "Warning - Insufficient Balance", ToastNotificationType.WARNING);
+                            POSSPRO_Notifications.Message.Notify("Amount Filled is Greater Than Gift Card Balance", "Warning - Insufficient Balance", ToastNotificationType.Warning);
                             received_gift_card_txt.Text = "0.00";
                             saveStarted = false;
                             return;
@@ -124,7 +124,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -214,7 +214,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                             if (!GiftCardSaved())
                             {
                                 LogPayment("Gift Card Payment cannot be processed - Gift Card Payment Error", true);
-                                TELBEVIO_Notifications.Message.Notify("Gift Card Payment cannot be processed", "Error", ToastNotificationType.ERROR);
+                                POSSPRO_Notifications.Message.Notify("Gift Card Payment cannot be processed", "Error", ToastNotificationType.Error);
                                 EnabledSaveAndSaveAndPrintButtons(true);
                                 discard_btn.IsEnabled = true;
                                 sales_payment_back_btn.IsEnabled = true;
@@ -291,7 +291,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                             // goes on.
                             if (saveGiftCardInfo["number_of_affected_rows"] <= 0)
                             {
-                                TELBEVIO_Notifications.Message.Notify("Gift Card Information Save Operation Failed", "Error", ToastNotificationType.ERROR);
+                                POSSPRO_Notifications.Message.Notify("Gift Card Information Save Operation Failed", "Error", ToastNotificationType.Error);
                             }
                         }
                     }
@@ -363,12 +363,12 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     LogMissingPayment();
                     LogPayment("Payment Records Not Saved for the Current Sales", true);
                     amount_returned_txt.Text = "0.00";
-                    TELBEVIO_Notifications.Message.Notify("Payment Records Not Saved for the Current Sales." + System.Environment.NewLine +
-                    "Please Save Again", "Something Went Wrong!", ToastNotificationType.ERROR);
+                    POSSPRO_Notifications.Message.Notify("Payment Records Not Saved for the Current Sales." + System.Environment.NewLine +
+                    "Please Save Again", "Something Went Wrong!", ToastNotificationType.Error);
                     return;
                 }
 
-                TELBEVIO_Notifications.Message.Notify("Sales Saved!", "Success");
+                POSSPRO_Notifications.Message.Notify("Sales Saved!", "Success", ToastNotificationType.Success);
                 // Cleared only once the payment records are confirmed; every earlier return leaves
                 // it unchanged.
                 DeleteHeadersandDetailsWhenClosing = false;
@@ -501,7 +501,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
         
@@ -517,15 +517,15 @@ namespace DrameTra.Forms.Transactions.SalesPayment
 				// Check if payment method is credit card then block the close
 				if (creditCardPaymentCharged)
 				{
-					TELBEVIO_Notifications.Message.Notify("Credit Card Payment Already Processed with Payment Solution, Cannot Close", "Error", ToastNotificationType.ERROR);
+					POSSPRO_Notifications.Message.Notify("Credit Card Payment Already Processed with Payment Solution, Cannot Close", "Error", ToastNotificationType.Error);
 					return;
 				}
 
 				if (giftCardPaymentCharged)
                 {
-                    TELBEVIO_Notifications.Message.Notify("Gift Card Payment Already Processed on ERP, Cannot Close." + 
+                    POSSPRO_Notifications.Message.Notify("Gift Card Payment Already Processed on ERP, Cannot Close." + 
                         Environment.NewLine + "Please Match the Payment Records and Click on Save or Save and Print",
-                        "Error", ToastNotificationType.ERROR);
+                        "Error", ToastNotificationType.Error);
                     return;
                 }
                 // The window closes before the owner starts a new sale.
@@ -538,7 +538,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
         
@@ -557,7 +557,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
         
@@ -572,7 +572,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
         
@@ -588,7 +588,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -604,7 +604,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -642,7 +642,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
                 return 0;
             }
         }

@@ -15,7 +15,6 @@ using System.Windows.Documents;
 using System.Reflection;
 using System.Windows.Interop;
 using WindowsInput;
-using WindowsInput.Native;
 using static LorroNia.Session;
 using static DrameTra.Forms.Transactions.Sales.Sales;
 using System.Security.Permissions;
@@ -655,7 +654,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     received_reward_points_sp.Visibility = Visibility.Visible;
                     to_return_sp.Visibility = Visibility.Visible;
 
-                    EnabledSaveAndSaveAndPrintButtons();
+                    EnabledSaveAndSaveAndPrintButtons(true);
                     // Snack restaurant installations offer only Save and Print. The plain Save
                     // button stays hidden there.
                     save_btn.Visibility = Session.isSnackRestaurantInstallation ? Visibility.Collapsed : Visibility.Visible;

@@ -1,4 +1,3 @@
-using POSSPRO_ClassLibrary;
 using LorroNia;
 using POSSPRO_Models;
 using System;

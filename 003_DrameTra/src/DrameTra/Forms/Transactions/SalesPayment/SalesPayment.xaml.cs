@@ -4,38 +4,22 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
-using POSSPRO_ClassLibrary;
 using System.Deployment.Application;
 using UITouchBox;
 using ZALTEVIK;
-using DrameTra.Forms.Lotteries.List;
-using DrameTra.Forms.Draws.List;
 using System.Windows.Threading;
-using FirstFloor.ModernUI.Windows.Controls;
-using DrameTra.Forms.Users.Change;
 using System.Threading.Tasks;
-using DrameTra.Forms.Reports.TodaysReport;
-using DrameTra.Forms.Invoices.Sales;
-using DrameTra.Forms.Transactions.Menu;
-using DrameTra.Forms.Transactions.StartOCurrent;
-using DrameTra.Forms.Dupe;
-using DrameTra.Forms.Transactions.CasinoGaming;
-using DrameTra.Forms.Invoices.StorePayout;
 using EVBEVEL;
 using POSSPRO_Models;
-using static Interop.CoreScanner.CCoreScannerClass;
 using LorroNia;
 using POSSPRO_Notifications;
 using POSSPRO_Verifone;
-using POSSPRO_Printer;
 using MessageBox = System.Windows.MessageBox;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using System.Security.Cryptography;
 using Newtonsoft.Json.Linq;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using DrameTra.Forms.Invoices.Printer;
-using DrameTra.Forms.Settings.System;
 
 namespace DrameTra.Forms.Transactions.SalesPayment
 {

@@ -15,7 +15,7 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 			}
 			catch (Exception ex) {
 				LorroNia.Log.LogError(ex);
-				TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+				POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
 			}
         }
 
@@ -48,14 +48,14 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 
 				// A null sales number string converts to 0; non-numeric text throws a
 				// FormatException, which the catch below handles.
-				TELBEVIO_Models.SalesHeader sales_header = TELBEVIO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(LorroNia.Session.GetFlashVariable("ReprintViewSalesNumber")), isBeingReprinted, reprintDate);
-				double header_eoi_discount = TELBEVIO_Models.SalesHeaders.GetSalesEOIDiscount(sales_header.id);
+				POSSPRO_Models.SalesHeader sales_header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(LorroNia.Session.GetFlashVariable("ReprintViewSalesNumber")), isBeingReprinted, reprintDate);
+				double header_eoi_discount = POSSPRO_Models.SalesHeaders.GetSalesEOIDiscount(sales_header.id);
 
 				// Snack installations use their own receipt query and pass 0 where the other query
 				// takes the discount.
 				System.Data.DataTable sales_payments_print_datatable = LorroNia.DBConnect.GenerateDataTable(!LorroNia.Session.isSnackRestaurantInstallation ?
-					TELBEVIO_Models.SalesPrint.GetSalesReceiptSQL(sales_header.id, header_eoi_discount)
-					: TELBEVIO_Models.SalesPrint.GetSnackSalesReceiptSQL(sales_header.id, 0, false, false, false, false)
+					POSSPRO_Models.SalesPrint.GetSalesReceiptSQL(sales_header.id, header_eoi_discount)
+					: POSSPRO_Models.SalesPrint.GetSnackSalesReceiptSQL(sales_header.id, 0, false, false, false, false)
 				);
 
 				// The name "DS" has to match the dataset name inside each of the RDLC files chosen
@@ -67,7 +67,7 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				// Only an existing preference (id not 0) whose text is exactly "100.00" selects
 				// the tall layout, so "100" or "100.0" keep the standard one. Snack installations
 				// ignore this preference.
-				TELBEVIO_Models.SystemPreference receiptBigHeight = TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("ReceiptPageHeightInInches");
+				POSSPRO_Models.SystemPreference receiptBigHeight = POSSPRO_Models.SystemPreferences.LoadRecordByDescription("ReceiptPageHeightInInches");
 				if (receiptBigHeight.id != 0 && receiptBigHeight.preferenceValue == "100.00")
 					use100mAsHeight = true;
 
@@ -114,14 +114,14 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				bool returnedUsed = false;
 				bool tips1Used = false;
 				bool tips2Used = false;
-				List<TELBEVIO_Models.SalesPayment> sales_payments = TELBEVIO_Models.SalesPayments.LoadPaymentsByHeaderID(sales_header.id);
+				List<POSSPRO_Models.SalesPayment> sales_payments = POSSPRO_Models.SalesPayments.LoadPaymentsByHeaderID(sales_header.id);
 
 				// Only the exact value "yes" counts. Any other value leaves the card authorisation
 				// text empty.
-				bool verifonePaymentSolutionActive = TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("VerifonePaymentSolutionActive").preferenceValue == "yes";
+				bool verifonePaymentSolutionActive = POSSPRO_Models.SystemPreferences.LoadRecordByDescription("VerifonePaymentSolutionActive").preferenceValue == "yes";
 				// Each payment type overwrites its own amount variable, so if a sale has two rows
 				// of one type, the totals below use only the last of them.
-				foreach (TELBEVIO_Models.SalesPayment sales_payment in sales_payments) {
+				foreach (POSSPRO_Models.SalesPayment sales_payment in sales_payments) {
 					if (sales_payment.cltPaymentType == "Cash") {
 						string paymentAmount = sales_payment.amountFC.ToString("N2");
 						EVBEVEL.UIReportHelper.SendParameterToReport("Cash", paymentAmount, sales_rv.LocalReport);
@@ -250,10 +250,10 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				// The padding is sent in points. For example, a setting of 12 becomes "12pt". The
 				// footer preference text on the next line gets "pt" appended as it stands.
 				EVBEVEL.UIReportHelper.SendParameterToReport("image_left_padding", LorroNia.Session.settings.receipt_logo_left_padding.ToString() + "pt", sales_rv.LocalReport);
-				EVBEVEL.UIReportHelper.SendParameterToReport("footer_image_left_padding", TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("FooterImageLeftPadding(pt)").preferenceValue + "pt", sales_rv.LocalReport);
+				EVBEVEL.UIReportHelper.SendParameterToReport("footer_image_left_padding", POSSPRO_Models.SystemPreferences.LoadRecordByDescription("FooterImageLeftPadding(pt)").preferenceValue + "pt", sales_rv.LocalReport);
 				EVBEVEL.UIReportHelper.SendParameterToReport("company_name", LorroNia.Session.company.name, sales_rv.LocalReport);
 				EVBEVEL.UIReportHelper.SendParameterToReport("company_tax_id", LorroNia.Session.company.vatRegistrationNum, sales_rv.LocalReport);
-				EVBEVEL.UIReportHelper.SendParameterToReport("pos_name", TELBEVIO_Models.Warehouses.GetFieldbyID("name", LorroNia.Session.settings.pos_id), sales_rv.LocalReport);
+				EVBEVEL.UIReportHelper.SendParameterToReport("pos_name", POSSPRO_Models.Warehouses.GetFieldbyID("name", LorroNia.Session.settings.pos_id), sales_rv.LocalReport);
 				EVBEVEL.UIReportHelper.SendParameterToReport("invoice_number", sales_header.mvtNumber.ToString(), sales_rv.LocalReport);
 				if (LorroNia.Session.isSnackRestaurantInstallation)
 					EVBEVEL.UIReportHelper.SendParameterToReport("order_number", sales_header.orderNumber.ToString(), sales_rv.LocalReport); 
@@ -263,13 +263,13 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				DateTime sales_created = Convert.ToDateTime(sales_header.created);
 				EVBEVEL.UIReportHelper.SendParameterToReport("invoice_time", LorroNia.UIDateTime.FormatTimeAsString(sales_created), sales_rv.LocalReport);
 
-				TELBEVIO_Models.Client cash_client = TELBEVIO_Models.Clients.LoadRecordByID(sales_header.cashClient_id);
+				POSSPRO_Models.Client cash_client = POSSPRO_Models.Clients.LoadRecordByID(sales_header.cashClient_id);
 				EVBEVEL.UIReportHelper.SendParameterToReport("client_name", cash_client.name, sales_rv.LocalReport);
-				TELBEVIO_Models.Salesman sales_person = TELBEVIO_Models.Salesmen.LoadRecordByID(Convert.ToInt64(sales_header.salesman_id));
+				POSSPRO_Models.Salesman sales_person = POSSPRO_Models.Salesmen.LoadRecordByID(Convert.ToInt64(sales_header.salesman_id));
 				EVBEVEL.UIReportHelper.SendParameterToReport("sales_salesman_name", sales_person.name, sales_rv.LocalReport);
 
 
-				double sales_total = TELBEVIO_Models.SalesHeaders.GetSalesTotal(sales_header.id);
+				double sales_total = POSSPRO_Models.SalesHeaders.GetSalesTotal(sales_header.id);
 				EVBEVEL.UIReportHelper.SendParameterToReport("sales_payment_total", sales_total.ToString("N2"), sales_rv.LocalReport);
 				EVBEVEL.UIReportHelper.SendParameterToReport("sales_payment_discount", sales_header.eoiDiscount.ToString("N2"), sales_rv.LocalReport);
 				EVBEVEL.UIReportHelper.SendParameterToReport("sales_payment_tips1", tips1Amount.ToString("N2"), sales_rv.LocalReport);
@@ -330,10 +330,10 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				{
 					// Only the first transaction is printed. Snack installations always send the
 					// four empty strings.
-					List<TELBEVIO_Models.RewardPointsTransaction> transactions = TELBEVIO_Models.RewardPointsTransactions.LoadRecordsByStockMvtHeaderId(sales_header.id, true);
+					List<POSSPRO_Models.RewardPointsTransaction> transactions = POSSPRO_Models.RewardPointsTransactions.LoadRecordsByStockMvtHeaderId(sales_header.id, true);
 					if (transactions != null && transactions.Count > 0)
 					{
-						TELBEVIO_Models.RewardPointsTransaction transaction = transactions[0];
+						POSSPRO_Models.RewardPointsTransaction transaction = transactions[0];
 						string valueDate = LorroNia.UIDateTime.FormatStringDashSeperatedAsDateString(transaction.valueDate, "yyyy-MM-dd");
 						rewardPointsTitle = "Reward Points:";
 						rewardPointsBody = "";
@@ -350,10 +350,10 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 
 				// Only "yes" turns the footer on. Otherwise both footer parameters are set to
 				// "n/a".
-				if (TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("ShowInvoiceFooter").preferenceValue == "yes") {
+				if (POSSPRO_Models.SystemPreferences.LoadRecordByDescription("ShowInvoiceFooter").preferenceValue == "yes") {
 					//Send Footer Image
 					EVBEVEL.UIReportHelper.SendParameterToReport("footerImage", new Uri(LorroNia.FilesAndFolders.GetReceiptFooterImageFilePath()).AbsoluteUri, sales_rv.LocalReport);
-					EVBEVEL.UIReportHelper.SendParameterToReport("footerText", TELBEVIO_Models.SystemPreferences.LoadRecordByDescription("InvoiceFooterText").preferenceValue, sales_rv.LocalReport);
+					EVBEVEL.UIReportHelper.SendParameterToReport("footerText", POSSPRO_Models.SystemPreferences.LoadRecordByDescription("InvoiceFooterText").preferenceValue, sales_rv.LocalReport);
 				} else {
 					EVBEVEL.UIReportHelper.SendParameterToReport("footerImage", "n/a", sales_rv.LocalReport);
 					EVBEVEL.UIReportHelper.SendParameterToReport("footerText", "n/a", sales_rv.LocalReport);
@@ -371,7 +371,7 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				DrameTra.Forms.Loaders.Loader loader = EVBEVEL.UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader") as DrameTra.Forms.Loaders.Loader;
 				if(loader != null) loader.Close();
 
-				TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+				POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
 			}
 		}
 
@@ -381,7 +381,7 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
             }
             catch (Exception ex) {
 				LorroNia.Log.LogError(ex);
-				TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+				POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
 			}
         }
 
@@ -391,7 +391,7 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 			}
 			catch (Exception ex) {
 				LorroNia.Log.LogError(ex);
-				TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
+				POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error, "OK", "", "", "", true);
 			}
 		}
     }

@@ -298,7 +298,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 {
                     // When an Item object is passed in, its category comes from the first category
                     // link found for that item id. The button tag is not used in this case.
-                    catItem = SnackItemCategoriesItems.LoadRecordByStringValue("item_id", item.id.ToString());
+                    catItem = POSSPRO_Models.SnackItemCategoriesItems.LoadRecordByStringValue("item_id", item.id.ToString());
                     categoryId = catItem.snack_item_categories_id;
                     sl = SalesSnackResaurant.FillSalesLine(salesLineID, 0, categoryId, 1, null, item);
                 }
@@ -311,7 +311,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 AddItemPreview(sl);
 
                 if (item == null)
-                    catItem = SnackItemCategoriesItems.LoadRecordByItemIdAndCategory(itemId, categoryId);
+                    catItem = POSSPRO_Models.SnackItemCategoriesItems.LoadRecordByItemIdAndCategory(itemId, categoryId);
 
                 // The dialog opens automatically only when the item is both customizable and
                 // flagged to auto-open. Otherwise the cashier opens it with the line's customize
@@ -336,7 +336,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // be called from a thread that does not own the window.
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    long itemId = Items.GetIDbyUPCorSKU(UPC);
+                    long itemId = POSSPRO_Models.Items.GetIDbyUPCorSKU(UPC);
                     if (itemId == 0)
                     {
                         POSSPRO_Notifications.Message.Notify(upc_txt.Text + " UPC/SKU NOT FOUND", "Error", POSSPRO_Notifications.ToastNotificationType.Warning);
@@ -627,7 +627,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // Customize buttons carry the tag "lineNbr|itemId|categoryId". Index 0 is the
                 // sales line, and indexes 1 and 2 pick the category link.
                 string[] tagDetails = (sender as Button).Tag.ToString().Split('|');
-                SnackItemCategoriesItem catItem = SnackItemCategoriesItems.LoadRecordByItemIdAndCategory(Convert.ToInt64(tagDetails[1]), Convert.ToInt64(tagDetails[2]));
+                SnackItemCategoriesItem catItem = POSSPRO_Models.SnackItemCategoriesItems.LoadRecordByItemIdAndCategory(Convert.ToInt64(tagDetails[1]), Convert.ToInt64(tagDetails[2]));
                 // Non-customizable items ignore the tap, apart from focus returning to the UPC
                 // box.
                 if (catItem.customizable == "1")

@@ -1,9 +1,6 @@
-using TELBEVIO_ClassLibrary;
-using TELBEVIO_ClassLibrary.Managers;
-using DrameTra.Utilities;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
-using TELBEVIO_Verifone;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
+using POSSPRO_Verifone;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,16 +10,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using UITouchBox;
-using TELBEVIO_Types;
 
 using DrameTra.Forms;
 using EVBEVEL;
 using Forms = System.Windows.Forms;
-using TELBEVIO_SalesTransaction.Model;
-using DrameTra.Forms.Common.UserControls.UC_Operation_Info;
-using TELBEVIO_Coupons.Models;
-using TELBEVIO_Models.Models.Discounts.Requests;
-using TELBEVIO_Models.Models.Discounts;
 using LorroNia;
 
 namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
@@ -80,7 +71,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // Failures are logged and shown to the cashier but not rethrown, so the panel can
                 // be left partly drawn.
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -131,7 +122,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -158,7 +149,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
         /// <summary>
@@ -225,7 +216,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return new Button();
             }
         }
@@ -248,7 +239,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return new WrapPanel();
             }
         }
@@ -269,7 +260,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return new StackPanel();
             }
         }
@@ -296,7 +287,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return new TextBlock();
             }
         }
@@ -326,7 +317,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 extraItemsTotalPages[3] = Convert.ToInt32(Math.Ceiling((double)customization.categoryAddOns.Count() / fittingAddonButtons));
                 Dictionary<long, SnackExtraItem> addonType = customizationSortedDictionary.Where(extra => extra.Value.extraItemType == (long)ExtraItemType.AddOn).ToDictionary(to => to.Key, to => to.Value);
                 // Skip(0) is the first page, matching the reset above.
-                IDictionary<long, TELBEVIO_Models.Item> customizationPreview = customization.categoryAddOns.Skip(0).Take(fittingAddonButtons).ToDictionary(to => to.Key, to => to.Value);
+                IDictionary<long, POSSPRO_Models.Item> customizationPreview = customization.categoryAddOns.Skip(0).Take(fittingAddonButtons).ToDictionary(to => to.Key, to => to.Value);
                 DrawAddOnButtons(customizationPreview, 150, addOns_sp, addonType, fittingAddonButtons);
 
                 StackPanel extra_addOns_title_sp = GetCustomizationSP().FindChild<StackPanel>("extra_addOns_title_sp");
@@ -339,7 +330,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
         /// <summary>
@@ -354,7 +345,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
         /// <summary>
@@ -387,7 +378,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -421,7 +412,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -448,7 +439,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
         #endregion

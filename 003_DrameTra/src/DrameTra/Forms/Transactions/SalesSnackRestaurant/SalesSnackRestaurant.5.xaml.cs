@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Linq;
 using POSSPRO_Notifications;
-using static POSSPRO_Models.APIModels;
 
 namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
 {

@@ -1,9 +1,8 @@
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
-using EVBEVEL_Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,10 +13,8 @@ using System.Windows.Input;
 using Button = System.Windows.Controls.Button;
 using KeyEventArgs = System.Windows.Input.KeyEventArgs;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
-using TELBEVIO_Verifone;
+using POSSPRO_Verifone;
 using ZALTEVIK;
-using DrameTra.Forms.Users;
-using ZALTEVIK.Models;
 using System.Reflection;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
@@ -28,7 +25,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
     /// </summary>
     public partial class SalesSnackRestaurant : System.Windows.Window
     {
-        private void DrawQtyTextBlock(TELBEVIO_Models.SnackSalesLine sl, double totalWidth, StackPanel line_SP)
+        private void DrawQtyTextBlock(POSSPRO_Models.SnackSalesLine sl, double totalWidth, StackPanel line_SP)
         {
             try
             {
@@ -52,7 +49,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             }
         }
 
-        private StackPanel DrawLineStackPanel(TELBEVIO_Models.SnackSalesLine sl)
+        private StackPanel DrawLineStackPanel(POSSPRO_Models.SnackSalesLine sl)
         {
             try
             {
@@ -200,7 +197,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             }
         }
 
-        private string GetTextPrefix(TELBEVIO_Models.SnackExtraItem extra)
+        private string GetTextPrefix(POSSPRO_Models.SnackExtraItem extra)
         {
             try
             {
@@ -298,7 +295,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name); 
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name); 
             }
         }
 
@@ -324,7 +321,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -337,7 +334,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 return null;
             }
         }
@@ -351,7 +348,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 return null;
             }
         }
@@ -374,7 +371,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 return null;
             }
         }
@@ -395,7 +392,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 return null;
             }
         }
@@ -430,7 +427,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -458,7 +455,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -540,7 +537,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             } catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // On failure a fixed blue is returned, so callers always receive a brush.
                 return new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromArgb(255, 64, 136, 185));
             }
@@ -555,7 +552,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -572,7 +569,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
 
@@ -587,7 +584,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
     }

@@ -1,11 +1,9 @@
-using POSSPRO_ClassLibrary;
 using SolleRia;
 using DrameTra.Forms.Transactions.SalesPayment;
 using DrameTra.Forms.Transactions.SnackSalesCustomerDisplay;
 using LorroNia;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
-using POSSPRO_Notification;
 using POSSPRO_Verifone;
 using ZALTEVIK;
 using EVBEVEL;
@@ -19,7 +17,6 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Reflection;
 using DrameTra.Forms.Transactions.SnackSalesRestore;
-using DrameTra.Forms.Transactions.SalesSuspend;
 using DrameTra.Forms.Transactions.SnackSalesPlaceOnHold;
 using DrameTra.Forms.Transactions.GiftCardSales;
 using DrameTra.Forms.Transactions.ReprintSales;
@@ -150,7 +147,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             {
                 // The customer display opens only when more than one screen is present. Otherwise
                 // it stays null, and every use of it must check for null.
-                customerDisplay = UIScreenHandler.ScreenCount() > 1 ? (SnackSalesCustomerDisplay)UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.SnackSalesCustomerDisplay.SnackSalesCustomerDisplay",this) : null;
+                customerDisplay = UIScreenHandler.ScreenCount() > 1 ? (SnackSalesCustomerDisplay.SnackSalesCustomerDisplay)UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.SnackSalesCustomerDisplay.SnackSalesCustomerDisplay",this) : null;
                 if (customerDisplay != null)
                 {
                     customerDisplay.NewSales(salesMetaData);
@@ -164,7 +161,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
         }
 
 
-        public void SetPermissions(List<UserPermission> permissionsList)
+        public void SetPermissions(List<UserPermission> permissionsList = null)
         {
             try
             {
@@ -327,7 +324,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                     Message.Notify("Correction item was not defined under system preferences." + Environment.NewLine + "Contact your system adminstrator", "Warning", ToastNotificationType.Warning);
                     return;
                 }
-                var correction_item = Items.LoadRecordBySKU(sku);
+                var correction_item = POSSPRO_Models.Items.LoadRecordBySKU(sku);
                 // An id of 0 means no item was found for the configured SKU.
                 if (correction_item.id == 0)
                 {

@@ -51,7 +51,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // starts as null.
                 if (salesLines.Count <= 0)
                 {
-                    POSSPRO_Notifications.Message.Notify("Cannot Continue with Empty Sales", "Error", ToastNotificationType.WARNING);
+                    POSSPRO_Notifications.Message.Notify("Cannot Continue with Empty Sales", "Error", ToastNotificationType.Warning);
                     upc_txt.Focus();
                     return;
                 }
@@ -60,7 +60,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // throws and the error box is shown instead of the warning.
                 if (string.IsNullOrEmpty(salesMetaData["selectedSalesType"].ToString()))
                 {
-                    POSSPRO_Notifications.Message.Notify("Please Select Sales Type", "Error", ToastNotificationType.WARNING);
+                    POSSPRO_Notifications.Message.Notify("Please Select Sales Type", "Error", ToastNotificationType.Warning);
                     upc_txt.Focus();
                     return;
                 }
@@ -217,7 +217,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                     // A restored held order has already been printed to the kitchen, so the window
                     // must stay open.
                     e.Cancel = true;
-                    Message.Notify("Sales On Hold Cannot be discarded because they are already sent to Kitchen", "Already Printed", ToastNotificationType.INFORMATION);
+                    Message.Notify("Sales On Hold Cannot be discarded because they are already sent to Kitchen", "Already Printed", ToastNotificationType.Information);
                 }
             }
             catch (Exception e1)

@@ -10,64 +10,14 @@ using System.Windows.Threading;
 using Newtonsoft.Json;
 using SolleRia;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using DrameTra.Forms.Transactions.SnackSalesCustomerDisplay;
 
 namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
 {
     public partial class SalesSnackRestaurant : Window
     {
-        internal DockPanel return_sp;
-        internal Label return_lbl_tb;
-        internal Button return_back_btn;
-        internal Button reset_back_btn;
-        internal Grid header_grid;
-        internal Button back_btn;
-        internal Label register_lbl;
-        internal Label order_no_lbl;
-        internal Button place_on_hold_btn;
-        internal Button restore_btn;
-        internal Button discard_btn;
-        internal Button reprint_btn;
-        internal Button payment_correction_btn;
-        internal Button gift_card_sales_btn;
-        internal Button online_sales_btn;
-        internal Button misc_sales_btn;
-        internal Button manager_login_btn;
-        internal StackPanel warning_sp;
-        internal StackPanel notice_panel;
-        internal Image notice_icon;
-        internal TextBlock notice_lbl;
-        internal DockPanel upc_sku_sp;
-        internal UITouchBox.TouchAlphaNumericBoxEnter upc_txt;
-        internal StackPanel sales_type_sp;
-        internal Button _btn;
-        internal DockPanel categories_main_grid;
-        internal StackPanel categories_main_sp;
-        internal Grid items_main_grid;
-        internal ScrollViewer items_preview_scrollviewer;
-        internal Grid items_preview_main_grid;
-        internal StackPanel items_preview_grid;
-        internal StackPanel totals_grid;
-        internal Grid sub_total_grid;
-        internal Label sub_total_lbl;
-        internal Label sub_total_amount;
-        internal Grid tax_total_grid;
-        internal Label tax_total_lbl;
-        internal Label tax_total_amount;
-        internal Grid net_total_grid;
-        internal Label net_total_lbl;
-        internal Label net_total_amount;
-        internal Grid credit_card_net_total_grid;
-        internal Label credit_card_net_total_lbl;
-        internal Label credit_card_net_total_amount;
-        internal Button notes_btn;
-        internal Button edit_price_btn;
-        internal Button cash_btn;
-        internal Button credit_card_btn;
-        internal Button other_btn;
-
         private int categoriesPageNumber = 1;
         private bool categoryPaginateExisted = false;
         private bool categoryZoomedIn = false;
@@ -140,7 +90,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // Every method here logs and shows the exception instead of letting it reach the
                 // caller, so a failing step leaves later steps of the same method undone.
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -167,12 +117,12 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 SalesSnackRestaurant.dualPricingExtraHeight = this.IsDualPricingActive() ? 35 : 0;
 
                 if (this.IsDualPricingActive() && SalesSnackRestaurant.dualPricingProcessingFeesAccountId <= 0)
-                    TELBEVIO_Notifications.Message.Notify("Processing Fees Account Not Defined. Payment Cannot Process Fees.", "Dual Pricing Error", ToastNotificationType.Error);
+                    POSSPRO_Notifications.Message.Notify("Processing Fees Account Not Defined. Payment Cannot Process Fees.", "Dual Pricing Error", ToastNotificationType.Error);
             }
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -191,7 +141,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -221,7 +171,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
             return creditCardTotal;
@@ -254,7 +204,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -267,7 +217,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -289,7 +239,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -312,13 +262,13 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 }
                 else
                 {
-                    TELBEVIO_Notifications.Message.Notify("Sales On Hold Cannot be discarded because they are already sent to Kitchen", "Already Printed", ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Sales On Hold Cannot be discarded because they are already sent to Kitchen", "Already Printed", ToastNotificationType.Warning);
                 }
             }
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -343,7 +293,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -366,7 +316,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 this.ApplyPermissions();
                 SalesSnackRestaurant.salesLines = new SortedDictionary<long, SnackSalesLine>();
                 SalesSnackRestaurant.salesMetaData["notes"] = string.Empty;
-                this.salesTypes = SalesTypes.LoadAllRecordsToList();
+                this.salesTypes = POSSPRO_Models.SalesTypes.LoadAllRecordsToList();
                 this.sub_total_amount.Content = this.tax_total_amount.Content = "0.00";
                 this.net_total_amount.Content = Session.primary_currency.nativeDescription + " 0.00";
                 this.credit_card_net_total_amount.Content = Session.primary_currency.nativeDescription + " 0.00";
@@ -387,7 +337,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -453,7 +403,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception ex)
             {
                 Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -470,7 +420,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -484,7 +434,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -498,7 +448,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -511,7 +461,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -524,7 +474,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -561,7 +511,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -598,7 +548,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -724,7 +674,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             catch (Exception e)
             {
                 Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
     }

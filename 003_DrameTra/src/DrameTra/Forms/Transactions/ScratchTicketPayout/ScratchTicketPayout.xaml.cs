@@ -1,4 +1,3 @@
-using POSSPRO_ClassLibrary.Forms.Shared.TouchKeyboard;
 using LorroNia;
 using POSSPRO_Models;
 using POSSPRO_Notifications;
@@ -12,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using UITouchBox;
 using Validation = LorroNia.Validation;
+using Message = POSSPRO_Notifications.Message;
 
 namespace DrameTra.Forms.Transactions.ScratchTicketPayout
 {
@@ -56,7 +56,7 @@ namespace DrameTra.Forms.Transactions.ScratchTicketPayout
                     // be set before it opens.
                     Session.SetFlashVariable("InputDescriptionLabel", ("Fill your Reason Below for Negative Qty"));
                     Session.SetFlashVariable("InputDescriptionMainLabel", ("Fill Negative Quantity Reason"));
-                    UIFormsHelper.OpenForm("Forms.DescriptionInputBox.DescriptionInputBox", this, false, true);
+                    UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this, false, true);
                     // The typed reason comes back through FilledDescription, read once OpenForm
                     // returns.
                     NegativeQtyReason = (Session.GetFlashVariable("FilledDescription"));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using TELBEVIO_ClassLibrary.EnumGlobal;
 using System.Reflection;
 using System.Windows;
 
@@ -36,7 +35,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
 
         }
@@ -51,7 +50,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -64,7 +63,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
         }
 
@@ -72,11 +71,11 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
         /// Builds one hold detail row for a sales line, tied to the stored hold header by
         /// header_id.
         /// </summary>
-        private TELBEVIO_Models.SnackSalesHoldDetail LoadDetailData(TELBEVIO_Models.SalesLine salesline, long header_id)
+        private POSSPRO_Models.SnackSalesHoldDetail LoadDetailData(POSSPRO_Models.SalesLine salesline, long header_id)
         {
             try
             {
-                TELBEVIO_Models.SnackSalesHoldDetail model_local = new TELBEVIO_Models.SnackSalesHoldDetail();
+                POSSPRO_Models.SnackSalesHoldDetail model_local = new POSSPRO_Models.SnackSalesHoldDetail();
 
                 // Invoke is synchronous, so model_local is filled before it is returned.
                 Application.Current.Dispatcher.Invoke((Action)(() =>
@@ -198,10 +197,10 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 // On failure an empty detail is returned, so the caller still adds one entry per
                 // sales line.
-                return new TELBEVIO_Models.SnackSalesHoldDetail();
+                return new POSSPRO_Models.SnackSalesHoldDetail();
             }
         }
 
@@ -223,7 +222,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
                     if (description_txt.Text.Length <= 0)
                     {
                         description_txt.Focus();
-                        TELBEVIO_Notifications.Message.Notify("Fill Description", "Warning", TELBEVIO_Notifications.ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Fill Description", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
                         hold_btn.IsEnabled = true;
                         return;
                     }
@@ -235,7 +234,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
                     // modified column and the "ORDER MODIFIED" receipt header.
                     Boolean detail_modified = (Boolean)salesMetaData["salesRestored"] && (Boolean)salesMetaData["salesModified"];
 
-                    Dictionary<string, long> result = TELBEVIO_Models.SnackSalesHolds.InsertRecord(new TELBEVIO_Models.SnackSalesHold
+                    Dictionary<string, long> result = POSSPRO_Models.SnackSalesHolds.InsertRecord(new POSSPRO_Models.SnackSalesHold
                     {
                         description = description_txt.Text,
                         jsonSerializedSalesLines = salesLinesSerializedJSON,
@@ -255,32 +254,32 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
                         // The new header id links the detail rows and extra items to this hold.
                         long inserted_id = result["inserted_id"];
 
-                        var item_details = new List<TELBEVIO_Models.SnackSalesHoldDetail>();
-                        ObservableCollection<TELBEVIO_Models.SalesLine> salesLines = (ObservableCollection<TELBEVIO_Models.SalesLine>)LorroNia.Session.GetFlashObject("snackSalesLines");
-                        List<TELBEVIO_Models.SalesDetailExtraItem> salesLinesExtraItems = (List<TELBEVIO_Models.SalesDetailExtraItem>)LorroNia.Session.GetFlashObject("snackSalesLinesExtraItems");
+                        var item_details = new List<POSSPRO_Models.SnackSalesHoldDetail>();
+                        ObservableCollection<POSSPRO_Models.SalesLine> salesLines = (ObservableCollection<POSSPRO_Models.SalesLine>)LorroNia.Session.GetFlashObject("snackSalesLines");
+                        List<POSSPRO_Models.SalesDetailExtraItem> salesLinesExtraItems = (List<POSSPRO_Models.SalesDetailExtraItem>)LorroNia.Session.GetFlashObject("snackSalesLinesExtraItems");
 
-                        foreach (TELBEVIO_Models.SalesLine sl in salesLines)
+                        foreach (POSSPRO_Models.SalesLine sl in salesLines)
                         {
                             item_details.Add(LoadDetailData(sl, inserted_id));
                         }
 
                         // Details go in only after the header exists, because each one carries its
                         // id.
-                        TELBEVIO_Models.SnackSalesHoldDetails.InsertBatch(item_details, true);
+                        POSSPRO_Models.SnackSalesHoldDetails.InsertBatch(item_details, true);
 
                         if (salesLinesExtraItems.Count > 0)
                         {
                             // Each extra item is stamped with the new header id. This changes the
                             // objects held in the flash list.
-                            foreach (TELBEVIO_Models.SalesDetailExtraItem ei in salesLinesExtraItems)
+                            foreach (POSSPRO_Models.SalesDetailExtraItem ei in salesLinesExtraItems)
                             {
                                 ei.header_id = inserted_id;
                             }
 
-                            TELBEVIO_Models.SnackSalesHoldDetailExtraItems.InsertBatch(salesLinesExtraItems);
+                            POSSPRO_Models.SnackSalesHoldDetailExtraItems.InsertBatch(salesLinesExtraItems);
                         }
 
-                        TELBEVIO_Notifications.Message.Notify("Sales Placed on Hold!", "Success", TELBEVIO_Notifications.ToastNotificationType.Success);
+                        POSSPRO_Notifications.Message.Notify("Sales Placed on Hold!", "Success", POSSPRO_Notifications.ToastNotificationType.Success);
 
                         // The owner's sale is cleared only after the hold and its lines are
                         // stored.
@@ -311,7 +310,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
                     }
                     else
                     {
-                        TELBEVIO_Notifications.Message.Notify("Error Placing Sales On Hold", "Error", TELBEVIO_Notifications.ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify("Error Placing Sales On Hold", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                     }
 
                     hold_btn.IsEnabled = true;
@@ -320,7 +319,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 // Re-enabled after an error so the user can try again.
                 this.hold_btn.IsEnabled = true;
             }

@@ -272,7 +272,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesRestore
             try
             {
                 // The record is never deleted; the button only explains why.
-                POSSPRO_Notifications.Message.Notify("Sales On Hold Cannot be discarded because they are already sent to Kitchen", "Already Printed", ToastNotificationType.Info);
+                POSSPRO_Notifications.Message.Notify("Sales On Hold Cannot be discarded because they are already sent to Kitchen", "Already Printed", ToastNotificationType.Information);
             }
             catch (Exception ex)
             {

@@ -3,8 +3,8 @@ using ZALTEVIK;
 using SolleRia;
 using DrameTra.Forms.Loaders;
 using LorroNia;
-using TELBEVIO_Models;
-using TELBEVIO_Notifications;
+using POSSPRO_Models;
+using POSSPRO_Notifications;
 using EVBEVEL;
 using System;
 using System.Collections.Generic;
@@ -55,7 +55,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
 
         }
@@ -64,7 +64,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
         {
             try
             {
-                string sql = TELBEVIO_Models.Groups.GetComboSQL(LorroNia.Session.company.id);
+                string sql = POSSPRO_Models.Groups.GetComboSQL(LorroNia.Session.company.id);
                 DataSet groupDataSet = LorroNia.DBConnect.GenerateComboDataset(sql, "name", "--- Select Group ---", true, "id");
                 group_cmb.ItemsSource = groupDataSet.Tables[0].DefaultView;
                 group_cmb.DisplayMemberPath = groupDataSet.Tables[0].Columns["name"].ToString();
@@ -74,7 +74,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
             finally
             {
@@ -89,7 +89,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             {
                 // A missing group row gives 0 as the group id.
                 long group_id = GroupSelection?["Id"] == null ? 0 : Convert.ToInt32(GroupSelection?["Id"]);
-                string sql = TELBEVIO_Models.SubGroups.GetComboSQL(LorroNia.Session.company.id, group_id);
+                string sql = POSSPRO_Models.SubGroups.GetComboSQL(LorroNia.Session.company.id, group_id);
                 DataSet subgroupDataSet = LorroNia.DBConnect.GenerateComboDataset(sql, "name", "--- Select Sub Group ---", true, "id");
                 sub_group_cmb.ItemsSource = subgroupDataSet.Tables[0].DefaultView;
                 sub_group_cmb.DisplayMemberPath = subgroupDataSet.Tables[0].Columns["name"].ToString();
@@ -109,7 +109,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
         {
             try
             {
-                string sql = TELBEVIO_Models.Brands.GetComboSQL(LorroNia.Session.company.id);
+                string sql = POSSPRO_Models.Brands.GetComboSQL(LorroNia.Session.company.id);
                 DataSet brandDataSet = LorroNia.DBConnect.GenerateComboDataset(sql, "name", "--- Select Brand ---", true, "id");
                 brand_cmb.ItemsSource = brandDataSet.Tables[0].DefaultView;
                 brand_cmb.DisplayMemberPath = brandDataSet.Tables[0].Columns["name"].ToString();
@@ -119,7 +119,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
             finally
             {
@@ -127,7 +127,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             }
 
         }
-        public void FillFormRecord(TELBEVIO_Models.DiscSellpriceMatrix discount)
+        public void FillFormRecord(POSSPRO_Models.DiscSellpriceMatrix discount)
         {
             try
             {
@@ -170,7 +170,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         public DiscSellpriceMatrix GetFormRecord()
@@ -211,7 +211,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 // On failure an empty record is returned instead of null.
                 return new DiscSellpriceMatrix();
             }
@@ -222,7 +222,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             {
                 // For a new record (id 0), Save follows the "add" right and Delete is always off.
                 // For an existing record, Save follows "edit" and Delete follows "delete".
-                List<TELBEVIO_Models.UserPermission> permissions = TELBEVIO_Models.UserPermissions.LoadRecordsByUserIdandAction("client_discounts", 0);
+                List<POSSPRO_Models.UserPermission> permissions = POSSPRO_Models.UserPermissions.LoadRecordsByUserIdandAction("client_discounts", 0);
                 bool add = SolleRia.permissions.SearchForPermission(permissions, "client_discounts", "add");
                 bool edit = SolleRia.permissions.SearchForPermission(permissions, "client_discounts", "edit");
                 bool delete = SolleRia.permissions.SearchForPermission(permissions, "client_discounts", "delete");
@@ -264,7 +264,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private Dictionary<string, string> FillValidationList()
@@ -293,7 +293,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 return new Dictionary<string, string>();
             }
         }
@@ -308,7 +308,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         /// <summary>
@@ -336,7 +336,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void back_btn_Click(object sender, RoutedEventArgs e)
@@ -355,7 +355,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void save_btn_Click(object sender, RoutedEventArgs e)
@@ -383,7 +383,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                         {
                             display += entry.Value.ToString() + Environment.NewLine;
                         }
-                        TELBEVIO_Notifications.Message.Notify(display, "Validation Error", ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify(display, "Validation Error", ToastNotificationType.Error);
                     }
                     save_btn.IsEnabled = true;
                 }
@@ -392,7 +392,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 save_btn.IsEnabled = true;
             }
         }
@@ -437,7 +437,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void SaveDiscountInDB(DiscSellpriceMatrix discount)
@@ -453,11 +453,11 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                     result = DiscSellpriceMatrices.InsertRecord(discount, false);
                     if (result["number_of_affected_rows"] > 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Discount Saved!", "Success", ToastNotificationType.Success);
+                        POSSPRO_Notifications.Message.Notify("Discount Saved!", "Success", ToastNotificationType.Success);
                     }
                     else
                     {
-                        TELBEVIO_Notifications.Message.Notify("Insert Operation Failed", "Error", ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify("Insert Operation Failed", "Error", ToastNotificationType.Error);
                     }
                     // The new id is kept so a later save from this window updates the record
                     // instead of inserting it again.
@@ -470,18 +470,18 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                     result = DiscSellpriceMatrices.UpdateRecord(disc_sellprice_matrix_id, discount, false);
                     if (result["number_of_affected_rows"] > 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Discount Saved!", "Success", ToastNotificationType.Success);
+                        POSSPRO_Notifications.Message.Notify("Discount Saved!", "Success", ToastNotificationType.Success);
                     }
                     else
                     {
-                        TELBEVIO_Notifications.Message.Notify("Edit Operation Failed", "Error", ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify("Edit Operation Failed", "Error", ToastNotificationType.Error);
                     }
                 }
             }
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void delete_btn_Click(object sender, RoutedEventArgs e)
@@ -491,7 +491,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                 if (delete_btn.IsEnabled)
                 {
                     delete_btn.IsEnabled = false;
-                    string result = TELBEVIO_Notifications.Message.Show(this, "Are you sure you want to Delete?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
+                    string result = POSSPRO_Notifications.Message.Show(this, "Are you sure you want to Delete?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
                     // Only an answer of "No" stops the delete.
                     if (result == "No")
                     {
@@ -514,7 +514,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
                 delete_btn.IsEnabled = true;
             }
         }
@@ -533,11 +533,11 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                     Dictionary<string, long> result = DiscSellpriceMatrices.DeleteRecord(disc_sellprice_matrix_id);
                     if (result["number_of_affected_rows"] > 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Discount Deleted!", "Success", ToastNotificationType.Success);
+                        POSSPRO_Notifications.Message.Notify("Discount Deleted!", "Success", ToastNotificationType.Success);
                     }
                     else
                     {
-                        TELBEVIO_Notifications.Message.Notify("Delete Operation Failed", "Error", ToastNotificationType.Error);
+                        POSSPRO_Notifications.Message.Notify("Delete Operation Failed", "Error", ToastNotificationType.Error);
                     }
                     ((DrameTra.Forms.BasicInformation.Clients.Clients)Owner).FillDataGrid();
                     Close();
@@ -557,7 +557,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void Window_Loaded(object sender, RoutedEventArgs e)
@@ -571,7 +571,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         /// <summary>
@@ -594,7 +594,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private bool groupSubgroupOrBrandSelected()
@@ -621,13 +621,13 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                 }
                 else
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Select Item When Group, Sub Group or Brand is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Cannot Select Item When Group, Sub Group or Brand is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         public void SetSelectedItem(string selected_item_sku, DataRowView row)
@@ -637,7 +637,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                 
                 // The item is loaded by SKU only to get its id. The shown text comes from the grid
                 // row when one is given, otherwise from the loaded item.
-                TELBEVIO_Models.Item item = TELBEVIO_Models.Items.LoadRecordBySKU(selected_item_sku);
+                POSSPRO_Models.Item item = POSSPRO_Models.Items.LoadRecordBySKU(selected_item_sku);
 
                 item_id = item.id;
               
@@ -657,7 +657,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception e)
             {
                 LorroNia.Log.LogError(e);
-                TELBEVIO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void group_cmb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -674,7 +674,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void sub_group_cmb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -687,7 +687,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                     long sub_group_id = SubgroupSelection?["id"] == null ? 0 : Convert.ToInt64(SubgroupSelection?["id"]);
                     if (sub_group_id > 0)
                     {
-                        TELBEVIO_Models.SubGroup sub = TELBEVIO_Models.SubGroups.LoadRecordByid(sub_group_id);
+                        POSSPRO_Models.SubGroup sub = POSSPRO_Models.SubGroups.LoadRecordByid(sub_group_id);
                         long grouop_id = sub.group_id;
                         group_cmb.SelectedValue = grouop_id;
                         // Picking a sub group selects its parent group, which fires
@@ -702,7 +702,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void brand_cmb_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -717,7 +717,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void group_cmb_GotFocus(object sender, RoutedEventArgs e)
@@ -732,7 +732,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
                     // a group, sub group or brand from being set together.
                     if (item_id != null && item_id != 0)
                     {
-                        TELBEVIO_Notifications.Message.Notify("Cannot Fill Group when Item is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
+                        POSSPRO_Notifications.Message.Notify("Cannot Fill Group when Item is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
                         item_txt.Focus();
                     }
                 }
@@ -740,7 +740,7 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
 
         }
@@ -752,14 +752,14 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             {
                 if (item_id != null && item_id != 0)
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Fill Sub Group when Item is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Cannot Fill Sub Group when Item is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
                     item_txt.Focus();
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void brand_cmb_GotFocus(object sender, RoutedEventArgs e)
@@ -770,14 +770,14 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             {
                 if (item_id != null && item_id != 0)
                 {
-                    TELBEVIO_Notifications.Message.Notify("Cannot Fill Brand when Item is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
+                    POSSPRO_Notifications.Message.Notify("Cannot Fill Brand when Item is Selected", "Selection Not Allowed", ToastNotificationType.Warning);
                     item_txt.Focus();
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
         }
         private void remove_item_btn_Click(object sender, RoutedEventArgs e)

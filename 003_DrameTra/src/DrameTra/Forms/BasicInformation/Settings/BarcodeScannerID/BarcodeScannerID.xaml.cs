@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Reflection;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using DrameTra.BaseLine;
 
 namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
 {

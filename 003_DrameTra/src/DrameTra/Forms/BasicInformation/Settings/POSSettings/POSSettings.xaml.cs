@@ -15,7 +15,6 @@ using System.Reflection;
 using System.IO;
 using DrameTra.Forms.Loaders;
 using System.Windows.Input;
-using POSSPRO_Verifone.WPF;
 
 namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
 {
@@ -316,7 +315,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
         {
             try
             {
-                string sql = Clients.GetCashGroupsComboSQL(company_id);
+                string sql = POSSPRO_Models.Clients.GetCashGroupsComboSQL(company_id);
                 using (var ds = DBConnect.GenerateComboDataset(sql, "name", "--- Select Cash Group ---", true, "id"))
                 {
                     default_cash_group_cmb.ItemsSource = ds.Tables[0].DefaultView;
@@ -344,7 +343,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
         {
             try
             {
-                string sql = Clients.GetCashClientsRelatedToGroupComboSQL(cash_group_id);
+                string sql = POSSPRO_Models.Clients.GetCashClientsRelatedToGroupComboSQL(cash_group_id);
                 using (var ds = DBConnect.GenerateComboDataset(sql, "name", "--- Select Cash Client ---", true, "id"))
                 {
                     default_cash_client_cmb.ItemsSource = ds.Tables[0].DefaultView;

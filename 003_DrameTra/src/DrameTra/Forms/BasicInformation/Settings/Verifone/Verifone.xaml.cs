@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using TELBEVIO_Verifone;
+using POSSPRO_Verifone;
 
 namespace DrameTra.Forms.BasicInformation.Settings.Verifone
 {
@@ -18,7 +18,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
         /// Keyed by preference description. It starts empty and each FetchPreferences replaces it
         /// whole, so reading a key before a successful fetch throws KeyNotFoundException.
         /// </summary>
-        private Dictionary<string, TELBEVIO_Models.SystemPreference> preferences = new Dictionary<string, TELBEVIO_Models.SystemPreference>();
+        private Dictionary<string, POSSPRO_Models.SystemPreference> preferences = new Dictionary<string, POSSPRO_Models.SystemPreference>();
 
         /// <summary>
         /// InitializeComponent must come first because ShowPasswordField uses named controls that
@@ -40,7 +40,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -55,12 +55,12 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             try
             {
                 List<string> requiredPreferences = new List<string> { "VerifoneIp", "VerifoneMacLabel", "VerifoneSettingsFormPassword" };
-                preferences = TELBEVIO_Models.SystemPreferences.LoadRecordsByDescription(requiredPreferences);
+                preferences = POSSPRO_Models.SystemPreferences.LoadRecordsByDescription(requiredPreferences);
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -88,7 +88,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -121,7 +121,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -155,7 +155,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -167,14 +167,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             Button btn = sender as Button;
             if (string.IsNullOrEmpty(ip_txt.Text))
             {
-                TELBEVIO_Notifications.Message.Notify("Terminal IP Cannot be Null", "Error", TELBEVIO_Notifications.ToastNotificationType.error);
+                POSSPRO_Notifications.Message.Notify("Terminal IP Cannot be Null", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                 btn.IsEnabled = true;
                 return false;
             }
 
             else if (machineLabelRequired && string.IsNullOrEmpty(mac_label_txt.Text))
             {
-                TELBEVIO_Notifications.Message.Notify($"Machine Label Cannot be Null{Environment.NewLine}POS Should be registered before attempting to Unregister!", "Error", TELBEVIO_Notifications.ToastNotificationType.error);
+                POSSPRO_Notifications.Message.Notify($"Machine Label Cannot be Null{Environment.NewLine}POS Should be registered before attempting to Unregister!", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                 btn.IsEnabled = true;
                 return false;
             }
@@ -190,7 +190,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             if (UpdatePreference("VerifoneIp", ip_txt.Text, "Verifone IP Save Operation Failed"))
                 LorroNia.Session.VerifoneIP = ip_txt.Text;
             if (showMessage)
-                TELBEVIO_Notifications.Message.Notify("IP Address Saved", "Saved", TELBEVIO_Notifications.ToastNotificationType.success);
+                POSSPRO_Notifications.Message.Notify("IP Address Saved", "Saved", POSSPRO_Notifications.ToastNotificationType.Success);
         }
 
         /// <summary>
@@ -239,11 +239,11 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
         {
             // Returns false and shows the given error toast when the write reports failure.
             // Exceptions from the model are not caught here and reach the caller's handler.
-            if (TELBEVIO_Models.SystemPreferences.UpdatePreference(preferenceName, preferenceValue))
+            if (POSSPRO_Models.SystemPreferences.UpdatePreference(preferenceName, preferenceValue))
                 return true;
             else
             {
-                TELBEVIO_Notifications.Message.Notify(messageWhenUpdateFails, "Error", TELBEVIO_Notifications.ToastNotificationType.error);
+                POSSPRO_Notifications.Message.Notify(messageWhenUpdateFails, "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                 return false;
             }
         }
@@ -263,7 +263,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                     if (response["RESULT_CODE"] == "4")
                     {
                         if (showSuccessNotification)
-                            TELBEVIO_Notifications.Message.Notify(LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT"), LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS"), TELBEVIO_Notifications.ToastNotificationType.success);
+                            POSSPRO_Notifications.Message.Notify(LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT"), LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS"), POSSPRO_Notifications.ToastNotificationType.Success);
                         return true;
                     }
                     else
@@ -275,7 +275,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                         return false;
                     }
                 }
@@ -285,14 +285,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                             LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                             LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                             LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                    TELBEVIO_Notifications.Message.Show(this, message2, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                    POSSPRO_Notifications.Message.Show(this, message2, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return false;
             }
         }
@@ -311,7 +311,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                     if (response["RESULT_CODE"] == "-1")
                     {
                         if (showSuccessNotification)
-                            TELBEVIO_Notifications.Message.Notify(LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT"), LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS"), TELBEVIO_Notifications.ToastNotificationType.success);
+                            POSSPRO_Notifications.Message.Notify(LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT"), LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS"), POSSPRO_Notifications.ToastNotificationType.Success);
                         return true;
                     }
                     else
@@ -320,7 +320,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                         return false;
                     }
                 }
@@ -330,14 +330,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                             LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                             LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                             LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                    TELBEVIO_Notifications.Message.Show(this, message2, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                    POSSPRO_Notifications.Message.Show(this, message2, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return false;
             }
         }
@@ -362,7 +362,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                     "INVOICE SESSION: " + LorroNia.Dictionary.GetDictionaryEntry(response, "INVOICE_SESSION") + Environment.NewLine +
                                     "DEVICE NAME: " + LorroNia.Dictionary.GetDictionaryEntry(response, "DEVICENAME") + Environment.NewLine +
                                 "SERIAL NUMBER: " + LorroNia.Dictionary.GetDictionaryEntry(response, "SERIALNUMBER") + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Status Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Status Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "", "", false);
                         return true;
                     }
                     else
@@ -371,7 +371,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                         return false;
                     }
                 }
@@ -381,14 +381,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                    TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                    POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return false;
             }
         }
@@ -407,7 +407,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                     {
                         string message1 = "SECONDARY DATA CODE: " + LorroNia.Dictionary.GetDictionaryEntry(response, "SECONDARY_DATA") + Environment.NewLine +
                                     "SECONDARY DATA DESCRIPTION: " + VerifoneHelper.DecodeCancelDataCode(LorroNia.Dictionary.GetDictionaryEntry(response, "SECONDARY_DATA")) + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Cancel Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Cancel Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "", "", false);
                         return true;
                     }
                     else
@@ -416,7 +416,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                         return false;
                     }
                 }
@@ -426,14 +426,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                    TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                    POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return false;
             }
         }
@@ -451,7 +451,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                     {
                         string message1 = "SECONDARY DATA CODE: " + LorroNia.Dictionary.GetDictionaryEntry(response, "SECONDARY_DATA") + Environment.NewLine +
                                     "SECONDARY DATA DESCRIPTION: " + VerifoneHelper.DecodeRebootDataCode(LorroNia.Dictionary.GetDictionaryEntry(response, "SECONDARY_DATA")) + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Reboot Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Reboot Information", MessageBoxButton.OK, MessageBoxImage.Information, "OK", "", "", "", false);
                         return true;
                     }
                     else
@@ -460,7 +460,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                     LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                        TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                        POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                         return false;
                     }
                 }
@@ -470,14 +470,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESULT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "RESPONSE_TEXT") + Environment.NewLine +
                                 LorroNia.Dictionary.GetDictionaryEntry(response, "TERMINATION_STATUS") + Environment.NewLine;
-                    TELBEVIO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
+                    POSSPRO_Notifications.Message.Show(this, message1, "Error", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", false);
                     return false;
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 return false;
             }
         }
@@ -515,7 +515,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -526,7 +526,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 if (save_btn.IsEnabled)
                 {
                     save_btn.IsEnabled = false;
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Save IP Address?", this, save_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Save IP Address?", this, save_btn))
                         return;
 
                     if (!FormIsValid(save_btn, false))
@@ -540,7 +540,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -558,7 +558,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     register_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Register Current POS with Verifone Terminal?", this, register_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Register Current POS with Verifone Terminal?", this, register_btn))
                         return;
 
                     if (!FormIsValid(register_btn, false))
@@ -608,7 +608,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -620,7 +620,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     unregister_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Unregister Current POS from Verifone Terminal?", this, unregister_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Unregister Current POS from Verifone Terminal?", this, unregister_btn))
                         return;
 
                     if (!FormIsValid(unregister_btn, true))
@@ -648,7 +648,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -660,7 +660,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     unregister_all_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Unregister All POS?", this, unregister_all_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Unregister All POS?", this, unregister_all_btn))
                         return;
 
                     if (!FormIsValid(unregister_all_btn, false))
@@ -686,7 +686,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -704,7 +704,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     reboot_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Reboot the Terminal?", this, reboot_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Reboot the Terminal?", this, reboot_btn))
                         return;
 
                     if (!FormIsValid(reboot_btn, false))
@@ -723,7 +723,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -739,7 +739,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     cancel_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Cancel Current Terminal Operation?", this, cancel_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Cancel Current Terminal Operation?", this, cancel_btn))
                         return;
 
                     if (!FormIsValid(cancel_btn, false))
@@ -756,7 +756,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -772,7 +772,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     close_session_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to close the current open payment session on the terminal?", this, close_session_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to close the current open payment session on the terminal?", this, close_session_btn))
                         return;
 
                     if (!FormIsValid(close_session_btn, false))
@@ -789,7 +789,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -805,7 +805,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     status_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to check terminal Status?", this, status_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to check terminal Status?", this, status_btn))
                         return;
 
                     if (!FormIsValid(status_btn, false))
@@ -822,7 +822,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -838,7 +838,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     daily_report_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to show report?", this, daily_report_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to show report?", this, daily_report_btn))
                         return;
 
                     if (!FormIsValid(daily_report_btn, false))
@@ -856,7 +856,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -872,7 +872,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     open_session_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to open a new payment session on the terminal?", this, open_session_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to open a new payment session on the terminal?", this, open_session_btn))
                         return;
 
                     if (!FormIsValid(open_session_btn, false))
@@ -889,7 +889,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -905,7 +905,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     set_time_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to sync time with the terminal?", this, set_time_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to sync time with the terminal?", this, set_time_btn))
                         return;
 
                     if (!FormIsValid(set_time_btn, false))
@@ -922,7 +922,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -938,7 +938,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     get_counter_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to get counter from the terminal?", this, get_counter_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to get counter from the terminal?", this, get_counter_btn))
                         return;
 
                     if (!FormIsValid(get_counter_btn, false))
@@ -955,7 +955,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -981,27 +981,27 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 if (capture_btn.IsEnabled)
                 {
                     capture_btn.IsEnabled = false;
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to Save IP Address?", this, capture_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to Save IP Address?", this, capture_btn))
                         return;
 
                     if (!FormIsValid(capture_btn, false))
                         return;
 
                     //Creating The Verifone Object
-                    TELBEVIO_Verifone.VerifoneRequests verifone = new VerifoneRequests(LorroNia.Session.GetVerifoneVariables(true));
+                    POSSPRO_Verifone.VerifoneRequests verifone = new VerifoneRequests(LorroNia.Session.GetVerifoneVariables(true));
 
                     //Sending Session Start Command
                     Dictionary<string, string> sessionStartResponse = verifone.SessionStart("6010010001234", LorroNia.Session.user_profile.user_id.ToString(), LorroNia.Session.current_shift.shiftNumber.ToString());
 
                     //Incrementing the Counter
-                    TELBEVIO_Models.SystemPreferences.IncrementVerifoneCounter();
+                    POSSPRO_Models.SystemPreferences.IncrementVerifoneCounter();
                     verifone.setCounter(LorroNia.Session.VerifoneCounter);
 
                     //Sending Amount Capture Command
                     Dictionary<string, string> amountCaptureResponse = verifone.CaptureAmount(amount, "");
 
                     //Incrementing the Counter
-                    TELBEVIO_Models.SystemPreferences.IncrementVerifoneCounter();
+                    POSSPRO_Models.SystemPreferences.IncrementVerifoneCounter();
                     verifone.setCounter(LorroNia.Session.VerifoneCounter);
 
                     //Sending Session Finish Command
@@ -1018,7 +1018,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -1034,7 +1034,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     last_trans_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to get last transaction from the terminal?", this, last_trans_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to get last transaction from the terminal?", this, last_trans_btn))
                         return;
 
                     if (!FormIsValid(last_trans_btn, false))
@@ -1052,7 +1052,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -1068,7 +1068,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     get_param_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to get parameters from the terminal?", this, get_param_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to get parameters from the terminal?", this, get_param_btn))
                         return;
 
                     if (!FormIsValid(get_param_btn, false))
@@ -1087,7 +1087,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -1103,7 +1103,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     set_param_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to set parameter?", this, set_param_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to set parameter?", this, set_param_btn))
                         return;
 
                     if (!FormIsValid(set_param_btn, false))
@@ -1122,7 +1122,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {
@@ -1133,11 +1133,11 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
         private void test_notification_Click(object sender, RoutedEventArgs e)
         {
             // Shows one toast of each type; the last one is a second information toast.
-            TELBEVIO_Notifications.Message.Notify("Information", "Information", TELBEVIO_Notifications.ToastNotificationType.information);
-            TELBEVIO_Notifications.Message.Notify("Success", "Success", TELBEVIO_Notifications.ToastNotificationType.success);
-            TELBEVIO_Notifications.Message.Notify("Warning", "Warning", TELBEVIO_Notifications.ToastNotificationType.warning);
-            TELBEVIO_Notifications.Message.Notify("Error", "Error", TELBEVIO_Notifications.ToastNotificationType.error);
-            TELBEVIO_Notifications.Message.Notify("Notification", "Notification", TELBEVIO_Notifications.ToastNotificationType.information);
+            POSSPRO_Notifications.Message.Notify("Information", "Information", POSSPRO_Notifications.ToastNotificationType.Information);
+            POSSPRO_Notifications.Message.Notify("Success", "Success", POSSPRO_Notifications.ToastNotificationType.Success);
+            POSSPRO_Notifications.Message.Notify("Warning", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
+            POSSPRO_Notifications.Message.Notify("Error", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
+            POSSPRO_Notifications.Message.Notify("Notification", "Notification", POSSPRO_Notifications.ToastNotificationType.Information);
         }
 
         private void password_txt_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
@@ -1160,21 +1160,21 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                         // enabled.
                         this.ShowPasswordField(false);
                         this.LoadFormData();
-                        TELBEVIO_Notifications.Message.Notify($"Verifone Settings Password Correct", "Form Enabled", TELBEVIO_Notifications.ToastNotificationType.success);
+                        POSSPRO_Notifications.Message.Notify($"Verifone Settings Password Correct", "Form Enabled", POSSPRO_Notifications.ToastNotificationType.Success);
                     }
                     else
                     {
                         // A wrong password clears the box so the next attempt starts empty, and
                         // the form stays locked.
                         password_txt.Password = "";
-                        TELBEVIO_Notifications.Message.Notify($"Verifone Settings Password Incorrect", "Wrong Password", TELBEVIO_Notifications.ToastNotificationType.error);
+                        POSSPRO_Notifications.Message.Notify($"Verifone Settings Password Incorrect", "Wrong Password", POSSPRO_Notifications.ToastNotificationType.Error);
                     }
                 }
             }
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
         }
 
@@ -1186,7 +1186,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
                 {
                     set_param_btn.IsEnabled = false;
 
-                    if (!TELBEVIO_Notifications.Message.UserValidatedAction("Are you sure you want to set parameter?", this, set_param_btn))
+                    if (!POSSPRO_Notifications.Message.UserValidatedAction("Are you sure you want to set parameter?", this, set_param_btn))
                         return;
 
                     if (!FormIsValid(set_param_btn, false))
@@ -1203,7 +1203,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Verifone
             catch (Exception ex)
             {
                 LorroNia.Log.LogError(ex);
-                TELBEVIO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
             finally
             {

@@ -6,10 +6,9 @@ using System.Windows.Controls;
 using LorroNia;
 using Microsoft.Reporting.WinForms;
 using EVBEVEL;
-using TELBEVIO_Notifications;
-using TELBEVIO_Models;
+using POSSPRO_Notifications;
+using POSSPRO_Models;
 using System.Threading.Tasks;
-using DrameTra.Forms.Transactions.Shifts.ViewCashOutDetails;
 
 namespace DrameTra.Forms.Transactions.CloseDay.ZReading
 {
@@ -50,7 +49,7 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
                 }
                 else
                 {
-                    TELBEVIO_Notifications.Message.Notify("Shifts Not Found", "Error", ToastNotificationType.Error);
+                    POSSPRO_Notifications.Message.Notify("Shifts Not Found", "Error", ToastNotificationType.Error);
                 }
 
 
@@ -90,7 +89,7 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
                 this.reading_rv.LocalReport.EnableExternalImages = true;
 
                 loader.SetDescription("Generating Items Data ...");
-                DataTable DT = DBConnect.GenerateDataTable(TELBEVIO_Models.ZReading.GetReportSQL(shifts, detailed));
+                DataTable DT = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportSQL(shifts, detailed));
 
                 // Each data source name must match a dataset name declared in both RDLC layouts.
                 ReportDataSource ds = new ReportDataSource("DS", DT);
@@ -98,13 +97,13 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
 
 
                 loader.SetDescription("Generating Payments Data ...");
-                DataTable DTPayments = DBConnect.GenerateDataTable(TELBEVIO_Models.ZReading.GetReportPaymentsSQL(shifts));
+                DataTable DTPayments = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportPaymentsSQL(shifts));
                 ReportDataSource dsPayments = new ReportDataSource("DSPayments", DTPayments);
                 reading_rv.LocalReport.DataSources.Add(dsPayments);
 
 
                 loader.SetDescription("Generating Cash Out Data ...");
-                DataTable DTCashOut = DBConnect.GenerateDataTable(TELBEVIO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Out"));
+                DataTable DTCashOut = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Out"));
                 ReportDataSource dsCashOut = new ReportDataSource("DSCashOut", DTCashOut);
                 reading_rv.LocalReport.DataSources.Add(dsCashOut);
                 // The report expects these flags as strings. "1" hides the cash-out section when
@@ -120,7 +119,7 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
                 }
 
                 loader.SetDescription("Generating Safe Drop Data ...");
-                DataTable DTCashDelivery = DBConnect.GenerateDataTable(TELBEVIO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Delivery"));
+                DataTable DTCashDelivery = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Delivery"));
                 ReportDataSource dsCashDelivery = new ReportDataSource("DSCashDelivery", DTCashDelivery);
                 reading_rv.LocalReport.DataSources.Add(dsCashDelivery);
                 string hide_cash_delivery = "0";

@@ -1,0 +1,318 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Globalization;
+using System.Reflection;
+using System.Windows;
+using LorroNia;
+using POSSPRO_Notifications;
+
+namespace POSSPRO_Models
+{
+    /// <summary>
+    /// Static data access for the clients table, which holds the ERP clients, the cash groups
+    /// (cashGrp "Yes") and the cash customers (client_id = their cash group). Its validation twin
+    /// is SolleRia.Clients. A client that is not found comes back as an empty Client (id 0).
+    /// </summary>
+    public static class Clients
+    {
+        public static string table_name = "clients";
+
+        /// <summary>
+        /// Copies the columns of the current row into the properties of the same name. NULLs and
+        /// columns with no such property are skipped.
+        /// </summary>
+        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
+        {
+            T record = new T();
+            for (int i = 0; i < reader.FieldCount; i++)
+            {
+                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
+                if (property == null || !property.CanWrite || reader.IsDBNull(i))
+                {
+                    continue;
+                }
+                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                object value = reader.GetValue(i);
+                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
+            }
+            return record;
+        }
+
+        public static Client LoadRecordByID(long id)
+        {
+            try
+            {
+                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
+                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM [" + table_name + "] WHERE id = @id", parameters))
+                {
+                    if (reader.Read())
+                    {
+                        return ReadRecord<Client>(reader);
+                    }
+                }
+                return new Client();
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return new Client();
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        /// <summary>
+        /// One column of a client as text ("" when not found). field must be a column name.
+        /// </summary>
+        public static string GetFieldbyID(string field, long id)
+        {
+            try
+            {
+                string result = "";
+                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
+                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT [" + field + "] FROM [" + table_name + "] WHERE id = @id", parameters))
+                {
+                    if (reader.Read())
+                    {
+                        result = reader[0].ToString();
+                    }
+                }
+                return result;
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return string.Empty;
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        /// <summary>
+        /// The code for a new cash customer: one more than the highest client code of the company.
+        /// </summary>
+        public static long GetNewCashCltCode(long company_id)
+        {
+            try
+            {
+                long code = 0;
+                var parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
+                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT COALESCE(MAX(code), 0) AS 'max_code' FROM [" + table_name + "] WHERE company_id = @company_id", parameters))
+                {
+                    if (reader.Read())
+                    {
+                        code = Convert.ToInt64(reader["max_code"]);
+                    }
+                }
+                return code + 1;
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return 0;
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        /// <summary>
+        /// The cash customers of the session company for the customer search box, sorted by name.
+        /// </summary>
+        public static List<ClientCombo> LoadClientsList()
+        {
+            List<ClientCombo> list = new List<ClientCombo>();
+            try
+            {
+                string sql = "SELECT id, code, name, phone1, phone2, email FROM [" + table_name + "] WHERE company_id = @company_id AND COALESCE(cashGrp, '') <> 'Yes' AND COALESCE(type, '') <> 'Cr' ORDER BY name";
+                var parameters = new Dictionary<string, string> { { "@company_id", Session.company.id.ToString() } };
+                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
+                {
+                    while (reader.Read())
+                    {
+                        ClientCombo client = ReadRecord<ClientCombo>(reader);
+                        client.name = client.name ?? "";
+                        list.Add(client);
+                    }
+                }
+                return list;
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return list;
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        public static Dictionary<string, long> DeleteRecord(long id)
+        {
+            try
+            {
+                return DBConnect.ExecuteQuery("DELETE FROM [" + table_name + "] WHERE id = @id", new Dictionary<string, string> { { "@id", id.ToString() } });
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        /// <summary>
+        /// Inserts every record with its own id in one transaction (the sync downloads keep the
+        /// server's ids). Both counts of the result are 0; an empty result marks an error.
+        /// </summary>
+        public static Dictionary<string, long> InsertBatch(List<Client> list)
+        {
+            try
+            {
+                if (list == null || list.Count <= 0)
+                {
+                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                }
+
+                PropertyInfo[] properties = typeof(Client).GetProperties();
+                string columns = "";
+                string values = "";
+                foreach (PropertyInfo property in properties)
+                {
+                    columns += "[" + property.Name + "], ";
+                    values += "@" + property.Name + ", ";
+                }
+                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
+
+                DBConnect.OpenDBConnection();
+                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
+                {
+                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
+                    DBConnect.sql_cmd.CommandText = sql;
+                    foreach (Client record in list)
+                    {
+                        DBConnect.sql_cmd.Parameters.Clear();
+                        foreach (PropertyInfo property in properties)
+                        {
+                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
+                        }
+                        DBConnect.sql_cmd.ExecuteNonQuery();
+                    }
+                    transaction.Commit();
+                }
+                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return new Dictionary<string, long>();
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        /// <summary>
+        /// As InsertBatch, but a client whose id already exists is replaced as a whole.
+        /// </summary>
+        public static Dictionary<string, long> ReplaceIntoBatch(List<Client> list)
+        {
+            try
+            {
+                if (list == null || list.Count <= 0)
+                {
+                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                }
+
+                PropertyInfo[] properties = typeof(Client).GetProperties();
+                string columns = "";
+                string values = "";
+                foreach (PropertyInfo property in properties)
+                {
+                    columns += "[" + property.Name + "], ";
+                    values += "@" + property.Name + ", ";
+                }
+                string sql = "REPLACE INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
+
+                DBConnect.OpenDBConnection();
+                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
+                {
+                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
+                    DBConnect.sql_cmd.CommandText = sql;
+                    foreach (Client record in list)
+                    {
+                        DBConnect.sql_cmd.Parameters.Clear();
+                        foreach (PropertyInfo property in properties)
+                        {
+                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
+                        }
+                        DBConnect.sql_cmd.ExecuteNonQuery();
+                    }
+                    transaction.Commit();
+                }
+                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+                Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
+                return new Dictionary<string, long>();
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
+            }
+        }
+
+        /// <summary>
+        /// Returns SQL only: the cash groups of the company (id, name), sorted by name.
+        /// </summary>
+        public static string GetCashGroupsComboSQL(long company_id)
+        {
+            return "SELECT id, name FROM [" + table_name + "] WHERE company_id = " + company_id.ToString() + " AND cashGrp = 'Yes' ORDER BY name";
+        }
+
+        /// <summary>
+        /// Returns SQL only: the cash customers of one cash group (id, name), sorted by name.
+        /// </summary>
+        public static string GetCashClientsRelatedToGroupComboSQL(long cash_group_id)
+        {
+            return "SELECT id, name FROM [" + table_name + "] WHERE client_id = " + cash_group_id.ToString() + " AND COALESCE(cashGrp, '') <> 'Yes' ORDER BY name";
+        }
+
+        /// <summary>
+        /// Returns SQL only: the cash customers of the session company as ID, Code, Name, Mobile,
+        /// Phone, Email, those whose code, name, phones or email contain the search text.
+        /// </summary>
+        public static string GetDataGridSQL(string searchKey)
+        {
+            string sql = "SELECT id AS 'ID', code AS 'Code', name AS 'Name', phone1 AS 'Mobile', phone2 AS 'Phone', email AS 'Email' FROM [" + table_name + "] " +
+                "WHERE company_id = " + Session.company.id.ToString() + " AND COALESCE(cashGrp, '') <> 'Yes' AND COALESCE(type, '') <> 'Cr' ";
+
+            if (!string.IsNullOrEmpty(searchKey))
+            {
+                string key = searchKey.Replace("'", "''");
+                sql += "AND (CAST(code AS TEXT) LIKE '%" + key + "%' OR name LIKE '%" + key + "%' OR phone1 LIKE '%" + key + "%' OR phone2 LIKE '%" + key + "%' OR email LIKE '%" + key + "%') ";
+            }
+
+            return sql + "ORDER BY name";
+        }
+    }
+}
