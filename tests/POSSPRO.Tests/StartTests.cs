@@ -1,4 +1,6 @@
 using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using LorroNia;
 using Xunit;
 
@@ -49,6 +51,33 @@ namespace POSSPRO.Tests
             // The damaged file was replaced by a new one with a new installation id.
             Assert.Equal("Valid", Activation.GenerateOrValidateSysIdFile());
             Assert.NotEqual(installationId, Session.InstallationId);
+        }
+    
+        [Fact]
+        public void FirstStartOfTheDayKeepsOneBackupOfTheDatabase()
+        {
+            foreach (string old in Directory.GetFiles(FilesAndFolders.GetBackupsFolderPath()))
+            {
+                File.Delete(old);
+            }
+
+            FilesAndFolders.DailyBackupDBOnFirstLogin();
+            DBConnect.ExecuteQuery("UPDATE pos_system_preferences SET preferenceValue = 'changed later' WHERE preferenceDescription = 'BarcodeScannerID'");
+            FilesAndFolders.DailyBackupDBOnFirstLogin();
+
+            string backup = Directory.GetFiles(FilesAndFolders.GetBackupsFolderPath()).Single();
+            string copy = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            using (ZipArchive archive = ZipFile.OpenRead(backup))
+            {
+                archive.GetEntry("POSSPRO.db").ExtractToFile(copy);
+            }
+            using (var connection = new System.Data.SQLite.SQLiteConnection("Data Source=" + copy + ";Pooling=False;"))
+            {
+                connection.Open();
+                var command = connection.CreateCommand();
+                command.CommandText = "SELECT preferenceValue FROM pos_system_preferences WHERE preferenceDescription = 'BarcodeScannerID'";
+                Assert.Equal("", command.ExecuteScalar());
+            }
         }
     }
 }
