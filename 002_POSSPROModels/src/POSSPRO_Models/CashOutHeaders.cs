@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -17,40 +16,11 @@ namespace POSSPRO_Models
     {
         public static string table_name = "scm_cashouts";
 
-        /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         public static CashOutHeader LoadRecordByID(long id)
         {
             try
             {
-                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM [" + table_name + "] WHERE id = @id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord<CashOutHeader>(reader);
-                    }
-                }
-                return new CashOutHeader();
+                return Records.LoadRecordByID<CashOutHeader>(table_name, id);
             }
             catch (Exception ex)
             {
@@ -71,28 +41,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string columns = "";
-                string values = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(CashOutHeader).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", affectedRows > 0 ? DBConnect.sql_con.LastInsertRowId : 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.InsertRecord(table_name, record);
             }
             catch (Exception ex)
             {
@@ -114,7 +63,6 @@ namespace POSSPRO_Models
         {
             try
             {
-                long maxNumber = 0;
                 string sql = "SELECT COALESCE(MAX(mvtNumber), 0) AS 'max_number' FROM [" + table_name + "] WHERE company_id = @company_id AND warehouse_id = @pos_id AND registerNumber = @register_number AND cashoutType = @type";
                 var parameters = new Dictionary<string, string>
                 {
@@ -123,14 +71,7 @@ namespace POSSPRO_Models
                     { "@register_number", register_number.ToString() },
                     { "@type", type }
                 };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    if (reader.Read())
-                    {
-                        maxNumber = Convert.ToInt64(reader["max_number"]);
-                    }
-                }
-                return maxNumber;
+                return Convert.ToInt64(Records.LoadValue(sql, parameters));
             }
             catch (Exception ex)
             {
@@ -152,7 +93,6 @@ namespace POSSPRO_Models
         {
             try
             {
-                double total = 0;
                 string sql = "SELECT COALESCE(SUM(d.amountLC), 0) AS 'total' FROM [" + table_name + "] AS c INNER JOIN scm_cashout_details AS d ON d.cashout_id = c.id " +
                     "WHERE c.shift_id = @shift_id AND c.company_id = @company_id AND c.registerNumber = @register_number";
                 var parameters = new Dictionary<string, string>
@@ -161,14 +101,7 @@ namespace POSSPRO_Models
                     { "@company_id", company_id.ToString() },
                     { "@register_number", register_number.ToString() }
                 };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    if (reader.Read())
-                    {
-                        total = Convert.ToDouble(reader["total"]);
-                    }
-                }
-                return total;
+                return Convert.ToDouble(Records.LoadValue(sql, parameters));
             }
             catch (Exception ex)
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -18,40 +17,11 @@ namespace POSSPRO_Models
     {
         public static string table_name = "clients";
 
-        /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         public static Client LoadRecordByID(long id)
         {
             try
             {
-                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM [" + table_name + "] WHERE id = @id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord<Client>(reader);
-                    }
-                }
-                return new Client();
+                return Records.LoadRecordByID<Client>(table_name, id);
             }
             catch (Exception ex)
             {
@@ -72,16 +42,9 @@ namespace POSSPRO_Models
         {
             try
             {
-                string result = "";
                 var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT [" + field + "] FROM [" + table_name + "] WHERE id = @id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        result = reader[0].ToString();
-                    }
-                }
-                return result;
+                object value = Records.LoadValue("SELECT [" + field + "] FROM [" + table_name + "] WHERE id = @id", parameters);
+                return value == null ? "" : value.ToString();
             }
             catch (Exception ex)
             {
@@ -102,16 +65,8 @@ namespace POSSPRO_Models
         {
             try
             {
-                long code = 0;
                 var parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT COALESCE(MAX(code), 0) AS 'max_code' FROM [" + table_name + "] WHERE company_id = @company_id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        code = Convert.ToInt64(reader["max_code"]);
-                    }
-                }
-                return code + 1;
+                return Convert.ToInt64(Records.LoadValue("SELECT COALESCE(MAX(code), 0) AS 'max_code' FROM [" + table_name + "] WHERE company_id = @company_id", parameters)) + 1;
             }
             catch (Exception ex)
             {
@@ -139,7 +94,7 @@ namespace POSSPRO_Models
                 {
                     while (reader.Read())
                     {
-                        ClientCombo client = ReadRecord<ClientCombo>(reader);
+                        ClientCombo client = Records.ReadRecord<ClientCombo>(reader);
                         client.name = client.name ?? "";
                         list.Add(client);
                     }
@@ -184,38 +139,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                PropertyInfo[] properties = typeof(Client).GetProperties();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in properties)
-                {
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (Client record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list);
             }
             catch (Exception ex)
             {
@@ -236,38 +160,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                PropertyInfo[] properties = typeof(Client).GetProperties();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in properties)
-                {
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "REPLACE INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (Client record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list, replace: true);
             }
             catch (Exception ex)
             {

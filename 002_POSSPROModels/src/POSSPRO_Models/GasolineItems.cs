@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -17,40 +16,11 @@ namespace POSSPRO_Models
     {
         public static string table_name = "gasoline_items";
 
-        /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         public static GasolineItem LoadRecordById(long id)
         {
             try
             {
-                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM [" + table_name + "] WHERE id = @id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord<GasolineItem>(reader);
-                    }
-                }
-                return new GasolineItem();
+                return Records.LoadRecordByID<GasolineItem>(table_name, id);
             }
             catch (Exception ex)
             {
@@ -72,20 +42,12 @@ namespace POSSPRO_Models
         {
             try
             {
-                long id = 0;
                 var parameters = new Dictionary<string, string>
                 {
                     { "@company_id", company_id.ToString() },
                     { "@value", value }
                 };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT id FROM [" + table_name + "] WHERE company_id = @company_id AND [" + field + "] = @value LIMIT 1", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        id = Convert.ToInt64(reader["id"]);
-                    }
-                }
-                return id;
+                return Convert.ToInt64(Records.LoadValue("SELECT id FROM [" + table_name + "] WHERE company_id = @company_id AND [" + field + "] = @value LIMIT 1", parameters));
             }
             catch (Exception ex)
             {
@@ -134,16 +96,8 @@ namespace POSSPRO_Models
         {
             try
             {
-                long count = 0;
                 var parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT COUNT(id) AS 'count' FROM [" + table_name + "] WHERE company_id = @company_id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        count = Convert.ToInt64(reader["count"]);
-                    }
-                }
-                return count;
+                return Convert.ToInt64(Records.LoadValue("SELECT COUNT(id) AS 'count' FROM [" + table_name + "] WHERE company_id = @company_id", parameters));
             }
             catch (Exception ex)
             {
@@ -162,19 +116,11 @@ namespace POSSPRO_Models
         /// </summary>
         public static List<Item> LoadAllGasolineItems(long company_id)
         {
-            List<Item> list = new List<Item>();
             try
             {
                 string sql = "SELECT items.* FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = @company_id ORDER BY items.name";
                 var parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    while (reader.Read())
-                    {
-                        list.Add(ReadRecord<Item>(reader));
-                    }
-                }
-                return list;
+                return Records.LoadList<Item>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -195,28 +141,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string columns = "";
-                string values = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(GasolineItem).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", affectedRows > 0 ? DBConnect.sql_con.LastInsertRowId : 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.InsertRecord(table_name, record);
             }
             catch (Exception ex)
             {
@@ -237,27 +162,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string assignments = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(GasolineItem).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    assignments += "[" + property.Name + "] = @" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-                parameters.Add(new SQLiteParameter("@id", id));
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "UPDATE [" + table_name + "] SET " + assignments.TrimEnd(' ', ',') + " WHERE id = @id";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.UpdateRecord(table_name, id, record);
             }
             catch (Exception ex)
             {

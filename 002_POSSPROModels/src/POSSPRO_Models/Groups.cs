@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -30,20 +29,12 @@ namespace POSSPRO_Models
         {
             try
             {
-                long id = 0;
                 var parameters = new Dictionary<string, string>
                 {
                     { "@name", groupName },
                     { "@company_id", Session.company.id.ToString() }
                 };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT id FROM [" + table_name + "] WHERE name = @name AND company_id = @company_id LIMIT 1", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        id = Convert.ToInt64(reader["id"]);
-                    }
-                }
-                return id;
+                return Convert.ToInt64(Records.LoadValue("SELECT id FROM [" + table_name + "] WHERE name = @name AND company_id = @company_id LIMIT 1", parameters));
             }
             catch (Exception ex)
             {
@@ -65,38 +56,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                PropertyInfo[] properties = typeof(Group).GetProperties();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in properties)
-                {
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (Group record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list);
             }
             catch (Exception ex)
             {

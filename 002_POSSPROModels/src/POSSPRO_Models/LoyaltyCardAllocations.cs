@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -18,39 +17,11 @@ namespace POSSPRO_Models
     {
         public static string table_name = "loyalty_card_allocations";
 
-        /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         private static LoyaltyCardAllocation LoadFirst(string sql, Dictionary<string, string> parameters)
         {
             try
             {
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord<LoyaltyCardAllocation>(reader);
-                    }
-                }
-                return new LoyaltyCardAllocation();
+                return Records.LoadFirst<LoyaltyCardAllocation>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -149,28 +120,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string columns = "";
-                string values = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(LoyaltyCardAllocation).GetProperties())
-                {
-                    if (skipId && property.Name == "id")
-                    {
-                        continue;
-                    }
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", affectedRows > 0 ? DBConnect.sql_con.LastInsertRowId : 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.InsertRecord(table_name, record, skipId);
             }
             catch (Exception ex)
             {
@@ -192,38 +142,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                PropertyInfo[] properties = typeof(LoyaltyCardAllocation).GetProperties();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in properties)
-                {
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (LoyaltyCardAllocation record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list);
             }
             catch (Exception ex)
             {

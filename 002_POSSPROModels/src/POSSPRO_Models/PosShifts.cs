@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -22,27 +21,6 @@ namespace POSSPRO_Models
 
         private const string register_filter = "company_id = @company_id AND warehouse_id = @pos_id AND registerNumber = @register_number ";
 
-        /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         private static Dictionary<string, string> RegisterParameters(long company_id, long pos_id, long register_number)
         {
             return new Dictionary<string, string>
@@ -53,38 +31,11 @@ namespace POSSPRO_Models
             };
         }
 
-        private static List<PosShift> LoadList(string sql, Dictionary<string, string> parameters)
-        {
-            List<PosShift> list = new List<PosShift>();
-            using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-            {
-                while (reader.Read())
-                {
-                    list.Add(ReadRecord<PosShift>(reader));
-                }
-            }
-            return list;
-        }
-
-        private static PosShift LoadFirst(string sql, Dictionary<string, string> parameters)
-        {
-            List<PosShift> list = LoadList(sql, parameters);
-            return list.Count > 0 ? list[0] : new PosShift();
-        }
-
         public static PosShift LoadRecordByID(long id)
         {
             try
             {
-                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM [" + table_name + "] WHERE id = @id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord<PosShift>(reader);
-                    }
-                }
-                return new PosShift();
+                return Records.LoadRecordByID<PosShift>(table_name, id);
             }
             catch (Exception ex)
             {
@@ -106,7 +57,7 @@ namespace POSSPRO_Models
             try
             {
                 string sql = "SELECT * FROM [" + table_name + "] WHERE " + register_filter + "AND COALESCE(closedOnDate, '') = '' ORDER BY id DESC LIMIT 1";
-                return LoadFirst(sql, RegisterParameters(company_id, pos_id, register_number));
+                return Records.LoadFirst<PosShift>(sql, RegisterParameters(company_id, pos_id, register_number));
             }
             catch (Exception ex)
             {
@@ -129,7 +80,7 @@ namespace POSSPRO_Models
             try
             {
                 string sql = "SELECT * FROM [" + table_name + "] WHERE " + register_filter + "AND COALESCE(dayClosedOnDate, '') = '' ORDER BY openedOnDate, openedOnTime, id LIMIT 1";
-                return LoadFirst(sql, RegisterParameters(company_id, pos_id, register_number));
+                return Records.LoadFirst<PosShift>(sql, RegisterParameters(company_id, pos_id, register_number));
             }
             catch (Exception ex)
             {
@@ -151,7 +102,7 @@ namespace POSSPRO_Models
             try
             {
                 string sql = "SELECT * FROM [" + table_name + "] WHERE " + register_filter + "AND COALESCE(dayClosedOnDate, '') = '' ORDER BY id";
-                return LoadList(sql, RegisterParameters(company_id, pos_id, register_number));
+                return Records.LoadList<PosShift>(sql, RegisterParameters(company_id, pos_id, register_number));
             }
             catch (Exception ex)
             {
@@ -180,7 +131,7 @@ namespace POSSPRO_Models
                 parameters.Add("@dayOpenedOnTime", dayOpenedOnTime ?? "");
                 parameters.Add("@dayClosedOnDate", dayClosedOnDate ?? "");
                 parameters.Add("@dayClosedOnTime", dayClosedOnTime ?? "");
-                return LoadList(sql, parameters);
+                return Records.LoadList<PosShift>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -207,7 +158,7 @@ namespace POSSPRO_Models
                 var parameters = RegisterParameters(company_id, pos_id, register_number);
                 parameters.Add("@fromDate", fromDate);
                 parameters.Add("@toDate", toDate);
-                return LoadList(sql, parameters);
+                return Records.LoadList<PosShift>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -229,16 +180,8 @@ namespace POSSPRO_Models
         {
             try
             {
-                double shiftNumber = 0;
                 string sql = "SELECT COALESCE(MAX(shiftNumber), 0) AS 'max_number' FROM [" + table_name + "] WHERE " + register_filter + "AND COALESCE(dayClosedOnDate, '') = ''";
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, RegisterParameters(Session.company.id, Session.settings.pos_id, Session.settings.register_number)))
-                {
-                    if (reader.Read())
-                    {
-                        shiftNumber = Convert.ToDouble(reader["max_number"]);
-                    }
-                }
-                return shiftNumber + 1;
+                return Convert.ToDouble(Records.LoadValue(sql, RegisterParameters(Session.company.id, Session.settings.pos_id, Session.settings.register_number))) + 1;
             }
             catch (Exception ex)
             {
@@ -259,17 +202,9 @@ namespace POSSPRO_Models
         {
             try
             {
-                long previousId = 0;
                 string sql = "SELECT COALESCE(MAX(p.id), 0) AS 'previous_id' FROM [" + table_name + "] AS p INNER JOIN [" + table_name + "] AS s ON s.id = @shift_id " +
                     "WHERE p.id < s.id AND p.company_id = s.company_id AND p.warehouse_id = s.warehouse_id AND p.registerNumber = s.registerNumber";
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, new Dictionary<string, string> { { "@shift_id", shift_id.ToString() } }))
-                {
-                    if (reader.Read())
-                    {
-                        previousId = Convert.ToInt64(reader["previous_id"]);
-                    }
-                }
-                return previousId;
+                return Convert.ToInt64(Records.LoadValue(sql, new Dictionary<string, string> { { "@shift_id", shift_id.ToString() } }));
             }
             catch (Exception ex)
             {
@@ -290,28 +225,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string columns = "";
-                string values = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(PosShift).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", affectedRows > 0 ? DBConnect.sql_con.LastInsertRowId : 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.InsertRecord(table_name, record);
             }
             catch (Exception ex)
             {
@@ -334,27 +248,7 @@ namespace POSSPRO_Models
             try
             {
                 record.toSync = "1";
-                string assignments = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(PosShift).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    assignments += "[" + property.Name + "] = @" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-                parameters.Add(new SQLiteParameter("@id", id));
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "UPDATE [" + table_name + "] SET " + assignments.TrimEnd(' ', ',') + " WHERE id = @id";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.UpdateRecord(table_name, id, record);
             }
             catch (Exception ex)
             {

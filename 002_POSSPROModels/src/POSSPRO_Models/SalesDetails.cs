@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -39,43 +38,14 @@ namespace POSSPRO_Models
         public static List<string> fieldsNotInTable = new List<string>() { "mmiRuleCode", "requiredQty", "mixAndMatchPrice", "sub_group_id" };
 
         /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
-        /// <summary>
         /// How many sold lines carry this gift card number.
         /// </summary>
         public static long CountRecordsByGiftCardNumber(string giftCardNumber)
         {
             try
             {
-                long count = 0;
                 var parameters = new Dictionary<string, string> { { "@giftCardNumber", giftCardNumber ?? "" } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT COUNT(id) AS 'count' FROM [" + table_name + "] WHERE giftCardNumber = @giftCardNumber", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        count = Convert.ToInt64(reader["count"]);
-                    }
-                }
-                return count;
+                return Convert.ToInt64(Records.LoadValue("SELECT COUNT(id) AS 'count' FROM [" + table_name + "] WHERE giftCardNumber = @giftCardNumber", parameters));
             }
             catch (Exception ex)
             {
@@ -111,6 +81,20 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
+        /// The value stored for a column: NULL for a zero in numeric_fields_allowed_null and for a
+        /// blank in string_fields_allowed_null, otherwise the value itself.
+        /// </summary>
+        private static object NullIfAllowed(string name, object value)
+        {
+            if ((numeric_fields_allowed_null.Contains(name) && Convert.ToDouble(value ?? 0) == 0)
+                || (string_fields_allowed_null.Contains(name) && string.IsNullOrWhiteSpace((string)value)))
+            {
+                return null;
+            }
+            return value;
+        }
+
+        /// <summary>
         /// Inserts the lines in one transaction; with skipInsertingId the ids are assigned by
         /// SQLite. Both counts of the result are 0; an empty result marks an error.
         /// </summary>
@@ -118,49 +102,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                List<PropertyInfo> properties = new List<PropertyInfo>();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in typeof(SalesDetail).GetProperties())
-                {
-                    if ((skipInsertingId && property.Name == "id") || fieldsNotInTable.Contains(property.Name))
-                    {
-                        continue;
-                    }
-                    properties.Add(property);
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (SalesDetail record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            object value = property.GetValue(record);
-                            if ((numeric_fields_allowed_null.Contains(property.Name) && Convert.ToDouble(value ?? 0) == 0)
-                                || (string_fields_allowed_null.Contains(property.Name) && string.IsNullOrWhiteSpace((string)value)))
-                            {
-                                value = null;
-                            }
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, value ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list, skipId: skipInsertingId, skip: fieldsNotInTable, toColumnValue: NullIfAllowed);
             }
             catch (Exception ex)
             {
@@ -180,7 +122,6 @@ namespace POSSPRO_Models
         /// </summary>
         public static List<SalesDetail> LoadDetailsByHeaderID(long header_id)
         {
-            List<SalesDetail> list = new List<SalesDetail>();
             try
             {
                 string sql = "SELECT mmi.mmiRuleCode, mmi.requiredQty, mmi.mixAndMatchPrice, items.sub_group_id, [" + table_name + "].* FROM [" + table_name + "] " +
@@ -192,14 +133,7 @@ namespace POSSPRO_Models
                     { "@header_id", header_id.ToString() },
                     { "@currentDate", ToDBDateTime.FormatDateAsString(DateTime.Now) }
                 };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    while (reader.Read())
-                    {
-                        list.Add(ReadRecord<SalesDetail>(reader));
-                    }
-                }
-                return list;
+                return Records.LoadList<SalesDetail>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -228,7 +162,7 @@ namespace POSSPRO_Models
                 {
                     while (reader.Read())
                     {
-                        SalesDetail detail = ReadRecord<SalesDetail>(reader);
+                        SalesDetail detail = Records.ReadRecord<SalesDetail>(reader);
                         detail.qty = -1 * detail.qty;
                         details.Add(detail.id, detail);
                     }
@@ -261,10 +195,7 @@ namespace POSSPRO_Models
         /// </summary>
         private static Item LoadItem(long item_id)
         {
-            using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM items WHERE id = @id", new Dictionary<string, string> { { "@id", item_id.ToString() } }))
-            {
-                return reader.Read() ? ReadRecord<Item>(reader) : new Item();
-            }
+            return Records.LoadRecordByID<Item>("items", item_id);
         }
 
         /// <summary>
@@ -274,7 +205,6 @@ namespace POSSPRO_Models
         /// </summary>
         public static List<PrinterSetup> GetSnackSalesDistinctPrinters(long header_id, bool modifiedItemsOnly)
         {
-            List<PrinterSetup> list = new List<PrinterSetup>();
             try
             {
                 string sql = "SELECT DISTINCT p.id, p.printerName, p.printerType, p.description, p.enabled FROM [" + table_name + "] AS d " +
@@ -282,14 +212,7 @@ namespace POSSPRO_Models
                     "INNER JOIN printer_setup AS p ON p.id = ci.printer_setup_id " +
                     "WHERE d.header_id = @header_id AND d.mainLineNbr IS NOT NULL AND d.mainLineNbr <> 0" +
                     (modifiedItemsOnly ? " AND d.hasChanges = 1" : "") + " ORDER BY p.id";
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, new Dictionary<string, string> { { "@header_id", header_id.ToString() } }))
-                {
-                    while (reader.Read())
-                    {
-                        list.Add(ReadRecord<PrinterSetup>(reader));
-                    }
-                }
-                return list;
+                return Records.LoadList<PrinterSetup>(sql, new Dictionary<string, string> { { "@header_id", header_id.ToString() } });
             }
             catch (Exception ex)
             {

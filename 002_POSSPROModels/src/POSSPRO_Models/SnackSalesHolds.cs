@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -18,40 +17,11 @@ namespace POSSPRO_Models
     {
         public static string table_name = "snack_sales_hold";
 
-        /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         public static SnackSalesHold LoadRecordById(long id)
         {
             try
             {
-                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT * FROM [" + table_name + "] WHERE id = @id", parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord<SnackSalesHold>(reader);
-                    }
-                }
-                return new SnackSalesHold();
+                return Records.LoadRecordByID<SnackSalesHold>(table_name, id);
             }
             catch (Exception ex)
             {
@@ -72,28 +42,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string columns = "";
-                string values = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(SnackSalesHold).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", affectedRows > 0 ? DBConnect.sql_con.LastInsertRowId : 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.InsertRecord(table_name, record);
             }
             catch (Exception ex)
             {
@@ -114,27 +63,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string assignments = "";
-                var parameters = new List<SQLiteParameter>();
-                foreach (PropertyInfo property in typeof(SnackSalesHold).GetProperties())
-                {
-                    if (property.Name == "id")
-                    {
-                        continue;
-                    }
-                    assignments += "[" + property.Name + "] = @" + property.Name + ", ";
-                    parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                }
-                parameters.Add(new SQLiteParameter("@id", record.id));
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    DBConnect.sql_cmd.CommandText = "UPDATE [" + table_name + "] SET " + assignments.TrimEnd(' ', ',') + " WHERE id = @id";
-                    DBConnect.sql_cmd.Parameters.AddRange(parameters.ToArray());
-                    long affectedRows = DBConnect.sql_cmd.ExecuteNonQuery();
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", affectedRows } };
-                }
+                return Records.UpdateRecord(table_name, record.id, record);
             }
             catch (Exception ex)
             {

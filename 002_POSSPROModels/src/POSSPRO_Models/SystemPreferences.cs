@@ -19,27 +19,6 @@ namespace POSSPRO_Models
     {
         public static string table_name = "pos_system_preferences";
 
-        /// <summary>
-        /// Copies the columns of the current row into the SystemPreference properties of the same
-        /// name. NULLs and columns with no such property are skipped.
-        /// </summary>
-        private static SystemPreference ReadRecord(SQLiteDataReader reader)
-        {
-            SystemPreference record = new SystemPreference();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(SystemPreference).GetProperty(reader.GetName(i));
-                if (property == null || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
         public static SystemPreference LoadRecordByDescription(string description)
         {
             try
@@ -47,14 +26,7 @@ namespace POSSPRO_Models
                 string sql = "SELECT * FROM [" + table_name + "] WHERE preferenceDescription = @description LIMIT 1";
                 var parameters = new Dictionary<string, string> { { "@description", description } };
 
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord(reader);
-                    }
-                }
-                return new SystemPreference();
+                return Records.LoadFirst<SystemPreference>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -98,7 +70,7 @@ namespace POSSPRO_Models
                 {
                     while (reader.Read())
                     {
-                        SystemPreference record = ReadRecord(reader);
+                        SystemPreference record = Records.ReadRecord<SystemPreference>(reader);
                         result[record.preferenceDescription] = record;
                     }
                 }
@@ -120,17 +92,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string sql = "SELECT * FROM [" + table_name + "] WHERE id = @id";
-                var parameters = new Dictionary<string, string> { { "@id", id.ToString() } };
-
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    if (reader.Read())
-                    {
-                        return ReadRecord(reader);
-                    }
-                }
-                return new SystemPreference();
+                return Records.LoadRecordByID<SystemPreference>(table_name, id);
             }
             catch (Exception ex)
             {

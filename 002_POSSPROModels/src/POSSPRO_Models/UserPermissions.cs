@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
-using System.Globalization;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -19,27 +17,6 @@ namespace POSSPRO_Models
         public static string table_name = "user_permissions";
 
         /// <summary>
-        /// Copies the columns of the current row into the properties of the same name. NULLs and
-        /// columns with no such property are skipped.
-        /// </summary>
-        private static T ReadRecord<T>(SQLiteDataReader reader) where T : new()
-        {
-            T record = new T();
-            for (int i = 0; i < reader.FieldCount; i++)
-            {
-                PropertyInfo property = typeof(T).GetProperty(reader.GetName(i));
-                if (property == null || !property.CanWrite || reader.IsDBNull(i))
-                {
-                    continue;
-                }
-                Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                object value = reader.GetValue(i);
-                property.SetValue(record, type.IsInstanceOfType(value) ? value : Convert.ChangeType(value, type, CultureInfo.InvariantCulture));
-            }
-            return record;
-        }
-
-        /// <summary>
         /// The permissions of the logged-in user in the current company for the given actions.
         /// actions is one action or a comma separated list ("sales, pos_manager, order").
         /// user_id 0 means the logged-in user; another id loads that user's permissions (a manager
@@ -52,7 +29,6 @@ namespace POSSPRO_Models
 
         public static List<UserPermission> LoadRecordsByUserIdandAction(long user_id, long company_id, string actions)
         {
-            List<UserPermission> list = new List<UserPermission>();
             try
             {
                 var parameters = new Dictionary<string, string>
@@ -72,18 +48,11 @@ namespace POSSPRO_Models
                 }
                 if (names.Count == 0)
                 {
-                    return list;
+                    return new List<UserPermission>();
                 }
 
                 string sql = "SELECT * FROM [" + table_name + "] WHERE user_id = @user_id AND company_id = @company_id AND action IN (" + string.Join(", ", names) + ")";
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString(sql, parameters))
-                {
-                    while (reader.Read())
-                    {
-                        list.Add(ReadRecord<UserPermission>(reader));
-                    }
-                }
-                return list;
+                return Records.LoadList<UserPermission>(sql, parameters);
             }
             catch (Exception ex)
             {
@@ -105,38 +74,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                PropertyInfo[] properties = typeof(UserPermission).GetProperties();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in properties)
-                {
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (UserPermission record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list);
             }
             catch (Exception ex)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.SQLite;
 using System.Reflection;
 using System.Windows;
 using LorroNia;
@@ -20,15 +19,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                long count = 0;
-                using (SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT COUNT(id) AS 'count' FROM [" + table_name + "]"))
-                {
-                    if (reader.Read())
-                    {
-                        count = Convert.ToInt64(reader["count"]);
-                    }
-                }
-                return count;
+                return Convert.ToInt64(Records.LoadValue("SELECT COUNT(id) AS 'count' FROM [" + table_name + "]"));
             }
             catch (Exception ex)
             {
@@ -68,38 +59,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                if (list == null || list.Count <= 0)
-                {
-                    return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
-                }
-
-                PropertyInfo[] properties = typeof(User).GetProperties();
-                string columns = "";
-                string values = "";
-                foreach (PropertyInfo property in properties)
-                {
-                    columns += "[" + property.Name + "], ";
-                    values += "@" + property.Name + ", ";
-                }
-                string sql = "INSERT INTO [" + table_name + "] (" + columns.TrimEnd(' ', ',') + ") VALUES (" + values.TrimEnd(' ', ',') + ")";
-
-                DBConnect.OpenDBConnection();
-                using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
-                {
-                    SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
-                    DBConnect.sql_cmd.CommandText = sql;
-                    foreach (User record in list)
-                    {
-                        DBConnect.sql_cmd.Parameters.Clear();
-                        foreach (PropertyInfo property in properties)
-                        {
-                            DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name, property.GetValue(record) ?? DBNull.Value));
-                        }
-                        DBConnect.sql_cmd.ExecuteNonQuery();
-                    }
-                    transaction.Commit();
-                }
-                return new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
+                return Records.InsertBatch(table_name, list);
             }
             catch (Exception ex)
             {

@@ -174,7 +174,8 @@ namespace DrameTra.Forms
                     Message.Notify("Sync with Server was Paused!", "Warning", ToastNotificationType.Warning);
                     return;
                 }
-                Task.Run(() => Sync_data());
+                // The sync starts once the progress window has opened and listens for its steps.
+                Dispatcher.BeginInvoke(new Action(() => Task.Run(() => Sync_data())), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
                 UILoader.OpenSyncNowLoader(this);
                 RefreshCompanyandUserandShiftDisplay();
             }
