@@ -1,0 +1,40 @@
+using LorroNia;
+using Xunit;
+
+namespace POSSPRO.Tests
+{
+    /// <summary>
+    /// How windows hand values to each other, and the input rules every form's validation uses.
+    /// </summary>
+    public class SessionTests
+    {
+        [Fact]
+        public void FlashValuesAreReadOnceSessionValuesStay()
+        {
+            Session.SetFlashVariable("scaleCancel", "true");
+            Session.SetFlashObject("selectedShift", new POSSPRO_Models.PosShift { id = 7 });
+            Session.SetSessionVariable("UserLoggedOut", "yes");
+
+            Assert.Equal("true", Session.GetFlashVariable("scaleCancel"));
+            Assert.Equal("", Session.GetFlashVariable("scaleCancel"));
+            Assert.Equal(7L, ((POSSPRO_Models.PosShift)Session.GetFlashObject("selectedShift")).id);
+            Assert.Null(Session.GetFlashObject("selectedShift"));
+            Assert.Equal("yes", Session.GetSessionVariable("UserLoggedOut"));
+            Assert.Equal("yes", Session.GetSessionVariable("UserLoggedOut"));
+        }
+
+        [Theory]
+        [InlineData("12.50", true, true, true)]
+        [InlineData("0", false, true, true)]
+        [InlineData("-1", false, false, false)]
+        [InlineData("101", true, true, false)]
+        [InlineData("abc", false, false, false)]
+        [InlineData("", false, false, false)]
+        public void AmountsAndDiscountsAreValidatedAsTheFormsExpect(string text, bool largerThanZero, bool largerOrEqualZero, bool discount)
+        {
+            Assert.Equal(largerThanZero, Validation.StringIsNumericAndLargerThanZero(text));
+            Assert.Equal(largerOrEqualZero, Validation.StringIsNumericAndLargerThanOrEqualsZero(text));
+            Assert.Equal(discount, Validation.StringIsDiscount(text));
+        }
+    }
+}
