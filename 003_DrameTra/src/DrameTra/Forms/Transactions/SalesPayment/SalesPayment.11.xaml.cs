@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using POSSPRO_Models;
 using System.Net.NetworkInformation;
 using ZALTEVIK;
+using System.Printing;
 using System.Windows.Media.Animation;
 using System.Drawing.Printing;
 using Microsoft.Reporting.WinForms;
