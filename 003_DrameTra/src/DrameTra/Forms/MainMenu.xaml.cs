@@ -104,13 +104,14 @@ namespace DrameTra.Forms
         }
 
         /// <summary>
-        /// Each menu button names in its Tag the window it opens, maximized, owned by the menu.
+        /// Each menu button names in its Tag the window it opens, owned by the menu; the window
+        /// itself decides whether it opens maximized.
         /// </summary>
         private void menu_btn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
-                UIFormsHelper.OpenForm(((Button)sender).Tag.ToString(), this, true);
+                UIFormsHelper.OpenForm(((Button)sender).Tag.ToString(), this, false);
             }
             catch (Exception ex)
             {
@@ -128,7 +129,7 @@ namespace DrameTra.Forms
             try
             {
                 Session.SetFlashObject("SettingsLoader", UILoader.OpenLoader(this, "Loading Settings ..."));
-                UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.Settings.POSSettings.POSSettings", this, true);
+                UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.Settings.POSSettings.POSSettings", this, false);
             }
             catch (Exception ex)
             {
