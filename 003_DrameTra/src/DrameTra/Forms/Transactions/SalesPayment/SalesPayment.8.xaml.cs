@@ -573,7 +573,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             // status check.
             if (Internet.IsInternetAvailable())
             {
-                result = FattmerchantAPI.TerminalChargeQueue(Convert.ToDouble(received_credit_card_txt.Text) + Convert.ToDouble(received_credit_card_txt.Text), OverrideEbtItemsNonTaxable ? sales_payment_tax_ebt : sales_payment_tax, sales_number.ToString(), printFattmerchantReceiptOnTerminal);
+                result = FattmerchantAPI.TerminalChargeQueue(Convert.ToDouble(received_credit_card_txt.Text) + CalculateCreditCardFees(Convert.ToDouble(received_credit_card_txt.Text)), OverrideEbtItemsNonTaxable ? sales_payment_tax_ebt : sales_payment_tax, sales_number.ToString(), printFattmerchantReceiptOnTerminal);
                 LogPayment("---------------------Start TerminalChargeQueue Response----------------------------");
                 foreach (KeyValuePair<string, string> entry in result)
                 {
