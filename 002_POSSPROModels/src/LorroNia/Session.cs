@@ -327,6 +327,7 @@ namespace LorroNia
                 user_profile = UserProfiles.GetUserProfile(username) ?? new UserProfile();
                 user_salesman = Salesmen.LoadRecordByUserID(user_profile.user_id) ?? new Salesman();
                 current_shift = PosShifts.LoadUnclosedShiftForCurrentPOSandRegister(company.id, settings.pos_id, settings.register_number) ?? new PosShift();
+                SetSessionVariable("username", username);
                 Log.LogInfo("Session filled for user " + username + ".");
             }
             catch (Exception ex)
@@ -366,6 +367,15 @@ namespace LorroNia
             isFuelSalesEnabled = string.IsNullOrEmpty(stock_parameters.enableFuelSales) ? "0" : stock_parameters.enableFuelSales;
             long giftCardItemId = stock_parameters.giftCardItem_id ?? 0;
             gift_card_item = giftCardItemId > 0 ? (Items.LoadRecordByID(giftCardItemId) ?? new Item()) : new Item();
+
+            // The receipts and the restaurant's orders read these as session variables.
+            SetSessionVariable("posName", Warehouses.GetFieldbyID("name", settings.pos_id));
+            Dictionary<string, string> preferences = ReadPreferences("PrintCardPaymentApprovalReceipt", "SnackRestaurantPrintAllItemsToAllPrinters", "SnackSalesStartingOrderNumber", "SnackRestaurantTaxablePriceChangeItemSku");
+            SetSessionVariable("printCardPaymentApprovalReceipt", Preference(preferences, "PrintCardPaymentApprovalReceipt"));
+            SetSessionVariable("snackRestaurantPrintAllItemsToAllPrinters", Preference(preferences, "SnackRestaurantPrintAllItemsToAllPrinters"));
+            SetSessionVariable("snackSalesStartingOrderNumber", Preference(preferences, "SnackSalesStartingOrderNumber"));
+            string priceChangeItemSku = Preference(preferences, "SnackRestaurantTaxablePriceChangeItemSku");
+            SetSessionVariable("snackSalesEditPriceItemId", (priceChangeItemSku == "" ? 0 : (Items.LoadRecordBySKU(priceChangeItemSku) ?? new Item()).id).ToString());
         }
 
         /// <summary>
