@@ -238,21 +238,14 @@ namespace LorroNia
         /// </summary>
         public static DataSet GenerateComboDatasetWithId(string sql, string displayField, string firstOptionText, int firstOptionId)
         {
-            DataSet dataSet = new DataSet();
-            DataTable table = GenerateDataTable(sql);
-            DataRow first = table.NewRow();
-            first[displayField] = firstOptionText;
-            first["id"] = firstOptionId;
-            table.Rows.InsertAt(first, 0);
-            dataSet.Tables.Add(table);
+            DataSet dataSet = GenerateComboDataset(sql, displayField, firstOptionText, true);
+            dataSet.Tables[0].Rows[0]["id"] = firstOptionId;
             return dataSet;
         }
 
         public static DataSet GenerateComboDatasetWithoutAddingExtraOption(string sql)
         {
-            DataSet dataSet = new DataSet();
-            dataSet.Tables.Add(GenerateDataTable(sql));
-            return dataSet;
+            return GenerateComboDataset(sql, "", "", false);
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace LorroNia.Migration
                 // One connection for the whole run: a PRAGMA step must still hold for the steps
                 // after it.
                 DBConnect.SetAutoCloseConnection(false);
-                dbVersion = ReadDBVersion();
+                dbVersion = Version.GetDBVersion();
                 buildVersion = GetBuildVersion();
                 for (long version = dbVersion + 1; version <= buildVersion; version++)
                 {
@@ -41,21 +41,6 @@ namespace LorroNia.Migration
             finally
             {
                 DBConnect.SetAutoCloseConnection(true);
-            }
-        }
-
-        private static long ReadDBVersion()
-        {
-            try
-            {
-                using (System.Data.SQLite.SQLiteDataReader reader = DBConnect.GetDatareaderFromQueryString("SELECT preferenceValue FROM pos_system_preferences WHERE preferenceDescription = 'DatabaseVersion';"))
-                {
-                    return reader.Read() ? Convert.ToInt64(reader.GetValue(0)) : 0;
-                }
-            }
-            finally
-            {
-                DBConnect.CloseDBConnection();
             }
         }
 
