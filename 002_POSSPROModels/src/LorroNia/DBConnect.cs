@@ -20,11 +20,19 @@ namespace LorroNia
         // a sales screen loading) does not reopen it for each one.
         private static bool autoCloseConnection = true;
 
+        // The readers GetDatareaderFromQueryString handed out. While one is still open, a query
+        // run inside its loop does not close the connection under it.
+        private static readonly List<SQLiteDataReader> openReaders = new List<SQLiteDataReader>();
+
         private static string GetConnectionString()
         {
             // FailIfMissing keeps an absent file from being created empty: the file is made from
-            // the shipped schema by FilesAndFolders.CopyDatabaseFileIfNotExists.
-            return "Data Source=" + FilesAndFolders.GetDatabaseFilePath() + ";Version=3;FailIfMissing=True;Pooling=False;";
+            // the shipped schema by FilesAndFolders.CopyDatabaseFileIfNotExists. Foreign keys are
+            // not enforced: the syncs empty parent tables before their children (the migrations
+            // switch them on and off themselves). Every value is bound as invariant text, so a
+            // bool is stored as 'True'/'False', as the SQL compares it; the columns' types turn
+            // numbers back into numbers.
+            return "Data Source=" + FilesAndFolders.GetDatabaseFilePath() + ";Version=3;FailIfMissing=True;Pooling=False;Foreign Keys=False;Flags=Default,BindAllAsText,BindInvariantText;";
         }
 
         public static void OpenDBConnection()
@@ -37,9 +45,13 @@ namespace LorroNia
 
         public static void CloseDBConnection()
         {
-            if (autoCloseConnection && sql_con.State != ConnectionState.Closed)
+            lock (openReaders)
             {
-                sql_con.Close();
+                openReaders.RemoveAll(reader => reader.IsClosed);
+                if (autoCloseConnection && openReaders.Count == 0 && sql_con.State != ConnectionState.Closed)
+                {
+                    sql_con.Close();
+                }
             }
         }
 
@@ -86,7 +98,12 @@ namespace LorroNia
                 sql_cmd = sql_con.CreateCommand();
                 sql_cmd.CommandText = sql;
                 AddParameters(sql_cmd, parameters);
-                return sql_cmd.ExecuteReader();
+                SQLiteDataReader reader = sql_cmd.ExecuteReader();
+                lock (openReaders)
+                {
+                    openReaders.Add(reader);
+                }
+                return reader;
             }
             catch (Exception ex)
             {
@@ -187,14 +204,16 @@ namespace LorroNia
             }
         }
 
-        public static DataTable GenerateDataTable(string sql)
+        public static DataTable GenerateDataTable(string sql, Dictionary<string, string> parameters = null)
         {
             try
             {
                 OpenDBConnection();
-                DataTable table = new DataTable();
+                // Named, so that WriteXml can write it.
+                DataTable table = new DataTable("Table");
                 using (SQLiteDataAdapter adapter = new SQLiteDataAdapter(sql, sql_con))
                 {
+                    AddParameters(adapter.SelectCommand, parameters);
                     adapter.Fill(table);
                 }
                 return table;
@@ -215,10 +234,10 @@ namespace LorroNia
         /// them whose display field holds firstOptionText and whose value field is 0 (the "select"
         /// prompt); valueField names the value column ("id" when not given).
         /// </summary>
-        public static DataSet GenerateComboDataset(string sql, string displayField, string firstOptionText, bool addFirstOption, string valueField = "id")
+        public static DataSet GenerateComboDataset(string sql, string displayField, string firstOptionText, bool addFirstOption, string valueField = "id", Dictionary<string, string> parameters = null)
         {
             DataSet dataSet = new DataSet();
-            DataTable table = GenerateDataTable(sql);
+            DataTable table = GenerateDataTable(sql, parameters);
             if (addFirstOption)
             {
                 DataRow first = table.NewRow();
@@ -252,9 +271,9 @@ namespace LorroNia
         /// The rows of the query as a view for a DataGrid. With readOnly the view refuses edits;
         /// with allowNew it offers a new-row line; sort names the column order of the view.
         /// </summary>
-        public static IEnumerable GenerateDataGridSource(string sql, bool readOnly = false, bool allowNew = false, string sort = "")
+        public static IEnumerable GenerateDataGridSource(string sql, bool readOnly = false, bool allowNew = false, string sort = "", Dictionary<string, string> parameters = null)
         {
-            DataView view = GenerateDataTable(sql).DefaultView;
+            DataView view = GenerateDataTable(sql, parameters).DefaultView;
             view.AllowEdit = !readOnly;
             view.AllowDelete = !readOnly;
             view.AllowNew = allowNew;

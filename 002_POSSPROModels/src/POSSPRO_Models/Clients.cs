@@ -175,34 +175,39 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
-        /// Returns SQL only: the cash groups of the company (id, name), sorted by name.
+        /// Returns SQL only, with its parameters: the cash groups of the company (id, name), sorted
+        /// by name.
         /// </summary>
-        public static string GetCashGroupsComboSQL(long company_id)
+        public static string GetCashGroupsComboSQL(long company_id, out Dictionary<string, string> parameters)
         {
-            return "SELECT id, name FROM [" + table_name + "] WHERE company_id = " + company_id.ToString() + " AND cashGrp = 'Yes' ORDER BY name";
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
+            return "SELECT id, name FROM [" + table_name + "] WHERE company_id = @company_id AND cashGrp = 'Yes' ORDER BY name";
         }
 
         /// <summary>
-        /// Returns SQL only: the cash customers of one cash group (id, name), sorted by name.
+        /// Returns SQL only, with its parameters: the cash customers of one cash group (id, name),
+        /// sorted by name.
         /// </summary>
-        public static string GetCashClientsRelatedToGroupComboSQL(long cash_group_id)
+        public static string GetCashClientsRelatedToGroupComboSQL(long cash_group_id, out Dictionary<string, string> parameters)
         {
-            return "SELECT id, name FROM [" + table_name + "] WHERE client_id = " + cash_group_id.ToString() + " AND COALESCE(cashGrp, '') <> 'Yes' ORDER BY name";
+            parameters = new Dictionary<string, string> { { "@cash_group_id", cash_group_id.ToString() } };
+            return "SELECT id, name FROM [" + table_name + "] WHERE client_id = @cash_group_id AND COALESCE(cashGrp, '') <> 'Yes' ORDER BY name";
         }
 
         /// <summary>
-        /// Returns SQL only: the cash customers of the session company as ID, Code, Name, Mobile,
-        /// Phone, Email, those whose code, name, phones or email contain the search text.
+        /// Returns SQL only, with its parameters: the cash customers of the session company as ID,
+        /// Code, Name, Mobile, Phone, Email, those whose code, name, phones or email contain the
+        /// search text.
         /// </summary>
-        public static string GetDataGridSQL(string searchKey)
+        public static string GetDataGridSQL(string searchKey, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@company_id", Session.company.id.ToString() }, { "@key", "%" + searchKey + "%" } };
             string sql = "SELECT id AS 'ID', code AS 'Code', name AS 'Name', phone1 AS 'Mobile', phone2 AS 'Phone', email AS 'Email' FROM [" + table_name + "] " +
-                "WHERE company_id = " + Session.company.id.ToString() + " AND COALESCE(cashGrp, '') <> 'Yes' AND COALESCE(type, '') <> 'Cr' ";
+                "WHERE company_id = @company_id AND COALESCE(cashGrp, '') <> 'Yes' AND COALESCE(type, '') <> 'Cr' ";
 
             if (!string.IsNullOrEmpty(searchKey))
             {
-                string key = searchKey.Replace("'", "''");
-                sql += "AND (CAST(code AS TEXT) LIKE '%" + key + "%' OR name LIKE '%" + key + "%' OR phone1 LIKE '%" + key + "%' OR phone2 LIKE '%" + key + "%' OR email LIKE '%" + key + "%') ";
+                sql += "AND (CAST(code AS TEXT) LIKE @key OR name LIKE @key OR phone1 LIKE @key OR phone2 LIKE @key OR email LIKE @key) ";
             }
 
             return sql + "ORDER BY name";

@@ -195,40 +195,42 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
-        /// Returns SQL only: the gasoline items of the company for a combo, as id (the gasoline
+        /// Returns SQL only, with its parameters: the gasoline items of the company for a combo, as id (the gasoline
         /// item), item_id, name and isMixed, sorted by name.
         /// </summary>
-        public static string GetComboSQL(long company_id)
+        public static string GetComboSQL(long company_id, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
             return "SELECT [" + table_name + "].id AS 'id', [" + table_name + "].item_id AS 'item_id', items.name AS 'name', [" + table_name + "].isMixed AS 'isMixed' " +
-                "FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = " + company_id.ToString() + " ORDER BY items.name";
+                "FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = @company_id ORDER BY items.name";
         }
 
         /// <summary>
         /// As GetComboSQL, without the mixed fuels (the components a mixture can be made of).
         /// </summary>
-        public static string GetComboSQLNonMixed(long company_id)
+        public static string GetComboSQLNonMixed(long company_id, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
             return "SELECT [" + table_name + "].id AS 'id', [" + table_name + "].item_id AS 'item_id', items.name AS 'name', [" + table_name + "].isMixed AS 'isMixed' " +
-                "FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = " + company_id.ToString() + " AND COALESCE([" + table_name + "].isMixed, '0') <> '1' ORDER BY items.name";
+                "FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = @company_id AND COALESCE([" + table_name + "].isMixed, '0') <> '1' ORDER BY items.name";
         }
 
         /// <summary>
-        /// Returns SQL only: the gasoline items of the company as ID, SKU, UPC, Item, the four
+        /// Returns SQL only, with its parameters: the gasoline items of the company as ID, SKU, UPC, Item, the four
         /// prices and Mixed, those whose SKU, UPC or name contain the search text.
         /// </summary>
-        public static string GetDataGridSQL(long company_id, string searchKey)
+        public static string GetDataGridSQL(long company_id, string searchKey, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() }, { "@key", "%" + searchKey + "%" } };
             string sql = "SELECT [" + table_name + "].id AS 'ID', items.code AS 'SKU', items.barCode AS 'UPC', items.name AS 'Item', " +
                 "[" + table_name + "].cashPrice AS 'Cash Price', [" + table_name + "].creditPrice AS 'Credit Price', " +
                 "[" + table_name + "].servedCashPrice AS 'Served Cash Price', [" + table_name + "].serverCreditPrice AS 'Served Credit Price', " +
                 "(CASE WHEN [" + table_name + "].isMixed = '1' THEN 'Yes' ELSE 'No' END) AS 'Mixed' " +
-                "FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = " + company_id.ToString() + " ";
+                "FROM [" + table_name + "] INNER JOIN items ON items.id = [" + table_name + "].item_id WHERE [" + table_name + "].company_id = @company_id ";
 
             if (!string.IsNullOrEmpty(searchKey))
             {
-                string key = searchKey.Replace("'", "''");
-                sql += "AND (items.code LIKE '%" + key + "%' OR items.barCode LIKE '%" + key + "%' OR items.name LIKE '%" + key + "%') ";
+                sql += "AND (items.code LIKE @key OR items.barCode LIKE @key OR items.name LIKE @key) ";
             }
 
             return sql + "ORDER BY items.name";

@@ -15,11 +15,12 @@ namespace POSSPRO_Models
         public static string table_name = "groups";
 
         /// <summary>
-        /// Returns SQL only: the groups of the company (id, name, ...), sorted by name.
+        /// Returns SQL only, with its parameters: the groups of the company (id, name, ...), sorted by name.
         /// </summary>
-        public static string GetComboSQL(long company_id)
+        public static string GetComboSQL(long company_id, out Dictionary<string, string> parameters)
         {
-            return "SELECT * FROM [" + table_name + "] WHERE company_id = " + company_id.ToString() + " ORDER BY name";
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
+            return "SELECT * FROM [" + table_name + "] WHERE company_id = @company_id ORDER BY name";
         }
 
         /// <summary>

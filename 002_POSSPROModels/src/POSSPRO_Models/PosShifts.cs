@@ -263,24 +263,26 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
-        /// Returns SQL only: the shifts of the company for the X-reading combo, newest first, as id
+        /// Returns SQL only, with its parameters: the shifts of the company for the X-reading combo, newest first, as id
         /// and shift ("date time - Shift Number n").
         /// </summary>
-        public static string GetShiftComboSQL(long company_id)
+        public static string GetShiftComboSQL(long company_id, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
             return "SELECT id, openedOnDate || ' ' || COALESCE(openedOnTime, '') || ' - Shift Number ' || CAST(COALESCE(shiftNumber, 0) AS INTEGER) AS 'shift' " +
-                "FROM [" + table_name + "] WHERE company_id = " + company_id.ToString() + " ORDER BY id DESC";
+                "FROM [" + table_name + "] WHERE company_id = @company_id ORDER BY id DESC";
         }
 
         /// <summary>
-        /// Returns SQL only: one row per closed day of the company for the Z-reading combo, newest
+        /// Returns SQL only, with its parameters: one row per closed day of the company for the Z-reading combo, newest
         /// first, as id, day and the four day columns LoadDayShiftsForCurrentPOSandRegister takes.
         /// </summary>
-        public static string GetDayComboSQL(long company_id)
+        public static string GetDayComboSQL(long company_id, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@company_id", company_id.ToString() } };
             return "SELECT MIN(id) AS 'id', dayOpenedOnDate || ' ' || COALESCE(dayOpenedOnTime, '') || ' - ' || dayClosedOnDate || ' ' || COALESCE(dayClosedOnTime, '') AS 'day', " +
                 "dayOpenedOnDate, dayOpenedOnTime, dayClosedOnDate, dayClosedOnTime " +
-                "FROM [" + table_name + "] WHERE company_id = " + company_id.ToString() + " AND COALESCE(dayClosedOnDate, '') <> '' " +
+                "FROM [" + table_name + "] WHERE company_id = @company_id AND COALESCE(dayClosedOnDate, '') <> '' " +
                 "GROUP BY dayOpenedOnDate, dayOpenedOnTime, dayClosedOnDate, dayClosedOnTime ORDER BY MIN(id) DESC";
         }
 

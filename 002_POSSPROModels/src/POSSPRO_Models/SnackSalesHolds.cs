@@ -103,12 +103,13 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
-        /// Returns SQL only: the held orders, oldest first, as ID, Order #, Sales Type, Date/Time,
+        /// Returns SQL only, with its parameters: the held orders, oldest first, as ID, Order #, Sales Type, Date/Time,
         /// Description, Notes, Status and Items in Sales (the item names, cut at 100 characters),
         /// those whose description, notes or order number contain the search text.
         /// </summary>
-        public static string GetDataGridSQL(string searchKey)
+        public static string GetDataGridSQL(string searchKey, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@key", "%" + searchKey + "%" } };
             string sql = "SELECT h.id AS 'ID', h.orderNumber AS 'Order #', h.salesType AS 'Sales Type', h.time AS 'Date/Time', h.description AS 'Description', " +
                 "h.notes AS 'Notes', h.status AS 'Status', " +
                 "(CASE WHEN LENGTH(GROUP_CONCAT(items.name, ', ')) > 100 THEN SUBSTR(GROUP_CONCAT(items.name, ', '), 1, 100) || '...' ELSE GROUP_CONCAT(items.name, ', ') END) AS 'Items in Sales' " +
@@ -118,8 +119,7 @@ namespace POSSPRO_Models
 
             if (!string.IsNullOrEmpty(searchKey))
             {
-                string key = searchKey.Replace("'", "''");
-                sql += "WHERE (h.description LIKE '%" + key + "%' OR h.notes LIKE '%" + key + "%' OR CAST(h.orderNumber AS TEXT) LIKE '%" + key + "%') ";
+                sql += "WHERE (h.description LIKE @key OR h.notes LIKE @key OR CAST(h.orderNumber AS TEXT) LIKE @key) ";
             }
 
             return sql + "GROUP BY h.id ORDER BY h.id";

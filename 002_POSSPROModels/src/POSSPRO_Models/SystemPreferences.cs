@@ -227,12 +227,13 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
-        /// Returns SQL only: the visible preferences as ID, Category, Description, Value, Notes,
+        /// Returns SQL only, with its parameters: the visible preferences as ID, Category, Description, Value, Notes,
         /// of one category (all when empty) whose description, value or notes contain the search
         /// text. A value marked not visible shows as "****".
         /// </summary>
-        public static string GetDataGridSQL(string category, string searchKey)
+        public static string GetDataGridSQL(string category, string searchKey, out Dictionary<string, string> parameters)
         {
+            parameters = new Dictionary<string, string> { { "@category", category }, { "@key", "%" + searchKey + "%" } };
             try
             {
                 string sql = "SELECT id AS 'ID', category AS 'Category', preferenceDescription AS 'Description', " +
@@ -241,13 +242,12 @@ namespace POSSPRO_Models
 
                 if (!string.IsNullOrEmpty(category))
                 {
-                    sql += "AND category = '" + category.Replace("'", "''") + "' ";
+                    sql += "AND category = @category ";
                 }
 
                 if (!string.IsNullOrEmpty(searchKey))
                 {
-                    string key = searchKey.Replace("'", "''");
-                    sql += "AND (preferenceDescription LIKE '%" + key + "%' OR notes LIKE '%" + key + "%' OR (isValueVisible = 1 AND preferenceValue LIKE '%" + key + "%')) ";
+                    sql += "AND (preferenceDescription LIKE @key OR notes LIKE @key OR (isValueVisible = 1 AND preferenceValue LIKE @key)) ";
                 }
 
                 return sql + "ORDER BY category, listOrder, preferenceDescription";

@@ -95,7 +95,7 @@ namespace DrameTra.Forms.BasicInformation.Clients
         {
             try
             {
-                ClientsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.Clients.GetDataGridSQL(Search_string), true);
+                ClientsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.Clients.GetDataGridSQL(Search_string, out var parameters), true, parameters: parameters);
                 DBConnect.CloseDBConnection();
                 SetDataGridHeaders(ClientsDataGrid);
                 // For example, 12 rows give "Cash Customers List - 12 Record(s)".

@@ -46,7 +46,7 @@ namespace DrameTra.Forms.BasicInformation.GasolineItems
         {
             try
             {
-                ItemsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.GasolineItems.GetDataGridSQL(Session.company.id, Search_string));
+                ItemsDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.GasolineItems.GetDataGridSQL(Session.company.id, Search_string, out var parameters), parameters: parameters);
                 DBConnect.CloseDBConnection();
                 // This runs after ItemsSource is set because the indexed columns exist only once
                 // the grid has generated them from the new source.

@@ -142,9 +142,9 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumps
         {
             try
             {
-                string sql = POSSPRO_Models.GasolineItems.GetComboSQL(LorroNia.Session.company.id);
+                string sql = POSSPRO_Models.GasolineItems.GetComboSQL(LorroNia.Session.company.id, out var parameters);
 
-                using (DataSet ds = GenerateComboDataset(sql, "name", "--- Select Gasoline Item ---", true, "id"))
+                using (DataSet ds = GenerateComboDataset(sql, "name", "--- Select Gasoline Item ---", true, "id", parameters))
                 {
                     item_cmb.ItemsSource = ds.Tables[0].DefaultView;
                     this.item_cmb.DisplayMemberPath = ds.Tables[0].Columns["name"].ToString();

@@ -55,8 +55,8 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumpsMixedItems
                 // even if reporting fails.
                 try
                 {
-                    string sql_query = POSSPRO_Models.GasolineItems.GetComboSQLNonMixed(LorroNia.Session.company.id);
-                    using (DataSet combo_ds = LorroNia.DBConnect.GenerateComboDataset(sql_query, "name", "--- Select Gasoline Item ---", true, "id"))
+                    string sql_query = POSSPRO_Models.GasolineItems.GetComboSQLNonMixed(LorroNia.Session.company.id, out var parameters);
+                    using (DataSet combo_ds = LorroNia.DBConnect.GenerateComboDataset(sql_query, "name", "--- Select Gasoline Item ---", true, "id", parameters))
                     {
                         item_cmb.ItemsSource = combo_ds.Tables[0].DefaultView;
                         item_cmb.DisplayMemberPath = combo_ds.Tables[0].Columns["name"].ToString();

@@ -151,10 +151,10 @@ namespace DrameTra.Forms.BasicInformation.Items
             try
             {
                 // Get Groups By Company ID
-                string group_combo_sql = POSSPRO_Models.Groups.GetComboSQL(Session.company.id);
+                string group_combo_sql = POSSPRO_Models.Groups.GetComboSQL(Session.company.id, out var parameters);
 
                 //Create The Dataset
-                using (DataSet group_ds = DBConnect.GenerateComboDataset(group_combo_sql, "name", "--- Select Group ---", true, "id"))
+                using (DataSet group_ds = DBConnect.GenerateComboDataset(group_combo_sql, "name", "--- Select Group ---", true, "id", parameters))
                 {
                     //Set it's properties
                     group_cmb.ItemsSource = group_ds.Tables[0].DefaultView;

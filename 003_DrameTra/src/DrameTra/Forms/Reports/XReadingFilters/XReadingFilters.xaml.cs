@@ -43,9 +43,9 @@ namespace DrameTra.Forms.Reports.XReadingFilters
         {
             try
             {
-                string sql = PosShifts.GetShiftComboSQL(Session.company.id);
+                string sql = PosShifts.GetShiftComboSQL(Session.company.id, out var parameters);
 
-                using (DataSet records = DBConnect.GenerateComboDataset(sql, "shift", "--- Select Shift ---", true, "id"))
+                using (DataSet records = DBConnect.GenerateComboDataset(sql, "shift", "--- Select Shift ---", true, "id", parameters))
                 {
                     shift_cmb.ItemsSource = records.Tables[0].DefaultView;
                     shift_cmb.DisplayMemberPath = records.Tables[0].Columns["shift"].ToString();

@@ -41,9 +41,9 @@ namespace DrameTra.Forms.Reports.ZReadingFilters
         {
             try
             {
-                string sql = PosShifts.GetDayComboSQL(Session.company.id);
+                string sql = PosShifts.GetDayComboSQL(Session.company.id, out var parameters);
 
-                using (DataSet records = DBConnect.GenerateComboDataset(sql, "day", "--- Select Day ---", true, "id"))
+                using (DataSet records = DBConnect.GenerateComboDataset(sql, "day", "--- Select Day ---", true, "id", parameters))
                 {
                     day_cmb.ItemsSource = records.Tables[0].DefaultView;
                     day_cmb.DisplayMemberPath = records.Tables[0].Columns["day"].ToString();

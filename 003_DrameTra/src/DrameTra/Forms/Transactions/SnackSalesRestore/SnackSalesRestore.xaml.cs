@@ -49,7 +49,7 @@ namespace DrameTra.Forms.Transactions.SnackSalesRestore
             {
                 // The columns indexed by SetDataGridHeaders are generated from this source, so
                 // headers must be set after this assignment.
-                RestoreDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SnackSalesHolds.GetDataGridSQL(""), true);
+                RestoreDataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SnackSalesHolds.GetDataGridSQL("", out var parameters), true, parameters: parameters);
                 DBConnect.CloseDBConnection();
 
                 SetDataGridHeaders(RestoreDataGrid);

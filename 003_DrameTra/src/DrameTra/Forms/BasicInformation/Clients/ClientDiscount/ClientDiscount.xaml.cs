@@ -64,8 +64,8 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
         {
             try
             {
-                string sql = POSSPRO_Models.Groups.GetComboSQL(LorroNia.Session.company.id);
-                DataSet groupDataSet = LorroNia.DBConnect.GenerateComboDataset(sql, "name", "--- Select Group ---", true, "id");
+                string sql = POSSPRO_Models.Groups.GetComboSQL(LorroNia.Session.company.id, out var parameters);
+                DataSet groupDataSet = LorroNia.DBConnect.GenerateComboDataset(sql, "name", "--- Select Group ---", true, "id", parameters);
                 group_cmb.ItemsSource = groupDataSet.Tables[0].DefaultView;
                 group_cmb.DisplayMemberPath = groupDataSet.Tables[0].Columns["name"].ToString();
                 group_cmb.SelectedIndex = 0;

@@ -315,8 +315,8 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
         {
             try
             {
-                string sql = POSSPRO_Models.Clients.GetCashGroupsComboSQL(company_id);
-                using (var ds = DBConnect.GenerateComboDataset(sql, "name", "--- Select Cash Group ---", true, "id"))
+                string sql = POSSPRO_Models.Clients.GetCashGroupsComboSQL(company_id, out var parameters);
+                using (var ds = DBConnect.GenerateComboDataset(sql, "name", "--- Select Cash Group ---", true, "id", parameters))
                 {
                     default_cash_group_cmb.ItemsSource = ds.Tables[0].DefaultView;
                     default_cash_group_cmb.DisplayMemberPath = ds.Tables[0].Columns["name"].ToString();
@@ -343,8 +343,8 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
         {
             try
             {
-                string sql = POSSPRO_Models.Clients.GetCashClientsRelatedToGroupComboSQL(cash_group_id);
-                using (var ds = DBConnect.GenerateComboDataset(sql, "name", "--- Select Cash Client ---", true, "id"))
+                string sql = POSSPRO_Models.Clients.GetCashClientsRelatedToGroupComboSQL(cash_group_id, out var parameters);
+                using (var ds = DBConnect.GenerateComboDataset(sql, "name", "--- Select Cash Client ---", true, "id", parameters))
                 {
                     default_cash_client_cmb.ItemsSource = ds.Tables[0].DefaultView;
                     default_cash_client_cmb.DisplayMemberPath = ds.Tables[0].Columns["name"].ToString();

@@ -164,7 +164,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.SystemPreferences
             try
             {
                 // A null search string is passed on as "".
-                this.DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SystemPreferences.GetDataGridSQL(category, searchString != null ? searchString : ""), true, true, "Description");
+                this.DataGrid.ItemsSource = DBConnect.GenerateDataGridSource(POSSPRO_Models.SystemPreferences.GetDataGridSQL(category, searchString != null ? searchString : "", out var parameters), true, true, "Description", parameters);
                 DBConnect.CloseDBConnection();
                 SetDataGridHeaders(this.DataGrid);
                 // Items.Count holds only data rows here, because CanUserAddRows is false and no

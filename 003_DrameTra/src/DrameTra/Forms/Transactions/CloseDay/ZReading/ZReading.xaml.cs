@@ -89,7 +89,7 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
                 this.reading_rv.LocalReport.EnableExternalImages = true;
 
                 loader.SetDescription("Generating Items Data ...");
-                DataTable DT = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportSQL(shifts, detailed));
+                DataTable DT = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportSQL(shifts, detailed, out var itemsParameters), itemsParameters);
 
                 // Each data source name must match a dataset name declared in both RDLC layouts.
                 ReportDataSource ds = new ReportDataSource("DS", DT);
@@ -97,13 +97,13 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
 
 
                 loader.SetDescription("Generating Payments Data ...");
-                DataTable DTPayments = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportPaymentsSQL(shifts));
+                DataTable DTPayments = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportPaymentsSQL(shifts, out var paymentsParameters), paymentsParameters);
                 ReportDataSource dsPayments = new ReportDataSource("DSPayments", DTPayments);
                 reading_rv.LocalReport.DataSources.Add(dsPayments);
 
 
                 loader.SetDescription("Generating Cash Out Data ...");
-                DataTable DTCashOut = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Out"));
+                DataTable DTCashOut = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Out", out var cashOutParameters), cashOutParameters);
                 ReportDataSource dsCashOut = new ReportDataSource("DSCashOut", DTCashOut);
                 reading_rv.LocalReport.DataSources.Add(dsCashOut);
                 // The report expects these flags as strings. "1" hides the cash-out section when
@@ -119,7 +119,7 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
                 }
 
                 loader.SetDescription("Generating Safe Drop Data ...");
-                DataTable DTCashDelivery = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Delivery"));
+                DataTable DTCashDelivery = DBConnect.GenerateDataTable(POSSPRO_Models.ZReading.GetReportCashOutSQL(shifts, "Cash Delivery", out var cashDeliveryParameters), cashDeliveryParameters);
                 ReportDataSource dsCashDelivery = new ReportDataSource("DSCashDelivery", DTCashDelivery);
                 reading_rv.LocalReport.DataSources.Add(dsCashDelivery);
                 string hide_cash_delivery = "0";
