@@ -452,8 +452,10 @@ app.MapPost("/api/clients/save_discount_matrix", async (HttpContext c) =>
     IFormCollection f = await c.Request.ReadFormAsync();
     string F(string k) => f["discount[" + k + "]"].ToString().Trim();
     JsonNode Opt(string k, bool dbl) => F(k) == "" ? null : dbl ? JsonValue.Create(Num(F(k))) : JsonValue.Create(L(F(k)));
-    if (!DateTime.TryParse(F("fromDate"), ci, DateTimeStyles.None, out _) || !DateTime.TryParse(F("toDate"), ci, DateTimeStyles.None, out _))
-        return Fail("fromDate", "Valid from and to dates are required.");
+    // Dates are stored as yyyy-MM-dd, as the POS compares them; an empty to date leaves the discount open-ended.
+    string Day(string k) => DateTime.TryParse(F(k), ci, DateTimeStyles.None, out DateTime d) ? d.ToString("yyyy-MM-dd", ci) : null;
+    if (Day("fromDate") == null || (F("toDate") != "" && Day("toDate") == null))
+        return Fail("fromDate", "A valid from date is required, and a valid to date when one is given.");
     if (Num(F("discount")) <= 0 && Num(F("sellingPrice")) <= 0) return Fail("discount", "Give a discount or a selling price.");
     if (L(F("client_id")) <= 0 && L(F("cash_client_id")) <= 0) return Fail("client_id", "Give a client or a cash client.");
     lock (gate)
@@ -471,7 +473,7 @@ app.MapPost("/api/clients/save_discount_matrix", async (HttpContext c) =>
         JsonObject row = id > 0 ? Rows("DiscountsMatrix").FirstOrDefault(x => L(x["id"]) == id) : null;
         if (id > 0 && row == null) return Fail("id", "Discount " + id + " does not exist.");
         if (row == null) Arr("DiscountsMatrix").Add(row = new JsonObject { ["id"] = Rows("DiscountsMatrix").Select(x => L(x["id"])).DefaultIfEmpty(0).Max() + 1 });
-        row["company_id"] = cid; row["fromDate"] = F("fromDate"); row["toDate"] = F("toDate");
+        row["company_id"] = cid; row["fromDate"] = Day("fromDate"); row["toDate"] = F("toDate") == "" ? "" : Day("toDate");
         foreach (string k in new[] { "client_id", "cash_client_id", "group_id", "sub_group_id", "brand_id", "priority" }) row[k] = Opt(k, false);
         row["item_id"] = itemId > 0 ? JsonValue.Create(itemId) : null; row["itemCode"] = itemCode;
         row["discount"] = Opt("discount", true); row["sellingPrice"] = Opt("sellingPrice", true);

@@ -111,7 +111,8 @@ namespace EVBEVEL
 
         public static DrameTra.Forms.Loaders.SyncNowLoader.SyncNowLoader OpenSyncNowLoader(Window ownerWindow)
         {
-            DrameTra.Forms.Loaders.SyncNowLoader.SyncNowLoader response = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.SyncNowLoader.SyncNowLoader", ownerWindow, false, false);
+            // Shown once, as a dialog, so Sync Now cannot be pressed again while the sync runs.
+            DrameTra.Forms.Loaders.SyncNowLoader.SyncNowLoader response = new DrameTra.Forms.Loaders.SyncNowLoader.SyncNowLoader { Owner = ownerWindow };
             response.SetDialogue(true);
             response.ShowDialog();
 

@@ -200,6 +200,8 @@ namespace DrameTra.Forms
                 {
                     RequestController.SyncNow(part);
                 }
+                // A downloaded logo is moved into place and shown on the window's thread.
+                Dispatcher.Invoke(() => UIFormsHelper.ReplaceBannerImageAfterSync());
             }
             catch (Exception ex)
             {
