@@ -78,8 +78,8 @@ namespace DrameTra.Forms
             try
             {
                 List<UserPermission> permissions = UserPermissions.LoadRecordsByUserIdandAction("sales, snack_sales, order, x_reading, items, clients, gasoline_items, gasoline_pumps_nozzles, sales_discounts, sales_types, printer_setup, items_and_categories");
-                sales_btn.IsEnabled = IsAllowedAny(permissions, "sales");
-                snack_sales_btn.IsEnabled = IsAllowedAny(permissions, "snack_sales");
+                sales_btn.IsEnabled = !Session.isSnackRestaurantInstallation && IsAllowedAny(permissions, "sales");
+                snack_sales_btn.IsEnabled = Session.isSnackRestaurantInstallation && IsAllowedAny(permissions, "snack_sales");
                 order_btn.IsEnabled = IsAllowedAny(permissions, "order");
                 x_reading_btn.IsEnabled = IsAllowedAny(permissions, "x_reading");
                 items_btn.IsEnabled = IsAllowedAny(permissions, "items");
@@ -143,6 +143,7 @@ namespace DrameTra.Forms
             try
             {
                 Session.SetFlashVariable("NonScannableItemOpenFromMenu", "yes");
+                Session.SetFlashVariable("NonScannableItemWithoutSales", "yes");
                 UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.NonScannableItems.NonScannableItems", this, false, true);
             }
             catch (Exception ex)

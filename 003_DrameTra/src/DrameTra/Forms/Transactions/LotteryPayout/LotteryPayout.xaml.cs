@@ -80,7 +80,7 @@ namespace DrameTra.Forms.Transactions.LotteryPayout
                 {
                     LorroNia.Session.SetFlashVariable("InputDescriptionLabel", "Fill your Reason Below for Negative Qty");
                     LorroNia.Session.SetFlashVariable("InputDescriptionMainLabel", "Fill Negative Quantity Reason");
-                    EVBEVEL.UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this);
+                    EVBEVEL.UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this, false, true);
                     NegativeQtyReason = LorroNia.Session.GetFlashVariable("FilledDescription");
                 }
                 else if (Convert.ToDouble(amount_txt.Text) > 0)

@@ -80,7 +80,7 @@ namespace DrameTra.Forms.Transactions.LotterySales
                 {
                     LorroNia.Session.SetFlashVariable("InputDescriptionLabel", "Fill your Reason Below for Negative Qty");
                     LorroNia.Session.SetFlashVariable("InputDescriptionMainLabel", "Fill Negative Quantity Reason");
-                    EVBEVEL.UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this);
+                    EVBEVEL.UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this, false, true);
                     // The input form hands its text back through this shared flash variable.
                     NegativeQtyReason = LorroNia.Session.GetFlashVariable("FilledDescription");
                 }

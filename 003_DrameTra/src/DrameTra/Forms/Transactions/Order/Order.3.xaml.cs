@@ -508,6 +508,7 @@ namespace DrameTra.Forms.Transactions.Order
                             return;
                         }
 
+                        Session.SetFlashVariable("LotteryItemInOrder", "true");
                         UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.LotterySales.LotterySales", this, false, true);
 
                         return;
@@ -529,6 +530,7 @@ namespace DrameTra.Forms.Transactions.Order
                         upc_txt.Text = ""; //clear upc textbox
                         upc_txt.Focus(); //focus to upc textbox
 
+                        Session.SetFlashVariable("GasolineItemInOrder", "true");
                         UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.GasolineSales.GasolineSales", this, false, true);
 
                         return;
@@ -539,6 +541,7 @@ namespace DrameTra.Forms.Transactions.Order
                         upc_txt.Text = ""; //clear upc textbox
                         upc_txt.Focus(); //focus to upc textbox
 
+                        Session.SetFlashVariable("LotteryPayoutInOrder", "true");
                         UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.LotteryPayout.LotteryPayout", this, false, true);
 
                         return;
@@ -549,6 +552,7 @@ namespace DrameTra.Forms.Transactions.Order
                         upc_txt.Text = ""; //clear upc textbox
                         upc_txt.Focus(); //focus to upc textbox
 
+                        Session.SetFlashVariable("ScratchTicketPayoutInOrder", "true");
                         UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.ScratchTicketPayout.ScratchTicketPayout", this, false, true);
 
                         return;

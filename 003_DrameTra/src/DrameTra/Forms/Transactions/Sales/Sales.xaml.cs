@@ -125,7 +125,8 @@ namespace DrameTra.Forms.Transactions.Sales
 
                 ToggleDualPricingTotals();
 
-                SetPermissions(null);
+                // After Change User its permissions are kept; NewSales reloads the logged-in user's.
+                if (Session.GetSessionVariable("userChanged") != "true") SetPermissions(null);
 
                 ApplyPermissions();
 

@@ -249,6 +249,8 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     received_others_txt.Text = "0.00";
                     received_gift_card_lbl.Content += " " + Session.primary_currency.nativeDescription;
                     received_gift_card_txt.Text = "0.00";
+                    reward_pts_to_pay_txt.Text = "0";
+                    reward_pts_amount_txt.Text = "0.00";
                     total_received_lbl.Content += " " + Session.primary_currency.nativeDescription;
                     total_received_txt.Text = "0.00";
                     remaining_lbl.Content += " " + Session.primary_currency.nativeDescription;

@@ -532,7 +532,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 Session.SetFlashVariable("InputDescriptionMainLabel", "Notes");
                 Session.SetFlashVariable("InputDescriptionTextBoxDefaultValue", salesMetaData["notes"].ToString());
                 Session.SetFlashVariable("allowCloseWithoutDescription", "yes");
-                UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this);
+                UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox", this, false, true);
                 // The entered text is read back from the session once the input box returns.
                 var description = Session.GetFlashVariable("FilledDescription");
                 if (salesMetaData["notes"].ToString() != description)
