@@ -36,5 +36,12 @@ namespace POSSPRO.Tests
             Assert.Equal(largerOrEqualZero, Validation.StringIsNumericAndLargerThanOrEqualsZero(text));
             Assert.Equal(discount, Validation.StringIsDiscount(text));
         }
+
+        [Fact]
+        public void DatesPickedWithOneDigitMonthAndDayAreRead()
+        {
+            // A DatePicker shows "3/3/2024" where the windows read "MM/dd/yyyy".
+            Assert.Equal(new System.DateTime(2024, 3, 3), DateTimeHelper.ConvertStringDateToDateTime("3/3/2024", "MM/dd/yyyy"));
+        }
     }
 }

@@ -5,8 +5,9 @@ namespace LorroNia
 {
     /// <summary>
     /// Conversions between date text and DateTime, and a person's age. Text in the given layout
-    /// is read with the current culture first and then with the invariant culture. Text that
-    /// fits neither throws a FormatException to the caller.
+    /// is read with the current culture first and then with the invariant culture; text in
+    /// neither, such as a DatePicker's "3/5/2024" for "MM/dd/yyyy", is read as the current
+    /// culture reads dates. Text that fits none throws a FormatException to the caller.
     /// </summary>
     public static class DateTimeHelper
     {
@@ -17,7 +18,8 @@ namespace LorroNia
                 throw new FormatException("No date text to read with layout " + format + ".");
             }
             if (DateTime.TryParseExact(value.Trim(), format, CultureInfo.CurrentCulture, DateTimeStyles.None, out DateTime result)
-                || DateTime.TryParseExact(value.Trim(), format, CultureInfo.InvariantCulture, DateTimeStyles.None, out result))
+                || DateTime.TryParseExact(value.Trim(), format, CultureInfo.InvariantCulture, DateTimeStyles.None, out result)
+                || DateTime.TryParse(value.Trim(), CultureInfo.CurrentCulture, DateTimeStyles.None, out result))
             {
                 return result;
             }

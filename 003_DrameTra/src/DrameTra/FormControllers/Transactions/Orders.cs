@@ -1,5 +1,6 @@
 using EVBEVEL;
 using LorroNia;
+using Microsoft.Reporting.WinForms;
 using POSSPRO_Models;
 
 namespace DrameTra.FormControllers.Transactions
@@ -10,14 +11,17 @@ namespace DrameTra.FormControllers.Transactions
     public static class Orders
     {
         /// <summary>
-        /// Shows the order's print layout, from which it is printed; the loader the caller opened
-        /// tells what is going on meanwhile.
+        /// Prints the order's Order.rdlc, filled as the OrderPrint preview fills it, on the
+        /// default printer as the receipts are; the loader the caller opened tells what is going
+        /// on meanwhile.
         /// </summary>
         public static void PrintOrder(OrderHeader header, dynamic loader)
         {
             loader.SetDescription("Printing Order ...");
             Session.SetFlashVariable("ReprintViewSalesNumber", header.mvtNumber.ToString());
-            UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.OrderPrint.OrderPrint", null, false, true);
+            LocalReport report = new LocalReport();
+            Forms.Transactions.OrderPrint.OrderPrint.FillOrderReport(report, loader);
+            new SolleRia.PrintReport().PrintToPrinter(report, "");
         }
     }
 }

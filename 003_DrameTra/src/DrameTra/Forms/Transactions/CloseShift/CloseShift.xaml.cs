@@ -75,12 +75,21 @@ namespace DrameTra.Forms.Transactions.CloseShift
                     close_shift_btn.IsEnabled = true;
                     return;
                 }
+                // Expected as the X reading computes it: the opening float, plus cash, returned and
+                // check payments, minus paid-outs. Past the allowed margin a reason is required.
+                PosShift shift = Session.current_shift;
+                double expectedCashandChecks = shift.openCash + shift.openChecks + SalesPayments.GetTotalByTypeForShift(shift.id, "Cash", Session.company.id) + SalesPayments.GetTotalByTypeForShift(shift.id, "Returned", Session.company.id) + SalesPayments.GetTotalByTypeForShift(shift.id, "Check", Session.company.id) - CashOutHeaders.GetTotalCashoutsForShift(shift.id, Session.company.id, Session.settings.register_number);
+                if (Math.Round(Math.Abs(expectedCashandChecks - (Convert.ToDouble(close_cash_txt.Text) + Convert.ToDouble(close_check_txt.Text))), 2) > Convert.ToDouble(SystemPreferences.LoadRecordByDescription("AllowedShortAndOverMargin").preferenceValue) && Validation.StringIsEmptyOrNull(short_over_reason_txt.Text))
+                {
+                    Message.Notify("Shift is Short or Over, Please Fill the Short / Over Reason", "Warning", ToastNotificationType.Warning);
+                    close_shift_btn.IsEnabled = true;
+                    return;
+                }
                 if (!Message.UserValidatedAction("Are you sure you want to Close the Shift with " + Environment.NewLine + "Close Cash " + close_cash_txt.Text + " and Close Checks " + close_check_txt.Text + "?", this, close_shift_btn))
                 {
                     return;
                 }
 
-                PosShift shift = Session.current_shift;
                 DateTime closingTime = DateTime.Now;
                 shift.closeCash = Convert.ToDouble(close_cash_txt.Text);
                 shift.closeChecks = Convert.ToDouble(close_check_txt.Text);

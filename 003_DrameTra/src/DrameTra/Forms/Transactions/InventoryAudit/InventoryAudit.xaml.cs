@@ -228,13 +228,17 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                 {
                     UIDatagridHelper.SelectRowByIndex(DataGrid, 0);
                 }
-                if (!(DataGrid.SelectedItem is InventoryAuditLine selected_line))
+                if (!(e.Row.Item is InventoryAuditLine selected_line))
                 {
                     return;
                 }
 
                 // CellEditEnding is raised before the edited text is pushed into the bound line,
-                // so QTYCounted here holds the value from before this edit.
+                // so a committed count is read from the cell's editor.
+                if (e.EditAction == DataGridEditAction.Commit && e.EditingElement is TextBox editedTextBox && e.Column.Header.ToString() == "QTYCounted")
+                {
+                    selected_line.QTYCounted = editedTextBox.Text;
+                }
                 if (!string.IsNullOrEmpty(selected_line.QTYCounted))
                 {
                     if (!Validation.StringIsNumeric(selected_line.QTYCounted))

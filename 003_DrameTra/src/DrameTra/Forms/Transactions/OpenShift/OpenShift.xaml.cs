@@ -328,6 +328,7 @@ namespace DrameTra.Forms.Transactions.OpenShift
                             this.Owner.Focusable = true;
                             this.Owner.Show();
                             this.Owner.Focus();
+                            (this.Owner as MainMenu)?.RefreshCompanyandUserandShiftDisplay();
                         }
 
                         Message.Notify("Shift Open!", "Success", ToastNotificationType.Success);
