@@ -1038,7 +1038,7 @@ namespace POSSPRO_Models
                                                 "ELSE 0 END, 20)), 20),2) " +
                             "-Coalesce(stock_mvtheaders.eoiDiscount,0) " +
                             "-(Select Coalesce(Sum(Coalesce(invoice_payments.amountLC,0)),0) from invoice_payments where invoice_payments.stock_mvtheader_id = stock_mvtheaders.id and invoice_payments.cltPaymentType IN('Tips 1','Tips 2')) " +
-                        ") AS 'Sales Total " + (Session.primary_currency.nativeDescription ?? "").Replace("'", "''") + "', "+
+                        " AS 'Sales Total " + (Session.primary_currency.nativeDescription ?? "").Replace("'", "''") + "', "+
                         "(CASE WHEN LENGTH(GROUP_CONCAT(items.name)) > 100 " +
                             "THEN(SUBSTR(GROUP_CONCAT(items.name), 1, 100) || '...') " +
                             "ELSE SUBSTR(GROUP_CONCAT(items.name), 1, 100) END) as 'Items in Sales', users.username AS 'User', stock_mvtheaders.orderNumber AS 'Order Number' ";
@@ -1110,7 +1110,7 @@ namespace POSSPRO_Models
                                                 "ELSE 0 END, 20)), 20),2) " +
                             "-Coalesce(stock_mvtheaders.eoiDiscount,0) " +
                             "-(Select Coalesce(Sum(Coalesce(invoice_payments.amountLC,0)),0) from invoice_payments where invoice_payments.stock_mvtheader_id = stock_mvtheaders.id and invoice_payments.cltPaymentType IN('Tips 1','Tips 2')) " +
-                        ") AS 'Sales Total " + (Session.primary_currency.nativeDescription ?? "").Replace("'", "''") + "', "+
+                        " AS 'Sales Total " + (Session.primary_currency.nativeDescription ?? "").Replace("'", "''") + "', "+
                         "(CASE WHEN LENGTH(GROUP_CONCAT(items.name)) > 100 " +
                             "THEN(SUBSTR(GROUP_CONCAT(items.name), 1, 100) || '...') " +
                             "ELSE SUBSTR(GROUP_CONCAT(items.name), 1, 100) END) as 'Items in Sales', users.username AS 'User', stock_mvtheaders.orderNumber AS 'Order Number' ";

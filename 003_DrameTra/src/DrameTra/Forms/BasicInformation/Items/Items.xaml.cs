@@ -904,7 +904,7 @@ namespace DrameTra.Forms.BasicInformation.Items
                         }
 
                         //Fill the data grid.
-                        ((ItemsList)Owner).FillDataGrid(list_search_string);
+                        (Owner as ItemsList)?.FillDataGrid(list_search_string);
 
                         // Apply Permissions
                         this.ApplyPermissions();
@@ -1008,7 +1008,7 @@ namespace DrameTra.Forms.BasicInformation.Items
                     }
 
                     //Fill the data grid.
-                    ((ItemsList)Owner).FillDataGrid(list_search_string);
+                    (Owner as ItemsList)?.FillDataGrid(list_search_string);
 
                     // Hide This Screen
                     this.Close();

@@ -405,6 +405,9 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
                 ApplyPermissions();
                 FillDefaultValues();
                 FillPrinterTypeCombo();
+                // Loaded runs inside Show, before the list's FillFormRecord selects the saved name.
+                foreach (string printer in System.Drawing.Printing.PrinterSettings.InstalledPrinters)
+                    printer_cmb.Items.Add(printer);
                 printer_cmb.Focus();
             }
             catch (Exception ex)

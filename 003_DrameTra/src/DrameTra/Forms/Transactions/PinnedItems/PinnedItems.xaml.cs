@@ -358,8 +358,8 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                     // The window closes after the save whatever its result. Window_Closing
                     // restores the owner too, so this block repeats that step.
                     this.Close();
-                    // The refresh below casts Owner to Sales.Sales, so this dialog must be opened
-                    // with the sales screen as its owner.
+                    // The refresh below redraws the owner, the sales screen or an Order, which
+                    // have the same draw methods.
                     if (this.Owner != null)
                     {
                         this.Owner.IsEnabled = true;
@@ -374,10 +374,14 @@ namespace DrameTra.Forms.Transactions.PinnedItems
                     if (string.IsNullOrEmpty(Session.GetSessionVariable("pinnedItemsCategory")))
                     {
                         Session.SetSessionVariable("pinnedItemsCategory", this.category_txt.Text);
-                        ((Sales.Sales)this.Owner).DrawPinnedItemCategories(false);
-                        ((Sales.Sales)this.Owner).DrawPinnedItems(Session.GetSessionVariable("pinnedItemsCategory"));
-                        ((Sales.Sales)this.Owner).categories_grid_brd.Height = 200;
-                        ((Sales.Sales)this.Owner).categories_scroll_view.Height = 200;
+                        ((dynamic)this.Owner).DrawPinnedItemCategories(false);
+                        ((dynamic)this.Owner).DrawPinnedItems(Session.GetSessionVariable("pinnedItemsCategory"));
+                        ((dynamic)this.Owner).categories_grid_brd.Height = 200;
+                        ((dynamic)this.Owner).categories_scroll_view.Height = 200;
+                    }
+                    else if (this.Owner is Order.Order)
+                    {
+                        ((Order.Order)this.Owner).DrawPinnedItems(Session.GetSessionVariable("pinnedItemsCategory"));
                     }
                     else
                     {

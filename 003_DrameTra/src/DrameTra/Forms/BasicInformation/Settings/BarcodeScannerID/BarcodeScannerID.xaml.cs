@@ -51,6 +51,10 @@ namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
         {
             try
             {
+                // The scanner types into the text box; the stored ID is selected so a scan
+                // replaces it.
+                this.barcode_scanner_id_txt.Focus();
+                this.barcode_scanner_id_txt.SelectAll();
             }
             catch (Exception ex)
             {
@@ -134,14 +138,14 @@ namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
         }
 
         /// <summary>
-        /// Releasing any key other than Return or Escape triggers the save; releasing Return or
-        /// Escape does nothing.
+        /// Releasing Return, which the scanner sends after the code, triggers the save; other keys
+        /// only type into the text box.
         /// </summary>
         private void Window_KeyUp(object sender, KeyEventArgs e)
         {
             try
             {
-                if(e.Key != Key.Return && e.Key != Key.Return && e.Key != Key.Escape)
+                if(e.Key == Key.Return)
                 {
                     // An empty box is rejected with a toast and the window stays open.
                     if (string.IsNullOrEmpty(barcode_scanner_id_txt.Text))

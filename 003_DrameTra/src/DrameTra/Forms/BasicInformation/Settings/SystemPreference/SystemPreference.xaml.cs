@@ -89,7 +89,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.SystemPreference
 
         private List<KeyValuePair<long, string>> LoadCreditCardAccountsOptions()
         {
-            return LoadFromQuery("SELECT id, cardType FROM scm_credit_card_accounts WHERE COALESCE(provider,'') = '' ORDER BY cardType");
+            return LoadFromQuery("SELECT id, cardType FROM pos_credit_card_accounts WHERE COALESCE(provider,'') = '' ORDER BY cardType");
         }
 
         private List<KeyValuePair<long, string>> LoadOtherPaymentOptions()
@@ -169,7 +169,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.SystemPreference
                             new Dictionary<string, string> { { "@table_id", preference.table_id.ToString() }, { "@id", preference.id.ToString() } });
                     }
                     Message.Notify("Saved", "Success", ToastNotificationType.Success);
-                    (Owner as SystemPreferences.SystemPreferences)?.FillDataGrid(preference.category, "", false);
+                    if (Owner is SystemPreferences.SystemPreferences list) list.FillDataGrid(list.selected_tab, list.search_txt.Text, false);
                     Close();
                 }
                 else
