@@ -445,6 +445,7 @@ namespace DrameTra.Forms.Transactions.Order
                     upc_txt.Focus(); //focus to upc textbox
 
                     // The unknown code is not added here; the non-scannable form takes it over.
+                    Session.SetFlashVariable("NonScannableItemInOrder", "true");
                     UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.NonScannableItems.NonScannableItems", this, false, true);
                 }
                 else //valid UPC
@@ -518,6 +519,7 @@ namespace DrameTra.Forms.Transactions.Order
                         upc_txt.Text = ""; //clear upc textbox
                         upc_txt.Focus(); //focus to upc textbox
 
+                        Session.SetFlashVariable("NonScannableItemInOrder", "true");
                         UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.NonScannableItems.NonScannableItems", this, false, true);
 
                         return;
