@@ -9,24 +9,12 @@ namespace Interop.CoreScanner
     /// </summary>
     public delegate void BarcodeEventHandler(short eventType, ref string scanData);
 
-    /// <summary>
-    /// Raised when an asynchronous command finishes: its status, then the response as XML.
-    /// </summary>
-    public delegate void CommandResponseEventHandler(short status, ref string responseData);
-
     public class CCoreScannerClass
     {
-        /// <summary>Status of a call that succeeded.</summary>
-        public const int StatusSuccess = 0;
-
-        /// <summary>Status of a call that failed (SDK not open or no scanner attached).</summary>
-        public const int StatusFailure = 1;
-
         private bool opened;
 
-        public event BarcodeEventHandler BarcodeEvent;
-
-        public event CommandResponseEventHandler CommandResponseEvent;
+        // No scanner is attached, so no barcode is ever raised: a handler is not kept.
+        public event BarcodeEventHandler BarcodeEvent { add { } remove { } }
 
         /// <summary>
         /// Opens the SDK for the given scanner types. status 0 = opened.
@@ -35,11 +23,11 @@ namespace Interop.CoreScanner
         {
             if (scannerTypes == null || numberOfScannerTypes < 1 || numberOfScannerTypes > scannerTypes.Length)
             {
-                status = StatusFailure;
+                status = 1;
                 return;
             }
             opened = true;
-            status = StatusSuccess;
+            status = 0;
         }
 
         /// <summary>
@@ -47,7 +35,7 @@ namespace Interop.CoreScanner
         /// </summary>
         public void Close(int appHandle, out int status)
         {
-            status = opened ? StatusSuccess : StatusFailure;
+            status = opened ? 0 : 1;
             opened = false;
         }
 
@@ -59,7 +47,7 @@ namespace Interop.CoreScanner
         {
             numberOfScanners = 0;
             outXml = "<scanners></scanners>";
-            status = opened ? StatusSuccess : StatusFailure;
+            status = opened ? 0 : 1;
         }
 
         /// <summary>
@@ -69,7 +57,7 @@ namespace Interop.CoreScanner
         public void ExecCommand(int opcode, ref string inXml, out string outXml, out int status)
         {
             outXml = "";
-            status = StatusFailure;
+            status = 1;
         }
     }
 }

@@ -45,11 +45,10 @@ object gate = new object();
 var uploads = new Dictionary<string, Dictionary<string, JsonObject>>();   // table -> "cid-wid-rid-localId" -> row
 var moves = new List<(long wh, long item, double qty)>();                  // stock movements from uploaded details
 var giftPayments = new List<JsonObject>();
-var shiftCounts = new List<JsonObject>();
 var squarePayments = new List<JsonObject>();
 var charges = new List<JsonObject>();
 var zips = new Dictionary<string, byte[]>();
-long erpNumber = 100000, uploadCount = 0, zipSeq = 0, savedClients = 0;
+long erpNumber = 100000, zipSeq = 0;
 string[] snackTables = { "printer_setup", "snack_item_categories", "snack_item_categories_addons", "snack_item_categories_items",
     "snack_item_categories_items_default_ingredients", "snack_item_categories_items_major_selections", "snack_item_categories_items_quick_notes" };
 var ci = CultureInfo.InvariantCulture;
@@ -270,7 +269,6 @@ app.MapPost("/api/data_sync/save_register_sales", async (HttpContext c) =>
     var processed = new List<string>();
     lock (gate)
     {
-        uploadCount++;
         foreach (var (table, rows) in tables.OrderBy(t => t.Key == "smvtheaders" ? 0 : 1))
         {
             if (!uploads.TryGetValue(table, out var store)) uploads[table] = store = new Dictionary<string, JsonObject>();
@@ -422,7 +420,6 @@ app.MapPost("/api/clients/save_cash_client", async (HttpContext c) =>
         }
         foreach (string k in new[] { "name", "add1", "phone1", "phone2", "email", "priority", "comm", "financialRegistrationNumber" }) row[k] = F(k);
         foreach (string k in new[] { "salesman_id", "reference_id", "limit" }) if (F(k) != "") row[k] = L(F(k));
-        savedClients++;
         var o = new JsonObject { ["success"] = "1", ["client"] = row.DeepClone() };
         string cardNbr = f["loyaltyCard[cardNbr]"].ToString().Trim();
         if (cardNbr != "")
@@ -500,7 +497,6 @@ app.MapPost("/api/data_sync/pos_shift_inventory", async (HttpContext c) =>
         if (Item(itemId) == null) return J(new JsonObject { ["success"] = "0", ["Error"] = "Item " + itemId + " does not exist." });
         if (f["shift"].ToString() == "") return J(new JsonObject { ["success"] = "0", ["Error"] = "The shift is required." });
         double qoh = Qoh(wh, itemId);
-        shiftCounts.Add(new JsonObject { ["warehouse_id"] = wh, ["item_id"] = itemId, ["qtyCounted"] = Num(f["qty"].ToString()), ["qoh"] = qoh, ["shift"] = f["shift"].ToString(), ["at"] = Now() });
         return J(new JsonObject { ["success"] = "1", ["qoh"] = qoh });
     }
 });
@@ -528,22 +524,6 @@ app.MapGet("/api/reports/pos_shift_negative_inventory_by_warehouse", (string shi
 });
 app.MapGet("/api/testing_only/echo", (HttpContext c) =>
     J(new JsonObject { ["getData"] = string.Join("\\n", c.Request.Query.Select(q => q.Key + " = " + q.Value)) }));
-
-// ---- what this server has received (for checks; not called by the client) ----
-app.MapGet("/stand-in/counts", () =>
-{
-    lock (gate)
-    {
-        var t = new JsonObject();
-        foreach (var (k, v) in uploads) t[k] = v.Count;
-        return J(new JsonObject
-        {
-            ["uploads"] = uploadCount, ["tables"] = t, ["clientsSaved"] = savedClients, ["clients"] = Arr("Clients").Count,
-            ["giftCardsSold"] = Arr("GiftCards").Count, ["giftCardPayments"] = giftPayments.Count, ["shiftInventoryCounts"] = shiftCounts.Count,
-            ["discounts"] = Arr("DiscountsMatrix").Count, ["ccPayments"] = squarePayments.Count, ["fattmerchantCharges"] = charges.Count
-        });
-    }
-});
 
 // ---- Fattmerchant (plain stand-in: no card is read; a queued charge is approved at once) ----
 app.MapGet("/fattmerchant/terminal/register", () => J(Arr("Terminals").DeepClone()));

@@ -24,12 +24,6 @@ namespace Microsoft.Reporting.WinForms
     /// </summary>
     public class Warning
     {
-        internal Warning(string message)
-        {
-            Message = message;
-        }
-
-        public string Message { get; private set; }
     }
 
     public class LocalReport
@@ -219,7 +213,7 @@ namespace Microsoft.Reporting.WinForms
                     values[parameterName] = defaultValue == null ? "" : string.Join(", ", defaultValue.Descendants().Where(e => e.Name.LocalName == "Value").Select(e => e.Value));
                     if (defaultValue == null)
                     {
-                        warnings.Add(new Warning("The report parameter '" + parameterName + "' has no value."));
+                        warnings.Add(new Warning()); // the parameter has no value
                     }
                 }
             }
@@ -293,7 +287,7 @@ namespace Microsoft.Reporting.WinForms
 
                 if (!EnableExternalImages)
                 {
-                    warnings.Add(new Warning("An image of the report is external and EnableExternalImages is false; it is not shown."));
+                    warnings.Add(new Warning()); // external images are not enabled: the image is not shown
                     continue;
                 }
 
@@ -304,13 +298,13 @@ namespace Microsoft.Reporting.WinForms
                     string parameterName = expression.Substring("=Parameters!".Length, expression.Length - "=Parameters!".Length - ".Value".Length);
                     if (!values.TryGetValue(parameterName, out location))
                     {
-                        warnings.Add(new Warning("The image refers to the report parameter '" + parameterName + "', which is not declared."));
+                        warnings.Add(new Warning()); // the image names a report parameter that is not declared
                         continue;
                     }
                 }
                 else if (expression.StartsWith("=", StringComparison.Ordinal))
                 {
-                    warnings.Add(new Warning("The image value expression '" + expression + "' is not evaluated by this report processor."));
+                    warnings.Add(new Warning()); // an image expression this report processor does not evaluate
                     continue;
                 }
                 paths.Add(location);

@@ -94,7 +94,7 @@ namespace Microsoft.Reporting.WinForms
             }
             catch (Exception ex) when (ex is IOException || ex is OutOfMemoryException || ex is ArgumentException || ex is UnauthorizedAccessException || ex is NotSupportedException)
             {
-                warnings.Add(new Warning("The external image '" + location + "' could not be loaded: " + ex.Message));
+                warnings.Add(new Warning()); // the external image could not be loaded
                 return;
             }
 

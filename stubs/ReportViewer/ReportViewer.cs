@@ -12,9 +12,6 @@ namespace Microsoft.Reporting.WinForms
 {
     public enum DisplayMode
     {
-        /// <summary>Pages one under the other on white, without paper edges.</summary>
-        Normal,
-
         /// <summary>Each page drawn as a sheet of paper on a grey background.</summary>
         PrintLayout
     }
@@ -38,7 +35,7 @@ namespace Microsoft.Reporting.WinForms
 
         private ReportLayout layout;
         private string processingError;
-        private DisplayMode displayMode = DisplayMode.Normal;
+        private DisplayMode? displayMode;
         private ZoomMode zoomMode = ZoomMode.Percent;
         private int zoomPercent = 100;
 
