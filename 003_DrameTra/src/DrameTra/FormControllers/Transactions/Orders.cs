@@ -1,4 +1,3 @@
-using EVBEVEL;
 using LorroNia;
 using Microsoft.Reporting.WinForms;
 using POSSPRO_Models;
