@@ -227,6 +227,7 @@ namespace DrameTra.Forms
             try
             {
                 Session.SetSessionVariable("UserLoggedOut", "yes");
+                Session.RemoveSessionVariable("userChanged");
                 Login login = new Login();
                 login.Show();
                 foreach (Window window in Application.Current.Windows)

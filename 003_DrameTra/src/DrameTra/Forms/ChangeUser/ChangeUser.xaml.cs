@@ -138,7 +138,7 @@ namespace DrameTra.Forms.ChangeUser
                 var result = users.ValidateLogin(LorroNia.StringManipulation.EscapeSingleQuote(this.username_txt.Text.ToString()), LorroNia.StringManipulation.EscapeSingleQuote(this.password_txt.Password));
                 if (result == "Login Accepted")
                 {
-                    Transactions.Sales.Sales.permissions = POSSPRO_Models.UserPermissions.LoadRecordsByUserIdandAction(POSSPRO_Models.UserProfiles.GetUserProfile(this.username_txt.Text).user_id, LorroNia.Session.company.id, "sales, pos_manager, order");
+                    Transactions.Sales.Sales.permissions = POSSPRO_Models.UserPermissions.LoadRecordsByUserIdandAction(POSSPRO_Models.UserProfiles.GetUserProfile(this.username_txt.Text).user_id, LorroNia.Session.company.id, "sales, pos_manager, order, sales_payment, reprint_sales");
                     LorroNia.Session.SetSessionVariable("userChanged", "true");
                     this.Close();
                 }

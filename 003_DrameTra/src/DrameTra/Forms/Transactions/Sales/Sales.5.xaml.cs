@@ -503,7 +503,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 loader.SetDescription("Applying Mix and Match...");
                 ApplyMixandMatch();
                 loader.SetDescription("Opening Payment Form...");
-                UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.SalesPayment.SalesPayment", this, false);
+                UIFormsHelper.OpenForm("DrameTra.Forms.Transactions.SalesPayment.SalesPayment", this, false, true);
                 UILoader.CloseLoader(this, loader);
 
             }

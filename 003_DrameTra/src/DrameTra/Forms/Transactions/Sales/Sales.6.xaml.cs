@@ -643,7 +643,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 Session.SetFlashVariable("InputDescriptionMainLabel", "Scan Item UPC/SKU");
                 Session.SetFlashVariable("allowCloseWithoutDescription", "yes");
                 UIFormsHelper.OpenForm("DrameTra.Forms.DescriptionInputBox.DescriptionInputBox",
-                    this, false);
+                    this, false, true);
                 string upcsku = Session.GetFlashVariable("FilledDescription");
                 if (!string.IsNullOrEmpty(upcsku))
                 {

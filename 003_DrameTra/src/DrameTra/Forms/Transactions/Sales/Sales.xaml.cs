@@ -139,6 +139,8 @@ namespace DrameTra.Forms.Transactions.Sales
                 salesLinesBeforeMixAndMatch = new ObservableCollection<SalesLine>();
 
                 nonScannableItemLines = new List<NonScannableItemLine>();
+                listSalesDetailExtra = new List<SalesDetailExtra>();
+                sales_notes = String.Empty;
 
                 SalesDataGrid.ItemsSource = saleslines;
 

@@ -231,6 +231,8 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     if (Session.GetSessionObject("captureLastTransactionDictionary") != null)
                     {
                         capture = ((Dictionary<string, string>)Session.GetSessionObject("captureLastTransactionDictionary"));
+                        // The stored reply belongs to this payment only.
+                        Session.SetSessionObject("captureLastTransactionDictionary", null);
                     }
                 }));
 
@@ -369,7 +371,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                                 if ((Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != "4" && Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != "6") && VerifoneHelper.DecisiveResultCode(Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE")))
                                 {
                                     // this block should never execute because the "if (Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != "-50")" block below is suppossed to take care of that
-                                    Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this)));
+                                    Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this, false, true)));
                                 }
                                 else
                                 {
@@ -411,7 +413,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                                                 }
                                                 else
                                                 {
-                                                    Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this)));
+                                                    Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this, false, true)));
                                                 }
                                             }
                                         }
@@ -430,13 +432,13 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                                     }
                                     else
                                     {
-                                        Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this)));
+                                        Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this, false, true)));
                                     }
                                 }
                             }
                             else
                             {
-                                Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this)));
+                                Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this, false, true)));
                             }
 
                             // On every route that opens VerifoneLoaderCommErr, the payment counts
@@ -449,7 +451,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 else
                 {
                     // No RESULT_CODE at all is treated like an unclear reply.
-                    Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this)));
+                    Application.Current.Dispatcher.Invoke(new Func<Object>(() => UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this, false, true)));
                     bool retry = Session.GetFlashVariable("VerifoneLoaderCommErrResult") == "true";
                     return (retry);
                 }
