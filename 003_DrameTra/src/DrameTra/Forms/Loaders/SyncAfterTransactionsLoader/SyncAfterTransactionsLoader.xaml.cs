@@ -213,24 +213,31 @@ namespace DrameTra.Forms.Loaders.SyncAfterTransactionsLoader
         {
             try
             {
+                // A flash is read once, so only a new, non-empty value replaces the one kept.
+                void ReadNewInfo(string key)
+                {
+                    string value = Session.GetFlashVariable(key);
+                    if (!string.IsNullOrEmpty(value)) infoDictionary[key] = value;
+                }
+
                 // Values are written here, before the foreach below. Setting a dictionary entry
                 // while enumerating it makes the enumerator throw on its next step.
                 if (!sendDataToServerReceived)
                 {
-                    infoDictionary["sendDataToServerInfo"] = Session.GetFlashVariable("sendDataToServerInfo");
+                    ReadNewInfo("sendDataToServerInfo");
                 }
 
                 if (!clientsDataReceived)
                 {
-                    infoDictionary["clientsSyncInfo"] = Session.GetFlashVariable("clientsSyncInfo");
+                    ReadNewInfo("clientsSyncInfo");
                 }
                 if (!itemsDataReceived)
                 {
-                    infoDictionary["itemsSyncInfo"] = Session.GetFlashVariable("itemsSyncInfo");
+                    ReadNewInfo("itemsSyncInfo");
                 }
                 if (!itemImagesDataReceived)
                 {
-                    infoDictionary["itemImagesSyncInfo"] = Session.GetFlashVariable("itemImagesSyncInfo");
+                    ReadNewInfo("itemImagesSyncInfo");
                 }
 
                 foreach (var line in infoDictionary)

@@ -255,15 +255,16 @@ namespace DrameTra.Forms.Transactions.CloseDay
                         // Window properties may only be read on the UI thread, so the owner is
                         // captured here for use inside the background task below.
                         Window owner = this.Owner;
-                        Task.Run(() =>
+                        Dispatcher.BeginInvoke(new Action(() => Task.Run(() =>
                         {
                             // The owner is expected to be the MainMenu, which carries the sync
                             // routine.
                             MainMenu tmpOwner = (MainMenu)owner;
                             tmpOwner.Sync_data();
-                        });
+                        })), System.Windows.Threading.DispatcherPriority.ApplicationIdle);
                         // ShowDialog blocks this handler until the sync loader is closed, while
-                        // Sync_data runs on a pool thread alongside it.
+                        // Sync_data runs on a pool thread alongside it, started once the loader
+                        // has opened and listens for its steps.
                         syncNowloader.ShowDialog();
                     }
                     else

@@ -75,7 +75,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Fattmerchant
 
                 api_key_txt.Text = dic["FattmerchantApi"].preferenceValue;
                 api_base_url_txt.Text = dic["FattmerchantApiBaseUrl"].preferenceValue;
-                // SelectedValue is matched against the Id column named as SelectedValuePath in the
+                // SelectedValue is matched against the id column named as SelectedValuePath in the
                 // XAML; a stored value with no matching row leaves the combo with no selection.
                 terminal_cmb.SelectedValue = dic["FattmerchantTerminal"].preferenceValue;
                 default_customer_cmb.SelectedValue = dic["FattmerchantDefaultCustomer"].preferenceValue;

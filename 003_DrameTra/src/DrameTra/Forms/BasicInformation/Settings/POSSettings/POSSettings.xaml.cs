@@ -1364,7 +1364,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
                 // Closes the loader window that the failed step left open.
-                UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader").Close();
+                UILoader.CloseLoader(this, (Loaders.Loader)UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader"));
             }
         }
 
@@ -1396,7 +1396,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader").Close();
+                UILoader.CloseLoader(this, (Loaders.Loader)UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader"));
             }
         }
 
@@ -1420,7 +1420,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader").Close();
+                UILoader.CloseLoader(this, (Loaders.Loader)UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader"));
             }
         }
 
@@ -1458,7 +1458,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader").Close();
+                UILoader.CloseLoader(this, (Loaders.Loader)UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.Loader"));
             }
         }
 
