@@ -449,8 +449,9 @@ app.MapPost("/api/clients/save_discount_matrix", async (HttpContext c) =>
     IFormCollection f = await c.Request.ReadFormAsync();
     string F(string k) => f["discount[" + k + "]"].ToString().Trim();
     JsonNode Opt(string k, bool dbl) => F(k) == "" ? null : dbl ? JsonValue.Create(Num(F(k))) : JsonValue.Create(L(F(k)));
-    // Dates are stored as yyyy-MM-dd, as the POS compares them; an empty to date leaves the discount open-ended.
-    string Day(string k) => DateTime.TryParse(F(k), ci, DateTimeStyles.None, out DateTime d) ? d.ToString("yyyy-MM-dd", ci) : null;
+    // Dates are stored (and downloaded) as yyyy-MM-dd, as the POS compares them; an empty to date is stored as null, which
+    // the POS reads as open-ended. The answer gives the dates back as MM/dd/yyyy, the form the POS posts and reads them in.
+    string Day(string k, string form = "yyyy-MM-dd") => DateTime.TryParse(F(k), ci, DateTimeStyles.None, out DateTime d) ? d.ToString(form, ci) : null;
     if (Day("fromDate") == null || (F("toDate") != "" && Day("toDate") == null))
         return Fail("fromDate", "A valid from date is required, and a valid to date when one is given.");
     if (Num(F("discount")) <= 0 && Num(F("sellingPrice")) <= 0) return Fail("discount", "Give a discount or a selling price.");
@@ -470,11 +471,13 @@ app.MapPost("/api/clients/save_discount_matrix", async (HttpContext c) =>
         JsonObject row = id > 0 ? Rows("DiscountsMatrix").FirstOrDefault(x => L(x["id"]) == id) : null;
         if (id > 0 && row == null) return Fail("id", "Discount " + id + " does not exist.");
         if (row == null) Arr("DiscountsMatrix").Add(row = new JsonObject { ["id"] = Rows("DiscountsMatrix").Select(x => L(x["id"])).DefaultIfEmpty(0).Max() + 1 });
-        row["company_id"] = cid; row["fromDate"] = Day("fromDate"); row["toDate"] = F("toDate") == "" ? "" : Day("toDate");
+        row["company_id"] = cid; row["fromDate"] = Day("fromDate"); row["toDate"] = F("toDate") == "" ? null : Day("toDate");
         foreach (string k in new[] { "client_id", "cash_client_id", "group_id", "sub_group_id", "brand_id", "priority" }) row[k] = Opt(k, false);
         row["item_id"] = itemId > 0 ? JsonValue.Create(itemId) : null; row["itemCode"] = itemCode;
         row["discount"] = Opt("discount", true); row["sellingPrice"] = Opt("sellingPrice", true);
-        return J(new JsonObject { ["success"] = "1", ["discount"] = row.DeepClone() });
+        JsonObject answer = row.DeepClone().AsObject();
+        answer["fromDate"] = Day("fromDate", "MM/dd/yyyy"); answer["toDate"] = F("toDate") == "" ? null : Day("toDate", "MM/dd/yyyy");
+        return J(new JsonObject { ["success"] = "1", ["discount"] = answer });
     }
 });
 app.MapPost("/api/clients/delete_discount_matrix", async (HttpContext c) =>
