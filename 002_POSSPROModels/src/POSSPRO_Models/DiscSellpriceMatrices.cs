@@ -26,6 +26,7 @@ namespace POSSPRO_Models
 
         public static List<string> string_fields_allowed_null = new List<string>()
         {
+            "toDate",
         };
 
         private static string GetInsertSQLCommand(dynamic className, bool skipId)
