@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using RestSharp;
 using Newtonsoft.Json;
 using POSSPRO_Notifications;
@@ -29,9 +30,9 @@ namespace ZALTEVIK
         {
             RestRequest request = new RestRequest();
             request.Method = RestSharp.Method.POST;
-            request.AddParameter("total", total.ToString());
-            request.AddParameter("meta[tax]", tax.ToString());
-            request.AddParameter("meta[subtotal]", Math.Round(total - tax, 2).ToString());
+            request.AddParameter("total", Math.Round(total, 2).ToString(CultureInfo.InvariantCulture));
+            request.AddParameter("meta[tax]", Math.Round(tax, 2).ToString(CultureInfo.InvariantCulture));
+            request.AddParameter("meta[subtotal]", Math.Round(total - tax, 2).ToString(CultureInfo.InvariantCulture));
 
 
             invoiceId += "-" + ToDBDateTime.FormatTimeAsString(DateTime.Now, "HHmmss");
@@ -79,7 +80,7 @@ namespace ZALTEVIK
             request.AddParameter("sort", "created_at");
             request.AddParameter("order", "DESC");
             request.AddParameter("type", "charge");
-            request.AddParameter("total", total.ToString());
+            request.AddParameter("total", total.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("startDate", ToDBDateTime.FormatDateTimeAsString(startDate, false));
 
             var response = RequestHelper.Instance.ExecuteFattmerchantGet<FM_Transactions>(request, "transaction", showErrorMessage);
