@@ -204,7 +204,7 @@ namespace ZALTEVIK
             int timeout = this.GetTimeoutAndReset();
             request.Timeout = timeout;
 
-            IRestResponse response = await client.ExecuteGetAsync(request);
+            IRestResponse response = await client.ExecuteAsync(request);
             if (response.ErrorException != null)
             {
                 if (showErrorMessage == true)
