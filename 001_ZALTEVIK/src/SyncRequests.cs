@@ -4,6 +4,7 @@ using POSSPRO_Models;
 using RestSharp;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace ZALTEVIK
 {
@@ -343,12 +344,12 @@ namespace ZALTEVIK
             int timeout = GetTimeoutAndReset();
             RestRequest request = new RestRequest(Method.POST) { Timeout = timeout };
             request.AddParameter("provider", provider);
-            // Amounts are formatted with the current culture's ToString, so the decimal separator
-            // depends on the machine's regional settings.
-            request.AddParameter("amount", amount.ToString());
+            // Amounts are formatted with the invariant culture, so the decimal separator does not
+            // depend on the machine's regional settings.
+            request.AddParameter("amount", amount.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("currency_id", currency_id.ToString());
             request.AddParameter("account_id", account_id.ToString());
-            request.AddParameter("tipsAmount", tips.ToString());
+            request.AddParameter("tipsAmount", tips.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("mvtNumber", mvtNumber.ToString());
             var responseData = RequestHelper.Instance.ExecutePost<Dictionary<string, string>>(request, "cc_payments/push_payment/", showErrorMessage);
             if (responseData != null)
@@ -456,7 +457,7 @@ namespace ZALTEVIK
             request.AddParameter("cardNumber", cardNumber);
             request.AddParameter("client_id", client_id);
             request.AddParameter("currency_id", currency_id);
-            request.AddParameter("cardAmount", cardAmount);
+            request.AddParameter("cardAmount", cardAmount.ToString(CultureInfo.InvariantCulture));
             var responseData = RequestHelper.Instance.ExecutePost<Dictionary<string, string>>(request, "data_sync/add_giftcard_payment", true);
             if (responseData != null)
             {
@@ -518,8 +519,8 @@ namespace ZALTEVIK
             request.AddParameter("discount[brand_id]", discount.brand_id);
             request.AddParameter("discount[item_id]", discount.item_id);
             request.AddParameter("discount[itemCode]", discount.itemCode);
-            request.AddParameter("discount[discount]", discount.discount);
-            request.AddParameter("discount[sellingPrice]", discount.sellingPrice);
+            request.AddParameter("discount[discount]", discount.discount?.ToString(CultureInfo.InvariantCulture));
+            request.AddParameter("discount[sellingPrice]", discount.sellingPrice?.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("discount[priority]", discount.priority);
             var responseData = RequestHelper.Instance.ExecutePost<Dictionary<string, string>>(request, "clients/save_discount_matrix", true);
             if (responseData != null)
@@ -544,14 +545,14 @@ namespace ZALTEVIK
         }
 
         /// <summary>
-        /// Quantity is formatted with the current culture, the same as the payment amounts.
+        /// Quantity is formatted with the invariant culture, the same as the payment amounts.
         /// </summary>
         public Dictionary<string, string> SaveLocalPosShiftInventory(long warehouse_id, long item_id, double qty, string shift)
         {
             var request = new RestRequest();
             request.AddParameter("warehouse_id", warehouse_id);
             request.AddParameter("item_id", item_id);
-            request.AddParameter("qty", qty.ToString());
+            request.AddParameter("qty", qty.ToString(CultureInfo.InvariantCulture));
             request.AddParameter("shift", shift);
             var responseData = RequestHelper.Instance.ExecutePost<Dictionary<string, string>>(request, "data_sync/pos_shift_inventory", true);
             if (responseData != null)
