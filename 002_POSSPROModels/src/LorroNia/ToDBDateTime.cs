@@ -12,7 +12,7 @@ namespace LorroNia
         {
             try
             {
-                return date_time.ToString("yyyy-MM-dd");
+                return date_time.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             catch
@@ -34,9 +34,9 @@ namespace LorroNia
 
                 else
                 {
-                    // An unquoted ':' in a format string is written as the current culture's time
+                    // An unquoted ':' in a format string is written as the given culture's time
                     // separator.
-                    return date_time.ToString("yyyy-MM-dd HH:mm:ss");
+                    return date_time.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
 
@@ -52,7 +52,7 @@ namespace LorroNia
             {
                 // An invalid outputFormat throws FormatException, which is caught and returns
                 // empty.
-                return date_time.ToString(outputFormat);
+                return date_time.ToString(outputFormat, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             catch
