@@ -525,7 +525,7 @@ namespace POSSPRO_Models
 						// NULL test in GetBundleIdsByItemId depends on.
 						if ((numeric_fields_allowed_null.Contains(prop.Name) && Convert.ToDouble(prop.GetValue(record)) == 0) ||
 							(string_fields_allowed_null.Contains(prop.Name) &&
-								(string.IsNullOrEmpty(prop.GetValue(record).ToString()) || string.IsNullOrWhiteSpace(prop.GetValue(record).ToString())))
+								(string.IsNullOrEmpty(prop.GetValue(record)?.ToString()) || string.IsNullOrWhiteSpace(prop.GetValue(record)?.ToString())))
 						)
 						{
 							DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter { ParameterName = "@" + prop.Name.ToString(), Value = DBNull.Value });
@@ -618,7 +618,7 @@ namespace POSSPRO_Models
 
 						if ((numeric_fields_allowed_null.Contains(prop.Name) && Convert.ToDouble(prop.GetValue(record)) == 0) ||
 							(string_fields_allowed_null.Contains(prop.Name) &&
-								(string.IsNullOrEmpty(prop.GetValue(record).ToString()) || string.IsNullOrWhiteSpace(prop.GetValue(record).ToString())))
+								(string.IsNullOrEmpty(prop.GetValue(record)?.ToString()) || string.IsNullOrWhiteSpace(prop.GetValue(record)?.ToString())))
 						)
 						{
 							DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter { ParameterName = "@" + prop.Name.ToString(), Value = DBNull.Value });
@@ -678,7 +678,7 @@ namespace POSSPRO_Models
 
 						foreach (PropertyInfo prop in record.GetType().GetProperties())
 						{
-							DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter { ParameterName = "@" + prop.Name.ToString(), Value = prop.GetValue(record) });
+							DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter { ParameterName = "@" + prop.Name.ToString(), Value = (string_fields_allowed_null.Contains(prop.Name) && string.IsNullOrWhiteSpace(prop.GetValue(record)?.ToString())) ? DBNull.Value : prop.GetValue(record) });
 						}
 
 						DBConnect.sql_cmd.ExecuteNonQuery();
