@@ -533,7 +533,7 @@ namespace POSSPRO_Models
         {
             try
             {
-                string sql = "Select * from " + table_name + " where " + table_name + ".pos_warehouse_id = " + pos_warehouse_id.ToString() + " order by items.name";
+                string sql = "Select " + table_name + ".* from " + table_name + " left join items on items.id = " + table_name + ".item_id where " + table_name + ".pos_warehouse_id = " + pos_warehouse_id.ToString() + " order by items.name";
                 return sql;
             }
             catch (Exception ex)
