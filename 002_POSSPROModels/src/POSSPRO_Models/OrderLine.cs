@@ -278,12 +278,13 @@ namespace POSSPRO_Models
 
         /// <summary>
         /// Names are plain strings and must match the property names exactly. A renamed property,
-        /// or one not in this list, never refreshes its binding when it changes. Each set raises 21
+        /// or one not in this list, never refreshes its binding when it changes. Each set raises 22
         /// events.
         /// </summary>
         private void RaiseProperties()
         {
             this.OnPropertyRaised("UPC");
+            this.OnPropertyRaised("Description");
             this.OnPropertyRaised("QTY");
             this.OnPropertyRaised("UP");
             this.OnPropertyRaised("TOTAL");
