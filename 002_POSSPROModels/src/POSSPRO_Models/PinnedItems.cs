@@ -281,10 +281,12 @@ namespace POSSPRO_Models
                                     prop.SetValue(classes, rdr[prop.Name.ToString()], null);
                                 }
                             }                                
-                            // Dictionary.Add throws on a repeated key. If two pinned rows share a
-                            // barcode, the whole call falls into the catch and returns an empty
-                            // dictionary.
-                            results.Add(rdr["UPC"].ToString(), classes);
+                            // The dictionary holds one entry per key. If two pinned rows share a
+                            // barcode, only the first in itemOrder is kept.
+                            if (!results.ContainsKey(rdr["UPC"].ToString()))
+                            {
+                                results.Add(rdr["UPC"].ToString(), classes);
+                            }
                         }
                         return results;
                     }
