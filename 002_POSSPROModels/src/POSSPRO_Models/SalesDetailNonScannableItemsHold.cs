@@ -56,9 +56,9 @@ namespace POSSPRO_Models
                         {
                             // A listed field is stored as NULL when its value is blank or
                             // whitespace (strings) or zero (numbers), so "" and "   " in itemCode
-                            // or notes both become NULL. A null string value would throw at
-                            // ToString and land in the catch.
-                            if ((numeric_fields_allowed_null.Contains(prop_info.Name) && Convert.ToDouble(prop_info.GetValue(salesDetailNonScannableItem)) == 0) || (string_fields_allowed_null.Contains(prop_info.Name) && (string.IsNullOrEmpty(prop_info.GetValue(salesDetailNonScannableItem).ToString()) || string.IsNullOrWhiteSpace(prop_info.GetValue(salesDetailNonScannableItem).ToString()))))
+                            // or notes both become NULL. A null string value is also stored as
+                            // NULL.
+                            if ((numeric_fields_allowed_null.Contains(prop_info.Name) && Convert.ToDouble(prop_info.GetValue(salesDetailNonScannableItem)) == 0) || (string_fields_allowed_null.Contains(prop_info.Name) && (string.IsNullOrEmpty(Convert.ToString(prop_info.GetValue(salesDetailNonScannableItem))) || string.IsNullOrWhiteSpace(Convert.ToString(prop_info.GetValue(salesDetailNonScannableItem))))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + prop_info.Name.ToString(), DBNull.Value));
                             }
