@@ -59,8 +59,8 @@ namespace POSSPRO_Models
 
         /// <summary>
         /// Each setter raises change for every property, not just its own, so a grid bound to any
-        /// column refreshes the whole row; setting N properties in a row sends 30 events each, so 5
-        /// setters send 150.
+        /// column refreshes the whole row; setting N properties in a row sends 31 events each, so 5
+        /// setters send 155.
         /// </summary>
         public String UPC
         {
@@ -298,7 +298,7 @@ namespace POSSPRO_Models
         }
 
         /// <summary>
-        /// Raises all 30 names on every change. A new property must be added to this list or
+        /// Raises all 31 names on every change. A new property must be added to this list or
         /// bindings on it will not update after it is set.
         /// </summary>
         private void RaiseProperties()
@@ -312,6 +312,7 @@ namespace POSSPRO_Models
             OnPropertyRaised("Unit");
             OnPropertyRaised("Taxable");
             OnPropertyRaised("ItemID");
+            OnPropertyRaised("Description");
             OnPropertyRaised("Discount");
             OnPropertyRaised("GiftCardNumber");
             OnPropertyRaised("ITEMTYPE");
