@@ -210,11 +210,11 @@ namespace POSSPRO_Models
                             // A property is bound as NULL when it is listed in
                             // string_fields_allowed_null and its value is empty or whitespace, or
                             // when it is listed in numeric_fields_allowed_null and its value
-                            // converts to 0.0. A null string in one of the listed fields throws on
-                            // ToString, so the whole insert fails and lands in the catch.
+                            // converts to 0.0. A null string in one of the listed fields counts as
+                            // empty and is bound as NULL as well.
                             if (((numeric_fields_allowed_null.Contains(property.Name) && Convert.ToDouble(property.GetValue(salesPayment)) == 0.0)
                                 || (string_fields_allowed_null.Contains(property.Name)
-                                    && (string.IsNullOrEmpty(property.GetValue(salesPayment).ToString()) || string.IsNullOrWhiteSpace(property.GetValue(salesPayment).ToString())))))
+                                    && (string.IsNullOrEmpty(Convert.ToString(property.GetValue(salesPayment))) || string.IsNullOrWhiteSpace(Convert.ToString(property.GetValue(salesPayment)))))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + property.Name.ToString(), System.DBNull.Value));
                             }
