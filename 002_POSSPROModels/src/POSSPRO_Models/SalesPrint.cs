@@ -90,6 +90,7 @@ namespace POSSPRO_Models
                 // price-edit rules, so they follow whatever their main line does.
                 lQuery += "WHERE extra.header_id = " + header_id + " "
                 + (printerId != 0 ? "AND ci.printer_setup_id = " + printerId + " " : " ")
+                + (skipItemsNotToBePrinted ? "AND ci.printer_setup_id <> 0 " : " ")
                 + (modifiedItemsOnly ? "AND mvt.hasChanges = 1 " : " ")
                 + (skipPriceChangeItems ? "AND mvt.item_id <> " + Convert.ToInt64(LorroNia.Session.GetSessionVariable("snackSalesEditPriceItemId")) + " " : " ")
                 + "ORDER BY " + (FROMHold ? "hasChanges ASC, " : "") + " mainLineNbr ASC, UPC ASC, id ASC ";
