@@ -106,12 +106,11 @@ namespace POSSPRO_Models
                         }
                         // A zero in a nullable numeric field is stored as NULL, so a real 0 (for
                         // example a 0 vatRate) cannot be saved and reads back unset. A blank or
-                        // whitespace string in a nullable string field is also stored as NULL. If
-                        // such a string property is itself null, the ToString call throws and the
-                        // insert is abandoned.
+                        // whitespace string in a nullable string field is also stored as NULL, as
+                        // is a null string property.
                         if (
                             (numeric_fields_allowed_null.Contains(prop.Name) && Convert.ToDouble(prop.GetValue(snackSalesHoldDetail)) == 0) ||
-                            (string_fields_allowed_null.Contains(prop.Name) && (string.IsNullOrEmpty(prop.GetValue(snackSalesHoldDetail).ToString()) || string.IsNullOrWhiteSpace(prop.GetValue(snackSalesHoldDetail).ToString())))
+                            (string_fields_allowed_null.Contains(prop.Name) && (string.IsNullOrEmpty(Convert.ToString(prop.GetValue(snackSalesHoldDetail))) || string.IsNullOrWhiteSpace(Convert.ToString(prop.GetValue(snackSalesHoldDetail)))))
                         )
                         {
                             DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + prop.Name.ToString(), DBNull.Value));
@@ -272,10 +271,9 @@ namespace POSSPRO_Models
                         // check this before relying on per-row values.
                         foreach (PropertyInfo prop in snackSalesHoldDetail.GetType().GetProperties())
                         {
-                            // The id parameter is skipped even when skipInsertingId is false. In
-                            // that case the column list built by GetInsertSQLCommand still names
-                            // @id, but no value is ever bound to it.
-                            if (prop.Name.ToString() == "id")
+                            // The id parameter is skipped only when skipInsertingId is true,
+                            // matching the column list built by GetInsertSQLCommand.
+                            if (skipInsertingId && prop.Name.ToString() == "id")
                             {
                                 continue;
                             }
@@ -287,7 +285,7 @@ namespace POSSPRO_Models
                             // so single and batched lines are stored alike.
                             if (
                                 (numeric_fields_allowed_null.Contains(prop.Name) && Convert.ToDouble(prop.GetValue(snackSalesHoldDetail)) == 0) ||
-                                (string_fields_allowed_null.Contains(prop.Name) && (string.IsNullOrEmpty(prop.GetValue(snackSalesHoldDetail).ToString()) || string.IsNullOrWhiteSpace(prop.GetValue(snackSalesHoldDetail).ToString())))
+                                (string_fields_allowed_null.Contains(prop.Name) && (string.IsNullOrEmpty(Convert.ToString(prop.GetValue(snackSalesHoldDetail))) || string.IsNullOrWhiteSpace(Convert.ToString(prop.GetValue(snackSalesHoldDetail)))))
                            )
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + prop.Name.ToString(), DBNull.Value));
