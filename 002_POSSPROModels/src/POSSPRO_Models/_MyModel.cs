@@ -138,7 +138,8 @@ namespace POSSPRO_Models
                     // must be a type that the executing assembly can create by name.
                     string query = GetInsertSQLCommand(Assembly.GetExecutingAssembly().CreateInstance(class_name), true);
 
-                    SQLiteTransaction trans = DBConnect.sql_con.BeginTransaction();
+                    using (SQLiteTransaction trans = DBConnect.sql_con.BeginTransaction())
+                    {
                     DBConnect.sql_cmd.CommandText = query;
                     
                     foreach (dynamic property in className.GetType().GetProperties())
@@ -153,7 +154,7 @@ namespace POSSPRO_Models
                             // also stored as NULL. Any other value is bound as it is.
                             if (((numeric_fields_allowed_null.Contains(property.Name)) && (Convert.ToDouble(property.GetValue(className)) == 0))
                                 ||
-                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(className).ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(className).ToString())))))
+                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(className)?.ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(className)?.ToString())))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), DBNull.Value));
                             }
@@ -177,6 +178,7 @@ namespace POSSPRO_Models
                         { "inserted_id", inserted_id },
                         { "number_of_affected_rows", affected_rows }
                     };
+                    }
                 }
             }
             catch (Exception ex)
@@ -184,6 +186,10 @@ namespace POSSPRO_Models
                 Log.LogError(ex);
                 Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod()?.Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
                 return new Dictionary<string, long>();
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
             }
         }
 
@@ -196,7 +202,8 @@ namespace POSSPRO_Models
                 {
                     string query = GetUpdateSQLCommand(Assembly.GetExecutingAssembly().CreateInstance(class_name), true, id);
 
-                    SQLiteTransaction trans = DBConnect.sql_con.BeginTransaction();
+                    using (SQLiteTransaction trans = DBConnect.sql_con.BeginTransaction())
+                    {
                     DBConnect.sql_cmd.CommandText = query;
 
                     foreach (dynamic property in className.GetType().GetProperties())
@@ -205,7 +212,7 @@ namespace POSSPRO_Models
                         {
                             if (((numeric_fields_allowed_null.Contains(property.Name)) && (Convert.ToDouble(property.GetValue(className)) == 0))
                                 ||
-                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(className).ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(className).ToString())))))
+                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(className)?.ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(className)?.ToString())))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), DBNull.Value));
                             }
@@ -225,6 +232,7 @@ namespace POSSPRO_Models
                         { "inserted_id", inserted_id },
                         { "number_of_affected_rows", affected_rows }
                     };
+                    }
                 }
             }
             catch (Exception ex)
@@ -232,6 +240,10 @@ namespace POSSPRO_Models
                 Log.LogError(ex);
                 Message.Show(null, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod()?.Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
                 return new Dictionary<string, long>();
+            }
+            finally
+            {
+                DBConnect.CloseDBConnection();
             }
         }
 
