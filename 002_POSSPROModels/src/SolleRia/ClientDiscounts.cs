@@ -42,7 +42,7 @@ namespace SolleRia
                 }
 
                 //If not empty Retail, Item should be Not Empty
-                if (validation_list["retailPrice"] != string.Empty && (validation_list["item"] == string.Empty || validation_list["retailPrice"] == "0"))
+                if (validation_list["retailPrice"] != string.Empty && (validation_list["item"] == string.Empty || validation_list["item"] == "0"))
                 {
                     errors_list.Add(new KeyValuePair<string, string>("retailPrice", "Retail Price should not be filled without a selected item"));
                 }
