@@ -372,7 +372,12 @@ namespace SolleRia
 
                     PrintReport printer = new PrintReport();
                     printer.PrintToPrinter(report, registerPrinterName);
-                });
+                }).ContinueWith(t =>
+                {
+                    Exception taskEx = t.Exception.InnerException ?? t.Exception;
+                    Log.LogError(taskEx);
+                    Message.Show(null, taskEx.ToString(), "TELBEVIO ERROR - " + nameof(PrintRegisterReceipt));
+                }, TaskContinuationOptions.OnlyOnFaulted);
 
             }
             catch (Exception ex)
