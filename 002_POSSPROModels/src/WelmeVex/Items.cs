@@ -389,7 +389,7 @@ namespace POSSPRO_Models
                 // filter columns (cash client, group, sub group, brand, item) is 0 or NULL, acting
                 // as a wildcard, or matches this item. Dates are compared as text, so the stored
                 // dates and FormatDateAsString must share a format that sorts in date order.
-                string sqlStr = @"SELECT items.*, disc_sellprice_matrices.*, mmi.* FROM items " +
+                string sqlStr = @"SELECT items.*, NULL AS disc_columns_start, disc_sellprice_matrices.*, NULL AS mmi_columns_start, mmi.* FROM items " +
                                 "LEFT JOIN disc_sellprice_matrices ON disc_sellprice_matrices.company_id = items.company_id " +
                                     "AND  disc_sellprice_matrices.fromdate <= '" + todaysDateStr + @"'  
                                             AND ( disc_sellprice_matrices.toDate IS NULL OR disc_sellprice_matrices.toDate >= '" + todaysDateStr + @"' )  
@@ -439,19 +439,23 @@ namespace POSSPRO_Models
                                 }
                             }
 
+                            int discStart = rdr.GetOrdinal("disc_columns_start");
                             foreach (System.Reflection.PropertyInfo prop in disc_Sellprice_Matrix.GetType().GetProperties())
                             {
-                                if (DBNull.Value != rdr[prop.Name.ToString()])
+                                int ordinal = GetOrdinalAfter(rdr, prop.Name.ToString(), discStart);
+                                if (DBNull.Value != rdr[ordinal])
                                 {
-                                    prop.SetValue(disc_Sellprice_Matrix, rdr[prop.Name.ToString()], null);
+                                    prop.SetValue(disc_Sellprice_Matrix, rdr[ordinal], null);
                                 }
                             }
 
+                            int mmiStart = rdr.GetOrdinal("mmi_columns_start");
                             foreach (System.Reflection.PropertyInfo prop in mixAndMatchItem.GetType().GetProperties())
                             {
-                                if (DBNull.Value != rdr[prop.Name.ToString()])
+                                int ordinal = GetOrdinalAfter(rdr, prop.Name.ToString(), mmiStart);
+                                if (DBNull.Value != rdr[ordinal])
                                 {
-                                    prop.SetValue(mixAndMatchItem, rdr[prop.Name.ToString()], null);
+                                    prop.SetValue(mixAndMatchItem, rdr[ordinal], null);
                                 }
                             }
 
@@ -485,6 +489,19 @@ namespace POSSPRO_Models
             {
                 DBConnect.CloseDBConnection();
             }
+        }
+
+        private static int GetOrdinalAfter(SQLiteDataReader rdr, string name, int start)
+        {
+            for (int i = start; i < rdr.FieldCount; i++)
+            {
+                if (string.Equals(rdr.GetName(i), name, StringComparison.OrdinalIgnoreCase))
+                {
+                    return i;
+                }
+            }
+
+            return rdr.GetOrdinal(name);
         }
 
 
