@@ -70,7 +70,7 @@ namespace POSSPRO_Models
                             // as NULL rather than as text. A listed numeric property equal to 0
                             // would be stored as NULL too, but the numeric list's only entry is
                             // "", which matches no property name.
-                            if ((numeric_fields_allowed_null.Contains(property.Name) && Convert.ToDouble(property.GetValue(orderDetailNonScannableItem)) == 0) || (string_fields_allowed_null.Contains(property.Name) && (String.IsNullOrEmpty(property.GetValue(orderDetailNonScannableItem).ToString()) || String.IsNullOrWhiteSpace(property.GetValue(orderDetailNonScannableItem).ToString()))))
+                            if ((numeric_fields_allowed_null.Contains(property.Name) && Convert.ToDouble(property.GetValue(orderDetailNonScannableItem)) == 0) || (string_fields_allowed_null.Contains(property.Name) && (String.IsNullOrEmpty(Convert.ToString(property.GetValue(orderDetailNonScannableItem))) || String.IsNullOrWhiteSpace(Convert.ToString(property.GetValue(orderDetailNonScannableItem))))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + property.Name.ToString(), DBNull.Value));
                             } else
