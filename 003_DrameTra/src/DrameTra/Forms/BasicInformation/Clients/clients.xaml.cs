@@ -522,7 +522,7 @@ namespace DrameTra.Forms.BasicInformation.Clients
         {
             try
             {
-                ClearStyles();
+                UITextBoxHelper.RemoveTextBoxStyle(loyalty_card_number_txt);
                 foreach (KeyValuePair<String, String> entry in validation_list)
                 {
                     if (entry.Key.ToString() == "loyalty_card_number")
@@ -628,11 +628,12 @@ namespace DrameTra.Forms.BasicInformation.Clients
 
         private void SyncClientWithAPI(String loyaltyCardNumberIsActive)
         {
+            Loader loader = null;
             try
             {
                 // Underscores in the URL are escaped so the loader text shows them literally. The
                 // loader is closed at the end of the try block.
-                Loader loader = UILoader.OpenLoader(this, "Synchronizing Data with the Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(Session.ApiBaseUrl));
+                loader = UILoader.OpenLoader(this, "Synchronizing Data with the Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(Session.ApiBaseUrl));
                 Dictionary<String, dynamic> result = RequestController.SaveCashClient(GetFormRecord(), loyalty_card_number_txt.Text, loyaltyCardNumberIsActive);
                 if (result["clientSaved"])
                 {
@@ -671,6 +672,10 @@ namespace DrameTra.Forms.BasicInformation.Clients
             }
             catch (Exception e)
             {
+                if (loader != null)
+                {
+                    UILoader.CloseLoader(this, loader);
+                }
                 LorroNia.Log.LogError(e);
                 POSSPRO_Notifications.Message.Show(this, e.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error);
             }
@@ -717,6 +722,12 @@ namespace DrameTra.Forms.BasicInformation.Clients
         {
             try
             {
+                List<UserPermission> permissions_list = UserPermissions.LoadRecordsByUserIdandAction("clients", 0);
+                if (!SolleRia.permissions.SearchForPermission(permissions_list, "clients", "delete"))
+                {
+                    POSSPRO_Notifications.Message.Notify("You do not have permission to delete clients", "Warning", POSSPRO_Notifications.ToastNotificationType.Warning);
+                    return;
+                }
                 string message_result = POSSPRO_Notifications.Message.Show(this, "Are you sure you want to Delete?", "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No", false);
                 if (message_result == "No")
                 {
