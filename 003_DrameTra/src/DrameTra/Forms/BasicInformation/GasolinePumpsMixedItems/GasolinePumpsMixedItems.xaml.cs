@@ -134,7 +134,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumpsMixedItems
                 // id.
                 POSSPRO_Models.GasolinePumpMixedItem gasolinePumpMixedItem = POSSPRO_Models.GasolinePumpMixedItems.LoadRecordById(gasoline_pump_mixed_item_id);
                 // Empty text or a non-integer such as "1.5" throws FormatException. The catch then
-                // returns a new default model, never null.
+                // reports the error and rethrows it to the caller.
                 gasolinePumpMixedItem.ratio = Convert.ToInt64(ratio_txt.Text);
                 // SelectedItem is null when nothing is selected, which makes this cast dereference
                 // throw into the catch.
@@ -151,7 +151,7 @@ namespace DrameTra.Forms.BasicInformation.GasolinePumpsMixedItems
             {
                 LorroNia.Log.LogError(ex);
                 POSSPRO_Notifications.Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
-                return new POSSPRO_Models.GasolinePumpMixedItem();
+                throw;
             }
         }
 
