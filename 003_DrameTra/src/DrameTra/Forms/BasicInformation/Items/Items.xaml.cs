@@ -367,7 +367,7 @@ namespace DrameTra.Forms.BasicInformation.Items
                 new_item.code = sku_txt.Text;
 
                 // Each combo must have a selected row. A null SelectedItem makes the cast throw,
-                // and the method then returns the blank Item below.
+                // and the method then rethrows after showing the error.
                 DataRow dataRow = ((DataRowView)group_cmb.SelectedItem).Row;
                 new_item.group_id = Convert.ToInt64(dataRow["Id"]);
 
@@ -425,8 +425,8 @@ namespace DrameTra.Forms.BasicInformation.Items
                     System.Windows.MessageBoxImage.Error,
                     "OK");
 
-                // After the error is shown, callers get a new blank Item, never null.
-                return new Item();
+                // After the error is shown, the exception is passed on to the caller.
+                throw;
             }
         }
 
