@@ -103,6 +103,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
 
         private void MoveToEditModeIfSettingsExist()
         {
+            Loader loader = null;
             try
             {
                 int settings_count = Convert.ToInt32(POSSPRO_Models.Settings.Count());
@@ -123,7 +124,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                 }
                 else
                 {
-                    var loader = UILoader.OpenLoader(this,
+                    loader = UILoader.OpenLoader(this,
                         "Retrieving Data From Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(Session.ApiBaseUrl));
                    
                     // First run with no saved setting: every table, including companies and
@@ -150,6 +151,10 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
             }
             catch (Exception ex)
             {
+                if (loader != null)
+                {
+                    UILoader.CloseLoader(this, loader);
+                }
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
@@ -434,9 +439,8 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                // On error the message is shown and a new, empty Setting is returned to the
-                // caller.
-                return new Setting();
+                // On error the message is shown and the exception is rethrown to the caller.
+                throw;
             }
         }
 
@@ -521,7 +525,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                     {
                         save_btn.IsEnabled = true;
                     }
-                    if (p_delete == false)
+                    if (p_delete == false || Config.disable_delete_settings == true)
                     {
                         delete_btn.IsEnabled = false;
                     }
@@ -931,9 +935,10 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
         /// </summary>
         private void SanitizeAndFetchCompanyData()
         {
+            Loader loader = null;
             try
             {
-                var loader = UILoader.OpenLoader(this, "Retrieving Data From Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(Session.ApiBaseUrl));
+                loader = UILoader.OpenLoader(this, "Retrieving Data From Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(Session.ApiBaseUrl));
 
                 DataRow selected_company = ((DataRowView)company_cmb.SelectedItem).Row;
                 DataRow selected_pos = ((DataRowView)pos_cmb.SelectedItem).Row;
@@ -971,6 +976,10 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
             }
             catch (Exception ex)
             {
+                if (loader != null)
+                {
+                    UILoader.CloseLoader(this, loader);
+                }
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
@@ -1209,6 +1218,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
         /// </summary>
         private void load_cash_clients_btn_Click(object sender, RoutedEventArgs e)
         {
+            Loader loader = null;
             try
             {
                 if (load_cash_clients_btn.IsEnabled)
@@ -1216,7 +1226,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
                     // Disabled while the download runs so repeated taps do not start another one.
                     load_cash_clients_btn.IsEnabled = false;
 
-                    var loader = UILoader.OpenLoader(this,
+                    loader = UILoader.OpenLoader(this,
                        "Retrieving Data From Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(Session.ApiBaseUrl));
 
                     DataRow cash_group = ((DataRowView)default_cash_group_cmb.SelectedItem).Row;
@@ -1240,6 +1250,10 @@ namespace DrameTra.Forms.BasicInformation.Settings.POSSettings
             }
             catch (Exception ex)
             {
+                if (loader != null)
+                {
+                    UILoader.CloseLoader(this, loader);
+                }
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                     MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
