@@ -393,7 +393,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategoriesItems
                 {
                     save_btn.IsEnabled = false;
                     SaveRecord();
-                    save_btn.IsEnabled = true;
+                    ApplyPermissions();
                 }
             }
             catch (Exception ex)
