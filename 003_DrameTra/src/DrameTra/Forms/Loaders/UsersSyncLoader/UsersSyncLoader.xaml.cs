@@ -296,10 +296,18 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
                     dispatcherTimer.Stop();
                 }
                 
-                // Only ErrorMessage values from progress events land in allErrors. A failure
-                // status read from a flash variable, or one sent without an ErrorMessage, still
-                // counts as success and auto-closes the window.
-                bool hasErrors = allErrors.Count > 0;
+                // Only ErrorMessage values from progress events land in allErrors, so failure
+                // statuses held in infoDictionary are counted as well, using UpdateLine's rules.
+                var passStatuses = new List<string> { "Success", "Starting", "Processing", "Fetching Data" };
+                int failedStatuses = 0;
+                foreach (var status in infoDictionary.Values)
+                {
+                    if (!string.IsNullOrEmpty(status) && !passStatuses.Contains(status) && !status.Contains("Retrying"))
+                    {
+                        failedStatuses++;
+                    }
+                }
+                bool hasErrors = allErrors.Count > 0 || failedStatuses > 0;
                 
                 if (hasErrors)
                 {
@@ -313,7 +321,7 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
                     }
                     
                     // Update UI with error count
-                    progress_details_txtblck.Text = $"Completed with {allErrors.Count} error(s) - Click Close to continue";
+                    progress_details_txtblck.Text = $"Completed with {Math.Max(allErrors.Count, failedStatuses)} error(s) - Click Close to continue";
                     progress_details_txtblck.Foreground = new SolidColorBrush(Colors.Red);
                 }
                 else
