@@ -166,6 +166,9 @@ namespace DrameTra.Forms.Loaders
             // in the error dialog below.
             try
             {
+                // Loader opened by this check, if any
+                Loader loader = null;
+
                 // Try to
                 try
                 {
@@ -182,7 +185,7 @@ namespace DrameTra.Forms.Loaders
                         settings_btn.IsEnabled = false;
 
                         // Open loader
-                        Loader loader = UILoader.OpenLoader(this, "Checking last transaction on Verifone hardware...");
+                        loader = UILoader.OpenLoader(this, "Checking last transaction on Verifone hardware...");
 
                         // Testing Communication
                         if (VerifoneHelper.CanCommunicateWithTerminal())
@@ -334,6 +337,9 @@ namespace DrameTra.Forms.Loaders
                     // Log error
                     Log.LogError(ex);
 
+                    // Close loader
+                    if (loader != null) UILoader.CloseLoader(this, loader);
+
                     // Notify user
                     Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name,
                         MessageBoxButton.OK, MessageBoxImage.Error, "OK");
@@ -356,10 +362,11 @@ namespace DrameTra.Forms.Loaders
         private bool LastTransactionMatches(Dictionary<string, string> lastTransactionResponse)
         {
             // A match needs both conditions. INVOICE must equal sales_number as a string, and
-            // TRANS_AMOUNT and received_credit_card_txt must parse to exactly the same double. For
-            // example, "12.50" and "12.5" both give 12.5 and match, but "12.501" does not. Parsing
-            // uses the current culture. Any exception shows the error and returns false, which
-            // CheckStatus treats as a mismatch and closes with result "false".
+            // TRANS_AMOUNT and received_credit_card_txt must parse to doubles that are equal once
+            // rounded to 2 decimals. For example, "12.50" and "12.5" both give 12.5 and match, but
+            // "12.51" does not. Parsing uses the current culture. Any exception shows the error
+            // and returns false, which CheckStatus treats as a mismatch and closes with result
+            // "false".
             try
             {
                 // Get credit card received amount
@@ -375,7 +382,7 @@ namespace DrameTra.Forms.Loaders
                 string storedInvoice = Dictionary.GetDictionaryEntry(lastTransactionResponse, "INVOICE");
 
                 // If they match, return true
-                return storedInvoice == salesNumber && storedAmount == receivedCreditCard;
+                return storedInvoice == salesNumber && Math.Round(storedAmount, 2) == Math.Round(receivedCreditCard, 2);
             }
             catch (Exception ex)
             {
