@@ -104,9 +104,8 @@ namespace DrameTra.Forms.Transactions.CashOut
             {
                     Log.LogError(ex);
                     Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand, "OK", "", "", "", true);
-                    // On failure an empty header is returned and the caller still tries to insert
-                    // it.
-                    return new CashOutHeader();
+                    // On failure the error is passed on, so the caller does not insert a record.
+                    throw;
 
             }
         }
