@@ -134,10 +134,14 @@ namespace DrameTra.Forms.Transactions.CloseDay.ZReading
                 loader.SetDescription("Generating View ...");
                 await Task.Run(() =>
                 {
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                    {
                     if (detailed == true)
                         this.reading_rv.LocalReport.ReportEmbeddedResource = "DrameTra.Reports.Transactions.Shifts.ZReading.rdlc";
                     else
                         this.reading_rv.LocalReport.ReportEmbeddedResource = "DrameTra.Reports.Transactions.Shifts.ZReadingSummary.rdlc";
+                    })
+                    );
                 });
 
                 loader.SetDescription("Generating Default Settings ...");
