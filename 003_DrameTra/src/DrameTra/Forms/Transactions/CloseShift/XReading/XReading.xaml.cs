@@ -177,6 +177,7 @@ namespace DrameTra.Forms.Transactions.CloseShift.XReading
 
                 loader.SetDescription("Generating View ...");
                 await System.Threading.Tasks.Task.Run(() =>
+                    Application.Current.Dispatcher.Invoke(() =>
                 {
                     // The detailed flag picks the full layout, which matches the item query built
                     // with the same flag. Otherwise the summary layout is used.
@@ -188,7 +189,8 @@ namespace DrameTra.Forms.Transactions.CloseShift.XReading
                     {
                         reading_rv.LocalReport.ReportEmbeddedResource = "DrameTra.Reports.Transactions.Shifts.XReadingSummary.rdlc";
                     }
-                });
+                })
+                );
 
                 loader.SetDescription("Generating View Options ...");
                 reading_rv.SetDisplayMode(DisplayMode.PrintLayout);
@@ -281,8 +283,8 @@ namespace DrameTra.Forms.Transactions.CloseShift.XReading
                         // is reported as short. For example, opening 100.00 plus sales 500.00
                         // minus paid-outs 50.00 expects 550.00; if 540.00 was counted, the
                         // difference is 10.00 and the text reads "Shift Short for 10.00". The
-                        // balanced case needs the two doubles to be exactly equal.
-                        if (actualCloseCashandChecks - closeCashandChecksFilled == 0)
+                        // balanced case needs the difference to round to zero at two decimals.
+                        if (Math.Round(actualCloseCashandChecks - closeCashandChecksFilled, 2) == 0)
                         {
                             shortAndOverText = "Shift Balanced";
                         }
