@@ -162,11 +162,12 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
         /// </summary>
         private bool GiftCardNumberAlreadySold()
         {
+            DrameTra.Forms.Loaders.Loader loader = null;
             try
             {
                 bool isGiftCardSold = false;
 
-                var loader = EVBEVEL.UILoader.OpenLoader(this, "Searching for Gift Card Number Duplicates...");
+                loader = EVBEVEL.UILoader.OpenLoader(this, "Searching for Gift Card Number Duplicates...");
 
                 loader.SetDescription("Searching for Gift Card Number Duplicates Locally ...");
                 // The local sales lines are checked first. The online back office is asked only
@@ -194,6 +195,10 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
             }
             catch (Exception error)
             {
+                if (loader != null)
+                {
+                    EVBEVEL.UILoader.CloseLoader(this, loader);
+                }
                 Log.LogError(error);
                 Notifications.Message.Show(this, error.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
                 // On any error the card is reported as sold, so Save does not add it.
@@ -425,9 +430,10 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
 
         public void GetGiftCardInformation()
         {
+            DrameTra.Forms.Loaders.Loader loader = null;
             try
             {
-                var loader = EVBEVEL.UILoader.OpenLoader(this, "Fetching Gift Card Information...");
+                loader = EVBEVEL.UILoader.OpenLoader(this, "Fetching Gift Card Information...");
                 gift_card_information_lbl.Text = "Loading Data from Online System ... Please wait ...";
 
                 // Balance lookup only requires a numeric number, unlike Save, which also requires
@@ -458,6 +464,11 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
             }
             catch (Exception error)
             {
+                if (loader != null)
+                {
+                    EVBEVEL.UILoader.CloseLoader(this, loader);
+                }
+                gift_card_information_lbl.Text = "Gift Card Information Cannot be Fetched.";
                 Log.LogError(error);
                 Notifications.Message.Show(this, error.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
             }
