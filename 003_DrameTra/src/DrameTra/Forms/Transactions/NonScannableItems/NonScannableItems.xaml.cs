@@ -194,8 +194,8 @@ namespace DrameTra.Forms.Transactions.NonScannableItems
                     itemId = nonScannableItemNonTaxableId;
                 }
 
-                // The button stays disabled until the window closes, so a second click cannot save
-                // or add the item again.
+                // The button stays disabled until the window closes or the quantity is rejected, so
+                // a second click cannot save or add the item again.
                 add_btn.IsEnabled = false;
 
                 if (nonScannableItemWithoutSales == "yes")
@@ -223,6 +223,8 @@ namespace DrameTra.Forms.Transactions.NonScannableItems
                         qty_txt.Focus();
 
                         Message.Notify("Quantity is Not Valid", "Warning", ToastNotificationType.Warning);
+
+                        add_btn.IsEnabled = true;
 
                         return;
                     }
