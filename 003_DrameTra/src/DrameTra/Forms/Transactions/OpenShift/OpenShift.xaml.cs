@@ -178,7 +178,7 @@ namespace DrameTra.Forms.Transactions.OpenShift
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodInfo.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error);
-                return new PosShift();
+                return null;
             }
         }
 
@@ -300,6 +300,11 @@ namespace DrameTra.Forms.Transactions.OpenShift
 
                     //Get Form Record To Insert
                     PosShift shift = GetFormRecord();
+                    if (shift == null)
+                    {
+                        open_shift_btn.IsEnabled = true;
+                        return;
+                    }
                     // Marks the new record for synchronisation.
                     shift.toSync = "1";
                     // The shift number is fetched right before the insert, so it reflects the
