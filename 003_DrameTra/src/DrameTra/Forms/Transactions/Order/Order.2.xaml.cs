@@ -677,7 +677,7 @@ namespace DrameTra.Forms.Transactions.Order
 
                 // An empty UPC cancels the edit but does not return, so the item type check still
                 // runs and may show its notice too.
-                if (selected_line.UPC.Length <= 0)
+                if (string.IsNullOrEmpty(selected_line.UPC))
                 {
                     e.Cancel = true;
                 }
