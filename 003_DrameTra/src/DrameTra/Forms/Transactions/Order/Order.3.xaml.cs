@@ -27,8 +27,8 @@ namespace DrameTra.Forms.Transactions.Order
                 if (OrderGrid != null)
                 {
                     DataGridRow row = (DataGridRow)OrderGrid.ItemContainerGenerator.ContainerFromIndex(OrderGrid.SelectedIndex);
-                    SalesLine salesLine = null;
-                    salesLine = OrderGrid.SelectedItem as SalesLine;
+                    OrderLine salesLine = null;
+                    salesLine = OrderGrid.SelectedItem as OrderLine;
 
                     // While the row is in edit mode, Return is left to the grid so it can commit
                     // the cell. A second Return then normalizes the committed values.
