@@ -17,6 +17,8 @@ namespace DrameTra.Forms.Transactions.Order
     /// </summary>
     public partial class Order : Window
     {
+        private bool orderSavedInTables;
+
         /// <summary>
         /// Adds one scanned item as a grid line, priced either by the given override or by the
         /// customer discount matrix, and then refreshes the totals and the customer display.
@@ -290,8 +292,14 @@ namespace DrameTra.Forms.Transactions.Order
                 UILoader.DoEvents();
 
                 // SaveOrderInTables catches its own exceptions and reports failures itself. So
-                // true from this method means every check passed and a save was attempted.
+                // true from this method means every check passed and the order was saved.
                 SaveOrderInTables(askUserToPrintOrder);
+
+                if (!orderSavedInTables)
+                {
+                    loader.Close();
+                    return false;
+                }
 
                 if (showNewOrder)
                 {
@@ -310,6 +318,7 @@ namespace DrameTra.Forms.Transactions.Order
         private void SaveOrderInTables(bool askUserToPrintOrder)
         {
             try {
+                orderSavedInTables = false;
                 Dictionary<string, long> insertedRecord = new Dictionary<string, long>() { { "inserted_id", 0 }, { "number_of_affected_rows", 0 } };
                 OrderHeader orderHeaderRecord = OrderHeaders.LoadRecordByOrderNumber(Session.company.id, Session.settings.pos_id, Session.settings.register_number, order_number);
                 OrderHeader orderHeaderForPrint = new OrderHeader();
@@ -378,6 +387,7 @@ namespace DrameTra.Forms.Transactions.Order
                         OrderDetailsExtra.InsertBatch(listOrderDetailExtra);
                     }
 
+                    orderSavedInTables = true;
                     Message.Notify("Order Saved!", "Success", ToastNotificationType.Success);
 
                     if (askUserToPrintOrder)
@@ -460,9 +470,8 @@ namespace DrameTra.Forms.Transactions.Order
             } catch (Exception ex) {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                // On failure an empty header with id 0 is returned, and the caller still goes on
-                // to write it.
-                return new OrderHeader();
+                // On failure the exception is passed on, so no header is written.
+                throw;
             }
         }
 
@@ -583,7 +592,7 @@ namespace DrameTra.Forms.Transactions.Order
             } catch (Exception ex) {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new OrderDetail();
+                throw;
             }
         }
 
@@ -659,7 +668,7 @@ namespace DrameTra.Forms.Transactions.Order
             } catch (Exception ex) {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new OrderDetailNonScannableItem();
+                throw;
             }
         }
 
