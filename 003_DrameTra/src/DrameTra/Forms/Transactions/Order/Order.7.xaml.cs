@@ -494,13 +494,13 @@ namespace DrameTra.Forms.Transactions.Order
                         {
                             if (pinnedItem.Value.id == pinnedItemToOrder.id)
                             {
-                                // The moved record lands just before the target, and the records
-                                // in between close the gap. Moving 2 onto 5 in orders 1 to 5 gives
-                                // the moved record 4 and turns 3 and 4 into 2 and 3. Record 5
-                                // keeps 5.
-                                pinnedItem.Value.itemOrder = pinnedItemOrderToPosition.itemOrder - 1;
+                                // The moved record takes the target's slot, and the target and
+                                // the records in between close the gap. Moving 2 onto 5 in orders
+                                // 1 to 5 gives the moved record 5 and turns 3, 4 and 5 into 2, 3
+                                // and 4.
+                                pinnedItem.Value.itemOrder = pinnedItemOrderToPosition.itemOrder;
                             }
-                            else if (pinnedItem.Value.itemOrder > pinnedItemToOrder.itemOrder && pinnedItem.Value.itemOrder < pinnedItemOrderToPosition.itemOrder)
+                            else if (pinnedItem.Value.itemOrder > pinnedItemToOrder.itemOrder && pinnedItem.Value.itemOrder <= pinnedItemOrderToPosition.itemOrder)
                             {
                                 pinnedItem.Value.itemOrder = pinnedItem.Value.itemOrder - 1;
                             }
