@@ -162,7 +162,7 @@ namespace DrameTra.Forms.Transactions.PlaceOnHold
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new SalesHeaderHold();
+                return null;
             }
         }
 
@@ -255,7 +255,7 @@ namespace DrameTra.Forms.Transactions.PlaceOnHold
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new SalesDetailHold();
+                return null;
             }
         }
 
@@ -352,15 +352,26 @@ namespace DrameTra.Forms.Transactions.PlaceOnHold
                     hold_btn.IsEnabled = false;
 
                     SalesHeaderHold header = LoadHeaderData();
+                    List<SalesDetailHold> details = new List<SalesDetailHold>();
+                    foreach (SalesLine line in saleslines)
+                        details.Add(LoadDetailData(line, 0));
+                    // A header or line that could not be built has already been reported, so
+                    // nothing is written.
+                    if (header == null || details.Contains(null))
+                    {
+                        hold_btn.IsEnabled = true;
+                        return;
+                    }
                     Dictionary<string, Int64> result = SalesHeadersHold.InsertRecord(header);
                     // Detail rows are written only after the header insert reports affected rows,
                     // because they need its inserted id.
                     if (result["number_of_affected_rows"] > 0)
                     {
                         header_id = result["inserted_id"];
-                        foreach (SalesLine line in saleslines)
+                        foreach (SalesDetailHold detail in details)
                         {
-                                SalesDetailsHold.InsertRecord(LoadDetailData(line, header_id));
+                                detail.header_id = header_id;
+                                SalesDetailsHold.InsertRecord(detail);
                             
                         }
 
