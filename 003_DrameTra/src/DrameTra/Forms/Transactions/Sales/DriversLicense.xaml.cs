@@ -235,6 +235,8 @@ namespace DrameTra.Forms.Transactions.Sales
         {
             try
             {
+                if (string.IsNullOrEmpty(date_of_birth_txt.Text))
+                    return;
                 DateTime _dob = DateTime.Parse(date_of_birth_txt.Text);
                 // A birth date in the future gives a negative age, which is shown as 0.
                 age_lbl.Content = DateTimeHelper.CalculateAge(_dob) < 0 ? "0" : DateTimeHelper.CalculateAge(_dob).ToString();
