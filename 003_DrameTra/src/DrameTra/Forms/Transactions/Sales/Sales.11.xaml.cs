@@ -66,6 +66,7 @@ namespace DrameTra.Forms.Transactions.Sales
                     if (EbtItemsExist() == false)
                     {
                         POSSPRO_Notifications.Message.Notify("EBT Items Not Found", "Not Allowed", ToastNotificationType.Error);
+                        Session.SetSessionVariable("MergingEBTAndNONEBTItems", "no");
                         ebt_snap_btn.IsEnabled = true;
                         return;
                     }
@@ -424,9 +425,10 @@ namespace DrameTra.Forms.Transactions.Sales
         /// </summary>
         private async void ShowEbtBalance(string EbtBalanceMode)
         {
+            Loader loader = null;
             try
             {
-                Loader loader = UILoader.OpenLoader(this, "Fetching EBT Balance ...");
+                loader = UILoader.OpenLoader(this, "Fetching EBT Balance ...");
 
                 VerifoneRequests request = new VerifoneRequests(Session.GetVerifoneVariables(true));
 
@@ -520,6 +522,7 @@ namespace DrameTra.Forms.Transactions.Sales
             catch (Exception err)
             {
                 Log.LogError(err);
+                if (loader != null) UILoader.CloseLoader(this, loader);
                 Message.Show(this, err.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name,
                                   MessageBoxButton.OK,
                                   MessageBoxImage.Error, "OK", "", "", "", true);
