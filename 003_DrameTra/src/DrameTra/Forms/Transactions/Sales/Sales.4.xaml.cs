@@ -366,7 +366,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 if (selected_line == null) return;
                 // An empty UPC cancels the edit but does not return, so the item-type checks below
                 // still run.
-                if (!(selected_line.UPC.Length > 0))
+                if (string.IsNullOrEmpty(selected_line.UPC))
                 {
                     e.Cancel = true;
                 }
@@ -465,6 +465,12 @@ namespace DrameTra.Forms.Transactions.Sales
 
                     if ((Convert.ToDouble(editedTextBox.Text) < 0.01))
                     {
+                        editedTextBox.Text = textVal;
+                    }
+
+                    if (columnHeader == "Discount" && Convert.ToDouble(editedTextBox.Text) > 100)
+                    {
+                        Message.Notify("Discount Not Allowed", "Error", ToastNotificationType.Error);
                         editedTextBox.Text = textVal;
                     }
 
