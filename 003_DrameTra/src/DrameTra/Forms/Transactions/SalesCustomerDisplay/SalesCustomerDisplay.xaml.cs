@@ -363,7 +363,7 @@ namespace DrameTra.Forms.Transactions.SalesCustomerDisplay
         {
             try
             {
-                CalculateTotals(total_txt.Text, discount_txt.Text, tips1_txt.Text, total_after_discount_txt.Text, tax_txt.Text, general_total_txt.Text, general_total_txt.Text, total_items_txt.Text, total_qty_txt.Text);
+                CalculateTotals(total_txt.Text, discount_txt.Text, tips1_txt.Text, total_after_discount_txt.Text, tax_txt.Text, general_total_txt.Text, credit_card_general_total_txt.Text, total_items_txt.Text, total_qty_txt.Text);
             }
             catch (Exception ex)
             {
@@ -378,7 +378,7 @@ namespace DrameTra.Forms.Transactions.SalesCustomerDisplay
         {
             try
             {
-                CalculateTotals(total_txt.Text, discount_txt.Text, tips1_txt.Text, total_after_discount_txt.Text, tax_txt.Text, general_total_txt.Text, general_total_txt.Text, total_items_txt.Text, total_qty_txt.Text);
+                CalculateTotals(total_txt.Text, discount_txt.Text, tips1_txt.Text, total_after_discount_txt.Text, tax_txt.Text, general_total_txt.Text, credit_card_general_total_txt.Text, total_items_txt.Text, total_qty_txt.Text);
             }
             catch (Exception ex)
             {
