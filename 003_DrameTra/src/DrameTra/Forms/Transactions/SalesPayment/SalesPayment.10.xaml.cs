@@ -331,6 +331,8 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     LogPayment("===============");
                     LogPayment("Fetching EBT Balance");
                     var loader = UILoader.OpenLoader(this, "Fetching EBT Balance ...");
+                    try
+                    {
                     var request = new VerifoneRequests(Session.GetVerifoneVariables());
                     LogPayment("Start Session");
                     // Terminal calls run on the thread pool so the window and loader stay
@@ -414,7 +416,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                             await Task.Run(() => request.SessionFinish());
                         }
                     }
-                    UILoader.CloseLoader(this, loader);
+                    }
+                    finally
+                    {
+                        UILoader.CloseLoader(this, loader);
+                    }
                 }
             }
             catch (Exception er)
