@@ -163,9 +163,9 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     credit_card_buttons_sp.IsEnabled = false;
                     authorization_number_txt.IsEnabled = false;
                     received_credit_card_txt.IsEnabled = false;
-                    // The save buttons still follow the card-amount rule in
-                    // EnabledSaveAndSaveAndPrintButtons.
-                    EnabledSaveAndSaveAndPrintButtons(true);
+                    // Once charged, saving is enabled whatever the card amount is.
+                    save_btn.IsEnabled = true;
+                    save_and_print_btn.IsEnabled = true;
 
                     save_btn.Visibility = LorroNia.Session.isSnackRestaurantInstallation ? Visibility.Collapsed : Visibility.Visible;
                     save_and_print_btn.Visibility = Visibility.Visible;
