@@ -501,6 +501,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
+                EnabledSaveAndSaveAndPrintButtons(true);
+                discard_btn.IsEnabled = true;
+                sales_payment_back_btn.IsEnabled = true;
+                this.IsEnabled = true;
+                saveStarted = false;
                 POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
             }
         }
