@@ -33,13 +33,13 @@ namespace DrameTra.Forms.Transactions.SalesPayment
         /// </summary>
         private void CheckFattmerchantPaymentStatus(Dictionary<string, string> payment, bool rechargeQueue = false)
         {
-
+            dynamic loader = null;
             try
             {
                 string theMsg = "Please process the payment on Fattmerchant hardware...";
                 UILoader.loader_description = theMsg;
                 UpdateLoaderTimeToShow();
-                dynamic loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
+                loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
                 UILoader.DoEvents();
 
                 // Only when rechargeQueue is set is the incoming dictionary discarded and replaced
@@ -188,16 +188,13 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     }
 
                     Session.LogPayment("---------------------End Payment Status Response----------------------------");
-                    // The limits are tested before the reply is evaluated, and reaching one sets
-                    // status 0 without calling IsFattmerchantPaymentPending.
-                    if(noResponseCounter >= maximumNoResponses || countCalls >= maximumCalls)
+                    // The reply is evaluated first; reaching a limit sets status 0 only when the
+                    // reply is still pending.
+                    PaymentStatus = IsFattmerchantPaymentPending(payment);
+                    if(PaymentStatus < 0 && (noResponseCounter >= maximumNoResponses || countCalls >= maximumCalls))
                     {
                         msg = noResponseCounter >= maximumNoResponses ? "No Response Limit Reached" : "Wait Response Limit Reached";
                         PaymentStatus = 0;
-                    }
-                    else 
-                    {
-                        PaymentStatus = IsFattmerchantPaymentPending(payment);
                     }
                     
                 }
@@ -286,6 +283,10 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception error)
             {
                 Log.LogError(error);
+                if (loader != null)
+                {
+                    loader.Close();
+                }
                 Message.Show(this, error.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
@@ -507,10 +508,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
 
         public void GetGiftCardInformation()
         {
+            dynamic loader = null;
             try
             {
                 UILoader.loader_description = "Fetching Gift Card Information...";
-                dynamic loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
+                loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
 
                 UILoader.DoEvents();
                 gift_card_information_lbl.Text = "Loading Data from Online System ... Please wait ...";
@@ -567,6 +569,10 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception error)
             {
                 Log.LogError(error);
+                if (loader != null)
+                {
+                    loader.Close();
+                }
                 Message.Show(this, error.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
