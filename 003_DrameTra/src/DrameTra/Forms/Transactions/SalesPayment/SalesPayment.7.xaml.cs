@@ -35,10 +35,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
         /// </summary>
         public bool GiftCardSaved()
         {
+            dynamic loader = null;
             try
             {
                 UILoader.loader_description = "Fetching Gift Card Information...";
-                dynamic loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
+                loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
                 UILoader.DoEvents();
 
                 gift_card_information_lbl.Text = "Loading Data from Online System ... Please wait ...";
@@ -113,6 +114,12 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
+                giftCardBalance = 0.00;
+                received_gift_card_txt.Text = "0.00";
+                if (loader != null)
+                {
+                    loader.Close();
+                }
                 Message.Show(this, ex.ToString(), $"POSSPRO ERROR - {MethodBase.GetCurrentMethod().Name}", MessageBoxButton.OK, MessageBoxImage.Error);
 
                 return false;
