@@ -473,7 +473,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 string invoiceNumber = sales_number.ToString();
                 double lastTransactionAmount = Convert.ToDouble(Dictionary.GetDictionaryEntry(lastTransactionResponse, "TRANS_AMOUNT"));
                 string lastTransactionInvoiceNumber = Dictionary.GetDictionaryEntry(lastTransactionResponse, "INVOICE");
-                return (lastTransactionInvoiceNumber == invoiceNumber && lastTransactionAmount == amount);
+                return (lastTransactionInvoiceNumber == invoiceNumber && Math.Round(lastTransactionAmount, 2) == Math.Round(amount, 2));
             }
             catch (Exception err)
             {
