@@ -300,6 +300,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                     // link found for that item id. The button tag is not used in this case.
                     catItem = POSSPRO_Models.SnackItemCategoriesItems.LoadRecordByStringValue("item_id", item.id.ToString());
                     categoryId = catItem.snack_item_categories_id;
+                    itemId = item.id;
                     sl = SalesSnackResaurant.FillSalesLine(salesLineID, 0, categoryId, 1, null, item);
                 }
 
