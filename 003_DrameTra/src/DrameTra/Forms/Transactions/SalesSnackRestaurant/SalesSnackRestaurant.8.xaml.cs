@@ -89,12 +89,19 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                     if (!isPaymentFormOpen && !isPlaceOnHoldFormOpen && !isRestoreSaleFormOpen && !isReprintSalesFormOpen && salesLines.Count <= 0)
                     {
                         // Show idle sync loader
-                        var loaderWindow = new DrameTra.Forms.Loaders.IdleSyncLoader.IdleSyncLoader();
-                        loaderWindow.Owner = this;
-                        loaderWindow.ShowDialog();
-                        
-                        // Reset activity timer after sync
-                        lastActivityTime = DateTime.Now;
+                        idleTimer.Stop();
+                        try
+                        {
+                            var loaderWindow = new DrameTra.Forms.Loaders.IdleSyncLoader.IdleSyncLoader();
+                            loaderWindow.Owner = this;
+                            loaderWindow.ShowDialog();
+                        }
+                        finally
+                        {
+                            // Reset activity timer after sync
+                            lastActivityTime = DateTime.Now;
+                            idleTimer.Start();
+                        }
                     }
                 }
             }
