@@ -178,7 +178,15 @@ namespace DrameTra.Forms.Transactions.ScaleACS15JZS
 
         private void getWeightTimer_Tick(object Sender, EventArgs e)
         {
+            try
+            {
                 ReadFromScale();
+            }
+            catch (Exception ex)
+            {
+                // A bad reply skips this tick; the next tick reads again.
+                Log.LogError(ex);
+            }
         }
 
         private void DisplayScaleUnitWeight(string status)
