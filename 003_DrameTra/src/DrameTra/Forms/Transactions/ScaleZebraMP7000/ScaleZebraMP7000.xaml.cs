@@ -335,8 +335,14 @@ namespace DrameTra.Forms.Transactions.ScaleZebraMP7000
                         senderForm.mp700ScannerScale.performReadWeight();
                     } else
                     {
-                        // The flash variables below are still read when no instance exists.
+                        // With no instance nothing can be read, so reading stops after one notice.
                         Message.Notify("No Scale Instance Received" , "Scale Instance Error", ToastNotificationType.Error);
+                        if (timerStarted)
+                        {
+                            getWeightTimer.Stop();
+                            timerStarted = false;
+                        }
+                        return;
                     }
 
                     status = Session.GetFlashVariable("ZebraDecodedStatus");
