@@ -289,8 +289,10 @@ namespace DrameTra.Forms.Transactions.SnackSalesRestore
         /// <param name="e"></param>
         private void print_btn_Click(object sender, RoutedEventArgs e)
         {
-            // Unlike the other handlers, this one has no try/catch, so a missing selection, a
-            // missing preference or a print error is not logged or shown here.
+            // Like the other handlers, a missing selection, a missing preference or a print
+            // error is logged and shown by the catch below.
+            try
+            {
             DataRowView rowSelected = RestoreDataGrid.SelectedItems[0] as DataRowView;
             long id = Convert.ToInt64(rowSelected["ID"]);
 
@@ -311,6 +313,13 @@ namespace DrameTra.Forms.Transactions.SnackSalesRestore
             SnackSalesHolds.UpdateRecord(snackSalesHold);
 
             Close();
+            }
+            catch (Exception ex)
+            {
+                Log.LogError(ex);
+
+                POSSPRO_Notifications.Message.Show(this, ex.ToString(), "POSSPRO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
+            }
         }
     }
 }
