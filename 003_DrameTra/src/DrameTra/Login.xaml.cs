@@ -121,17 +121,23 @@ namespace DrameTra
             {
                 Log.LogError(ex);
                 Message.Show(this, "Server URL Not Valid. Contact your System Administrator.", "Online Server URL Not Valid", MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "Yes", "No", false);
-                Window OpenWindow = UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.UsersSyncLoader.UsersSyncLoader");
-                OpenWindow?.Close();
-                var owner = OpenWindow?.Owner;
-                owner?.Focus();
+                Dispatcher.Invoke(() =>
+                {
+                    Window OpenWindow = UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.UsersSyncLoader.UsersSyncLoader");
+                    OpenWindow?.Close();
+                    var owner = OpenWindow?.Owner;
+                    owner?.Focus();
+                });
             }
             catch (Exception ex)
             {
                 // source:https://stackoverflow.com/questions/3441389/how-can-i-get-the-executing-method-name
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK");
-                UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.UsersSyncLoader.UsersSyncLoader")?.Close();
+                Dispatcher.Invoke(() =>
+                {
+                    UIFormsHelper.GetOpenWindowInstance("DrameTra.Forms.Loaders.UsersSyncLoader.UsersSyncLoader")?.Close();
+                });
             }
         }
 
