@@ -80,8 +80,13 @@ namespace EVBEVEL
 
                         if (ShowDialog == true)
                         {
-                            // ShowDialog blocks until the dialog closes, so the Focus, maximize
-                            // and Activate steps below run only after that.
+                            // ShowDialog blocks until the dialog closes, so the window is
+                            // maximized before it is shown.
+                            if (Maximize == true)
+                            {
+                                ((Window)newinstance).WindowState = WindowState.Maximized;
+                            }
+
                             MethodInfo method = type.GetMethod("ShowDialog");
                             method.Invoke(newinstance, null);
 
@@ -103,8 +108,11 @@ namespace EVBEVEL
                             pi.SetValue(newinstance, WindowState.Maximized, null);
                         }
 
-                        ((Window)newinstance).Activate();
-                        ((Window)newinstance).Focus();
+                        if (ShowDialog == false)
+                        {
+                            ((Window)newinstance).Activate();
+                            ((Window)newinstance).Focus();
+                        }
 
                         return newinstance;
                     }
