@@ -210,7 +210,7 @@ namespace EVBEVEL
             var user_answer = ShowMessageBox(ownerWindow, questionMessage, "Confirm Action", MessageBoxButton.YesNo, MessageBoxImage.Question, "", "", "Yes", "No");
             if (user_answer == "No")
             {
-                if (!is_sender_null)
+                if (val_button != null)
                 {
                     // Re-enables the button that triggered the action, for callers that disable it
                     // before asking.
