@@ -662,6 +662,8 @@ namespace EVBEVEL
                             salesWindow.SetDatagridSourceFromSales(details, true, "N2");
                             List<SalesDetailNonScannableItem> nonScannableItems = SalesDetailNonScannableItems.LoadDetailsByHeaderID(Convert.ToInt64(header.id));
                             salesWindow.SetNonScannableItemsListFromSales(nonScannableItems);
+                            List<SalesDetailExtra> extraDetails = SalesDetailsExtra.LoadDetailsByHeaderID(Convert.ToInt64(header.id));
+                            salesWindow.SetExtraItemDetailsListFromOrder(extraDetails);
                             salesWindow.discount_txt.Text = header.eoiDiscount.ToString("N2");
                             //reassign tips 1 amount
                             salesWindow.tips1_txt.Text = header.clientBalanceRisk.ToString("N2");
