@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Media;
 
 namespace EVBEVEL
 {
@@ -13,10 +14,17 @@ namespace EVBEVEL
             System.Windows.Forms.Screen screen = UIScreenHandler.GetScreen(monitor);
             System.Windows.Forms.Screen curr = UIScreenHandler.GetCurrentScreen(window);
             window.WindowState = WindowState.Normal;
-            window.Left = screen.WorkingArea.Left;
-            window.Top = screen.WorkingArea.Top;
-            window.Width = screen.WorkingArea.Width;
-            window.Height = screen.WorkingArea.Height;
+            PresentationSource source = PresentationSource.FromVisual(window);
+            double s = SystemParameters.PrimaryScreenWidth / System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width;
+            Matrix toDip = source != null && source.CompositionTarget != null
+                ? source.CompositionTarget.TransformFromDevice
+                : new Matrix(s, 0, 0, s, 0, 0);
+            Point topLeft = toDip.Transform(new Point(screen.WorkingArea.Left, screen.WorkingArea.Top));
+            Vector size = toDip.Transform(new Vector(screen.WorkingArea.Width, screen.WorkingArea.Height));
+            window.Left = topLeft.X;
+            window.Top = topLeft.Y;
+            window.Width = size.X;
+            window.Height = size.Y;
         }
     }
 }
