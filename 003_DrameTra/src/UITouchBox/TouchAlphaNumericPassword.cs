@@ -93,8 +93,8 @@ namespace UITouchBox
         }
 
         /// <summary>
-        /// Works only from lengths, since Text holds dots. A shorter Text cuts the password to that
-        /// length, and a longer Text appends the characters past the old length. Example: password
+        /// Text holds dots, so each change in e.Changes removes its removed length from the password
+        /// at its offset and inserts the characters added there. Example: password
         /// "ab" and Text "••c" give "abc", and Text becomes "•••".
         /// </summary>
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -103,20 +103,22 @@ namespace UITouchBox
             {
                 if (textBox != null)
                 {
-                    if (textBox.Text.Length < actualPassword.Length)
+                    if (textBox.Text == MaskPassword(actualPassword))
                     {
-                        actualPassword = actualPassword.Substring(0, textBox.Text.Length);
+                        return;
                     }
-                    else if (textBox.Text.Length > actualPassword.Length)
+
+                    foreach (TextChange change in e.Changes)
                     {
-                        string newText = textBox.Text.Substring(actualPassword.Length);
-                        actualPassword += newText;
+                        int removed = Math.Min(change.RemovedLength, Math.Max(0, actualPassword.Length - change.Offset));
+                        string added = textBox.Text.Substring(change.Offset, change.AddedLength);
+                        actualPassword = actualPassword.Remove(change.Offset, removed).Insert(change.Offset, added);
                     }
 
                     Password = actualPassword;
                     // Writing the dots back, here or through OnPasswordChanged, raises TextChanged
-                    // again. That nested call finds equal lengths and sets the same values, which
-                    // changes nothing and ends the loop.
+                    // again. That nested call finds Text already equal to the dots and returns,
+                    // which ends the loop.
                     textBox.Text = MaskPassword(Password);
                     textBox.CaretIndex = textBox.Text.Length;
                 }
@@ -413,7 +415,7 @@ namespace UITouchBox
             actualPassword = filledText;
             Password = actualPassword;
             Text = MaskPassword(Password);
-            UIHelper.FindChild<TextBlock>(kpd, "filledtxt").Text = filledText;
+            UIHelper.FindChild<TextBlock>(kpd, "filledtxt").Text = MaskPassword(filledText);
         }
     }
 }
