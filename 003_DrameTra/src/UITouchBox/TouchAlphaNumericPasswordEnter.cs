@@ -68,15 +68,15 @@ namespace UITouchBox
             if (textBox != null)
             {
                 textBox.Focus();
-                textBox.Text = MaskPassword(Password);
+                textBox.Text = MaskPassword(Password ?? "");
                 textBox.TextChanged += TextBox_TextChanged;
             }
         }
 
         /// <summary>
-        /// Works out the real password from the masked text by length alone: a shorter text cuts
-        /// actualPassword to that length, and a longer one appends whatever lies past the old
-        /// length. This only holds while edits happen at the end, which is why the caret is forced
+        /// Works out the real password from the masked text: the dots kept at the start and at the
+        /// end keep their characters from actualPassword, and whatever lies between them replaces
+        /// the rest. A deletion among dots alone is taken to be at the end, and the caret is forced
         /// back to the end below.
         /// </summary>
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
@@ -85,17 +85,18 @@ namespace UITouchBox
             {
                 if (textBox != null)
                 {
-                    if (textBox.Text.Length < actualPassword.Length)
-                    {
-                        actualPassword = actualPassword.Substring(0, textBox.Text.Length);
-                    }
-                    else if (textBox.Text.Length > actualPassword.Length)
-                    {
-                        // Example: actualPassword "abc" and Text "•••x" give addedChar "x", so the
-                        // password becomes "abcx".
-                        string addedChar = textBox.Text.Substring(actualPassword.Length);
-                        actualPassword += addedChar;
-                    }
+                    string newText = textBox.Text;
+                    int oldLength = actualPassword.Length;
+                    int prefix = 0;
+                    while (prefix < oldLength && prefix < newText.Length && newText[prefix] == '•')
+                        prefix++;
+                    int suffix = 0;
+                    while (suffix < oldLength - prefix && suffix < newText.Length - prefix && newText[newText.Length - 1 - suffix] == '•')
+                        suffix++;
+                    // Example: actualPassword "abc" and Text "•x••" give "axbc".
+                    actualPassword = actualPassword.Substring(0, prefix)
+                        + newText.Substring(prefix, newText.Length - prefix - suffix)
+                        + actualPassword.Substring(oldLength - suffix);
 
                     // Update the actual password
                     Password = actualPassword;
@@ -392,7 +393,7 @@ namespace UITouchBox
             actualPassword = filledText;
             Password = actualPassword;
             Text = MaskPassword(Password);
-            UIHelper.FindChild<TextBlock>(kpd, "filledtxt").Text = filledText;
+            UIHelper.FindChild<TextBlock>(kpd, "filledtxt").Text = MaskPassword(filledText);
         }
     }   
 }
