@@ -43,5 +43,36 @@ namespace POSSPRO.Tests
             // A DatePicker shows "3/3/2024" where the windows read "MM/dd/yyyy".
             Assert.Equal(new System.DateTime(2024, 3, 3), DateTimeHelper.ConvertStringDateToDateTime("3/3/2024", "MM/dd/yyyy"));
         }
+
+        [Theory]
+        [InlineData("th-TH")]
+        [InlineData("fi-FI")]
+        public void DatesAreWrittenToTheDatabaseAlikeInEveryRegionalSetting(string culture)
+        {
+            var saved = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
+                var moment = new System.DateTime(2026, 12, 14, 13, 5, 7);
+                Assert.Equal("2026-12-14 13:05:07", ToDBDateTime.FormatDateTimeAsString(moment));
+                Assert.Equal("2026-12-14", ToDBDateTime.FormatDateAsString(moment));
+                Assert.Equal("13:05:07", ToDBDateTime.FormatTimeAsString(moment));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = saved;
+            }
+        }
+
+        [Fact]
+        public void AClientDiscountPriceNeedsASelectedItem()
+        {
+            var form = new System.Collections.Generic.Dictionary<string, string>
+            {
+                ["discount"] = "", ["retailPrice"] = "5", ["item"] = "0", ["itemCode"] = "", ["cashClientId"] = "1",
+                ["group"] = "0", ["subgroup"] = "0", ["fromDate"] = "2026-12-14"
+            };
+            Assert.Contains(SolleRia.ClientDiscounts.ValidateForm(form), error => error.Key == "retailPrice");
+        }
     }
 }
