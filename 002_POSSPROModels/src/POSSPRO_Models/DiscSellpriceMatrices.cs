@@ -402,7 +402,7 @@ namespace POSSPRO_Models
 						
 						foreach (var property in className.GetType().GetProperties())
 						{
-							DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + property.Name.ToString(), property.GetValue(className)));
+							DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + property.Name.ToString(), (string_fields_allowed_null.Contains(property.Name) && string.IsNullOrWhiteSpace(property.GetValue(className)?.ToString())) ? DBNull.Value : property.GetValue(className)));
 						}
 
 						DBConnect.sql_cmd.ExecuteNonQuery();
