@@ -193,7 +193,7 @@ namespace POSSPRO_Models
                         // = 0 is stored as NULL, and so is batch = "  ".
                         if (
                             (numeric_fields_allowed_null.Contains(prop.Name) && Convert.ToDouble(prop.GetValue(salesDetailHold)) == 0) ||
-                            (string_fields_allowed_null.Contains(prop.Name) && (String.IsNullOrEmpty(prop.GetValue(salesDetailHold).ToString()) || String.IsNullOrWhiteSpace(prop.GetValue(salesDetailHold).ToString())))
+                            (string_fields_allowed_null.Contains(prop.Name) && (String.IsNullOrEmpty(Convert.ToString(prop.GetValue(salesDetailHold))) || String.IsNullOrWhiteSpace(Convert.ToString(prop.GetValue(salesDetailHold)))))
                             )
                         {
                             DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + prop.Name.ToString(), DBNull.Value));
