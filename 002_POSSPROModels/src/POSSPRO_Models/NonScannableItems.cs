@@ -61,7 +61,7 @@ namespace POSSPRO_Models
                         // empty value. A numeric field equal to 0 becomes NULL, and so does a
                         // string field that is empty or only whitespace.
                         if ( (numeric_fields_allowed_null.Contains(property.Name) && Convert.ToDouble(property.GetValue(NonScannableItem)) == 0) ||
-                             (string_fields_allowed_null.Contains(property.Name) && ( String.IsNullOrEmpty(property.GetValue(NonScannableItem).ToString()) || String.IsNullOrWhiteSpace(property.GetValue(NonScannableItem).ToString()) ) )
+                             (string_fields_allowed_null.Contains(property.Name) && ( String.IsNullOrEmpty(Convert.ToString(property.GetValue(NonScannableItem))) || String.IsNullOrWhiteSpace(Convert.ToString(property.GetValue(NonScannableItem))) ) )
                             ) // if the property is in the null allowed list & the value is set to 0, then set it as null
                         {
                             DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), DBNull.Value));
