@@ -1,5 +1,8 @@
+using System;
 using Microsoft.Reporting.WinForms;
 using System.Threading.Tasks;
+using LorroNia;
+using POSSPRO_Notifications;
 
 namespace SolleRia
 {
@@ -14,13 +17,18 @@ namespace SolleRia
             };
 
             PrintParameters.SendParameterToReport("EbtBalanceString", EbtBalanceString, report);
-            // Printing runs on a thread-pool task, so this method returns before printing finishes
-            // and any print exception stays inside the unobserved task.
+            // Printing runs on a thread-pool task, so this method returns before printing finishes;
+            // a print exception is logged and shown by the continuation.
             Task.Run(() =>
             {
                 var o = new PrintReport();
                 o.PrintToPrinter(report, "");
-            });
+            }).ContinueWith(t =>
+            {
+                Exception taskEx = t.Exception.InnerException ?? t.Exception;
+                Log.LogError(taskEx);
+                Message.Show(null, taskEx.ToString(), "TELBEVIO ERROR - " + nameof(PrintReceipt));
+            }, TaskContinuationOptions.OnlyOnFaulted);
         } 
     }
 }
