@@ -491,18 +491,17 @@ namespace DrameTra.Forms.Transactions.Sales
                     }
                     else
                     {
-                        // For a longer move down, the moved item takes the slot just before the
-                        // target, and the items strictly between shift up by one. Moving 2 to the
-                        // item at 5 in 1..5 gives 3→2, 4→3 and the moved item 4, while the target
-                        // stays at 5.
+                        // For a longer move down, the moved item takes the target's slot, and the
+                        // target and the items between shift up by one. Moving 2 to the item at 5
+                        // in 1..5 gives 3→2, 4→3, 5→4 and the moved item 5.
                         foreach (KeyValuePair<string, PinnedItem> kvp in pinnedItemsCategory)
                         {
                             if (kvp.Value.id == pinnedItemToOrder.id)
                             {
-                                kvp.Value.itemOrder = pinnedItemOrderToPosition.itemOrder - 1;
+                                kvp.Value.itemOrder = pinnedItemOrderToPosition.itemOrder;
                                 pinnedItemsToUpdate.Add(kvp.Value);
                             }
-                            else if (kvp.Value.itemOrder > pinnedItemToOrder.itemOrder && kvp.Value.itemOrder < pinnedItemOrderToPosition.itemOrder)
+                            else if (kvp.Value.itemOrder > pinnedItemToOrder.itemOrder && kvp.Value.itemOrder <= pinnedItemOrderToPosition.itemOrder)
                             {
                                 kvp.Value.itemOrder -= 1;
                                 pinnedItemsToUpdate.Add(kvp.Value);
