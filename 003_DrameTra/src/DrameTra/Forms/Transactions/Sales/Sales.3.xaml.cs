@@ -336,10 +336,18 @@ namespace DrameTra.Forms.Transactions.Sales
 
                     if (!isSalesPaymentOpen && !isPlaceOnHoldOpen && !isRestoreSaleOpen && !isReprintOpen && saleslines.Count == 0)
                     {
-                        new IdleSyncLoader() { Owner = this }.ShowDialog();
-                        // The activity time is reset after the loader dialog closes, so the next
-                        // tick starts a fresh timeout rather than reopening the loader at once.
-                        lastActivityTime = DateTime.Now;
+                        idleTimer.Stop();
+                        try
+                        {
+                            new IdleSyncLoader() { Owner = this }.ShowDialog();
+                        }
+                        finally
+                        {
+                            // The activity time is reset after the loader dialog closes, so the next
+                            // tick starts a fresh timeout rather than reopening the loader at once.
+                            lastActivityTime = DateTime.Now;
+                            idleTimer.Start();
+                        }
                     }
                 }
             }
