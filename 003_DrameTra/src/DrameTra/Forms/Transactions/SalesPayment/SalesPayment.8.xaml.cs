@@ -494,6 +494,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
 
         private void Fattmerchant_pay_btn_Click(object sender, RoutedEventArgs e)
         {
+            dynamic loader = null;
             try
             {
                 // This flag ignores further clicks while a charge is in progress. Every exit path
@@ -527,7 +528,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                         Focusable = false;
                         UILoader.loader_description = "Connecting to Fattmerchant Payment Solution ... Charge Queue\r\nPlease process the payment on Fattmerchant hardware...";
                         UpdateLoaderTimeToShow();
-                        dynamic loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
+                        loader = UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.Loader", this);
                         // Lets the loader window render before the blocking call starts.
                         UILoader.DoEvents();
                         LogPayment("==================================================================");
@@ -559,6 +560,13 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             catch (Exception ex)
             {
                 Log.LogError(ex);
+                if (loader != null)
+                {
+                    loader.Close();
+                }
+                UILoader.timeToShow = 0;
+                IsEnabled = true;
+                Focusable = true;
                 Message.Show(this, ex.ToString(), $"POSSPRO ERROR - {System.Reflection.MethodBase.GetCurrentMethod()?.Name}");
                 creditCardPaymentStarted = false;
                 creditCardLine = null;
