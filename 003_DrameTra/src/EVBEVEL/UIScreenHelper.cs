@@ -6,16 +6,11 @@ namespace EVBEVEL
     {
         public static void ShowOnMonitor(int monitor, Window window)
         {
-            System.Windows.Forms.Screen screen = UIScreenHandler.GetScreen(monitor);
             System.Windows.Forms.Screen currentScreen = UIScreenHandler.GetCurrentScreen(window);
 
-            // Bounds are set while the window is Normal and then it is maximized, so it maximizes
-            // onto the target screen's working area.
-            window.WindowState = WindowState.Normal;
-            window.Left = screen.WorkingArea.Left;
-            window.Top = screen.WorkingArea.Top;
-            window.Width = screen.WorkingArea.Width;
-            window.Height = screen.WorkingArea.Height;
+            // UIScreen.ShowOnMonitor sets the bounds while the window is Normal and then it is
+            // maximized, so it maximizes onto the target screen's working area.
+            UIScreen.ShowOnMonitor(monitor, window);
             window.WindowState = WindowState.Maximized;
         }
     }
