@@ -265,6 +265,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
 
         private void FetchQOHFromERPAndSave(PosShift shift, InventoryAuditLine selected_line)
         {
+            Loader loader = null;
             try
             {
                 
@@ -292,7 +293,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                 else
                 {
                     
-                    Loader loader = UILoader.OpenLoader(this, "Reteiving Actual QOH From ERP ...");
+                    loader = UILoader.OpenLoader(this, "Reteiving Actual QOH From ERP ...");
 
                     // The register is padded to three digits. For example, warehouse 12, register
                     // 7 and user 34 give "12-007-34-" followed by the opened date and time;
@@ -334,6 +335,10 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
             }
             catch (Exception ex)
             {
+                if (loader != null)
+                {
+                    UILoader.CloseLoader(this, loader);
+                }
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
