@@ -264,7 +264,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name);
-                return new SnackItemCategory();
+                throw;
             }
         }
 
@@ -441,7 +441,7 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategories
                 {
                     save_btn.IsEnabled = false;
                     SaveRecord();
-                    save_btn.IsEnabled = true;
+                    ApplyPermissions();
                 }
             }
             catch (Exception ex)
