@@ -397,7 +397,19 @@ namespace DrameTra.Forms.Loaders.SyncNowLoader
                     this.dispatcherTimer.Stop();
                 }
 
-                bool hasErrors = this.allErrors.Count > 0;
+                // Only ErrorMessage values from progress events land in allErrors, so failure
+                // statuses held in infoDictionary, such as "No Connection to Server" read from a
+                // flash variable, are counted as well, using UpdateLine's rules.
+                var passStatuses = new List<string> { "Success", "No New Data", "No Logo for Current Company", "Starting", "Processing", "Fetching Data", "Downloading", "Completed Successfully" };
+                int failedStatuses = 0;
+                foreach (var status in this.infoDictionary.Values)
+                {
+                    if (!string.IsNullOrEmpty(status) && !passStatuses.Contains(status) && !status.Contains("Retrying"))
+                    {
+                        failedStatuses++;
+                    }
+                }
+                bool hasErrors = this.allErrors.Count > 0 || failedStatuses > 0;
 
                 // When there are errors, the window never closes itself and the user must press
                 // Close. Each error is logged as a warning.
@@ -414,7 +426,7 @@ namespace DrameTra.Forms.Loaders.SyncNowLoader
                     }
                     
                     // Update UI to show errors
-                    this.progress_details_txtblck.Text = $"Completed with {this.allErrors.Count} error(s) - Click Close to continue";
+                    this.progress_details_txtblck.Text = $"Completed with {Math.Max(this.allErrors.Count, failedStatuses)} error(s) - Click Close to continue";
                     this.progress_details_txtblck.Foreground = new SolidColorBrush(Colors.Red);
                 }
                 else
