@@ -85,7 +85,10 @@ namespace DrameTra.Forms.Reports.OpenCashDrawer
                 loader.SetDescription("Generating View ...");
                 await Task.Run(() =>
                 {
-                    this.report_rv.LocalReport.ReportEmbeddedResource = "DrameTra.Reports.Transactions.CashDrawer.OpenCashDrawerLogs.rdlc";
+                    Application.Current.Dispatcher.Invoke((Action)(() =>
+                    {
+                        this.report_rv.LocalReport.ReportEmbeddedResource = "DrameTra.Reports.Transactions.CashDrawer.OpenCashDrawerLogs.rdlc";
+                    }));
                 });
                 #endregion
 
