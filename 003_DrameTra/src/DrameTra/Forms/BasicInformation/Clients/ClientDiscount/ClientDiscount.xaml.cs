@@ -398,10 +398,10 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
         }
         private void SyncDiscountWithAPI()
         {
-
+            DrameTra.Forms.Loaders.Loader loader = null;
             try
             {
-                DrameTra.Forms.Loaders.Loader loader = EVBEVEL.UILoader.OpenLoader(this,
+                loader = EVBEVEL.UILoader.OpenLoader(this,
                             "Synchronizing Data with the Online Server at " + Environment.NewLine + StringManipulation.EscapeUnderscore(LorroNia.Session.ApiBaseUrl));
                 if (disc_sellprice_matrix_id == 0)///checking for an id to know weather its a new record or the discount is in edit mode....
                 {
@@ -436,6 +436,10 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             }
             catch (Exception e)
             {
+                if (loader != null)
+                {
+                    EVBEVEL.UILoader.CloseLoader(this, loader);
+                }
                 LorroNia.Log.LogError(e);
                 POSSPRO_Notifications.Message.Show(this, e.ToString(), "TELBEVIO ERROR - " + System.Reflection.MethodBase.GetCurrentMethod().Name);
             }
