@@ -198,9 +198,8 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
             {
                 LorroNia.Log.LogError(ex);
                 POSSPRO_Notifications.Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                // On failure an empty detail is returned, so the caller still adds one entry per
-                // sales line.
-                return new POSSPRO_Models.SnackSalesHoldDetail();
+                // On failure null is returned, and the caller then stores nothing.
+                return null;
             }
         }
 
@@ -234,6 +233,22 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
                     // modified column and the "ORDER MODIFIED" receipt header.
                     Boolean detail_modified = (Boolean)salesMetaData["salesRestored"] && (Boolean)salesMetaData["salesModified"];
 
+                    var item_details = new List<POSSPRO_Models.SnackSalesHoldDetail>();
+                    ObservableCollection<POSSPRO_Models.SalesLine> salesLines = (ObservableCollection<POSSPRO_Models.SalesLine>)LorroNia.Session.GetFlashObject("snackSalesLines");
+                    List<POSSPRO_Models.SalesDetailExtraItem> salesLinesExtraItems = (List<POSSPRO_Models.SalesDetailExtraItem>)LorroNia.Session.GetFlashObject("snackSalesLinesExtraItems");
+
+                    foreach (POSSPRO_Models.SalesLine sl in salesLines)
+                    {
+                        item_details.Add(LoadDetailData(sl, 0));
+                    }
+                    // A line that could not be built has already been reported, so nothing is
+                    // written.
+                    if (item_details.Contains(null))
+                    {
+                        hold_btn.IsEnabled = true;
+                        return;
+                    }
+
                     Dictionary<string, long> result = POSSPRO_Models.SnackSalesHolds.InsertRecord(new POSSPRO_Models.SnackSalesHold
                     {
                         description = description_txt.Text,
@@ -254,13 +269,9 @@ namespace DrameTra.Forms.Transactions.SnackSalesPlaceOnHold
                         // The new header id links the detail rows and extra items to this hold.
                         long inserted_id = result["inserted_id"];
 
-                        var item_details = new List<POSSPRO_Models.SnackSalesHoldDetail>();
-                        ObservableCollection<POSSPRO_Models.SalesLine> salesLines = (ObservableCollection<POSSPRO_Models.SalesLine>)LorroNia.Session.GetFlashObject("snackSalesLines");
-                        List<POSSPRO_Models.SalesDetailExtraItem> salesLinesExtraItems = (List<POSSPRO_Models.SalesDetailExtraItem>)LorroNia.Session.GetFlashObject("snackSalesLinesExtraItems");
-
-                        foreach (POSSPRO_Models.SalesLine sl in salesLines)
+                        foreach (POSSPRO_Models.SnackSalesHoldDetail detail in item_details)
                         {
-                            item_details.Add(LoadDetailData(sl, inserted_id));
+                            detail.header_id = inserted_id;
                         }
 
                         // Details go in only after the header exists, because each one carries its
