@@ -85,8 +85,8 @@ namespace POSSPRO_Models
         {
             try
             {
-                string InsetSQL = "INSERT INTO [" + table_name + "](";
-                string InsetValues = "";
+                string InsertSQL = "INSERT INTO [" + table_name + "](";
+                string InsertValues = "";
 
                 foreach (var attr in className.GetType().GetProperties())
                 {
@@ -96,13 +96,13 @@ namespace POSSPRO_Models
                     {
                         continue;
                     }
-                    InsetSQL += "[" + attr.Name + "], ";
-                    InsetValues += "@" + attr.Name + ", ";
+                    InsertSQL += "[" + attr.Name + "], ";
+                    InsertValues += "@" + attr.Name + ", ";
                 }
 
                 // TrimEnd removes the trailing ", " from both lists. With properties id, a and b,
                 // the result is "INSERT INTO [scm_cashout_details]([a], [b]) VALUES (@a, @b)".
-                return InsetSQL.TrimEnd(new char[] { ' ', ',' }) + ") VALUES (" + InsetValues.TrimEnd(new char[] { ' ', ',' }) + ")";
+                return InsertSQL.TrimEnd(new char[] { ' ', ',' }) + ") VALUES (" + InsertValues.TrimEnd(new char[] { ' ', ',' }) + ")";
             }
             catch (Exception ex)
             {

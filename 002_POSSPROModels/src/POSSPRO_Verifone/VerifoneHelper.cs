@@ -130,12 +130,12 @@ namespace POSSPRO_Verifone
         /// Sent when a sales screen opens; does nothing (empty answer) unless the Verifone payment
         /// solution is active and this POS is registered.
         /// </summary>
-        public static Dictionary<string, string> TimeSyncVerfioneTerminal()
+        public static Dictionary<string, string> TimeSyncVerifoneTerminal()
         {
             return TerminalInUse() ? SendSetDateTimeCommand() : new Dictionary<string, string>();
         }
 
-        public static Dictionary<string, string> SetPartialAuthorizationOffOnVerfioneTerminal()
+        public static Dictionary<string, string> SetPartialAuthorizationOffOnVerifoneTerminal()
         {
             return TerminalInUse() ? SetParameterCommand("PARTIALAUTH_1=0") : new Dictionary<string, string>();
         }

@@ -130,7 +130,7 @@ namespace SolleRia
                             PrintParameters.SendParameterToReport("Credit_Card", amountCardPayment, report);
                             // The authorization number prints only when the card integration flag
                             // is 1. Otherwise the field is blank.
-                            PrintParameters.SendParameterToReport("Credit_Card_AUTH", formFields["verfioneIntegrationActive"] == 1 ? sp.cltPaymentNumber : string.Empty, report);
+                            PrintParameters.SendParameterToReport("Credit_Card_AUTH", formFields["verifoneIntegrationActive"] == 1 ? sp.cltPaymentNumber : string.Empty, report);
                             creditCardPaymentMethodExists = true;
                         }
                         if (sp.cltPaymentType == "Processing Fees")
@@ -140,7 +140,7 @@ namespace SolleRia
                             // This edits Credit_Card_AUTH instead of sending it, so it expects the
                             // card row to have set that parameter earlier in the loop. The order
                             // of payment rows matters here.
-                            PrintParameters.EditParameterInReport("Credit_Card_AUTH", formFields["verfioneIntegrationActive"] == 1 ? "Including Processing Fees" + Environment.NewLine + Environment.NewLine + sp.cltPaymentNumber : string.Empty, report);
+                            PrintParameters.EditParameterInReport("Credit_Card_AUTH", formFields["verifoneIntegrationActive"] == 1 ? "Including Processing Fees" + Environment.NewLine + Environment.NewLine + sp.cltPaymentNumber : string.Empty, report);
                             creditCardFeesPaymentMethodExists = true;
                         }
                         if (sp.cltPaymentType == "Returned")

@@ -13,22 +13,22 @@ namespace EVBEVEL
         /// </summary>
         public static void DisplayDictionaryStringString(Window owner, Dictionary<string, string> dictionary)
         {
-            string selecteded_keys = string.Empty;
+            string message = string.Empty;
             foreach (KeyValuePair<string, string> kvp in dictionary)
             {
-                selecteded_keys += kvp.Key + ":" + kvp.Value + System.Environment.NewLine;
+                message += kvp.Key + ":" + kvp.Value + System.Environment.NewLine;
             }
-            UINotification.ShowMessageBox(owner, selecteded_keys, "Results", MessageBoxButton.OK, MessageBoxImage.Asterisk, "OK", "", "", "", true);
+            UINotification.ShowMessageBox(owner, message, "Results", MessageBoxButton.OK, MessageBoxImage.Asterisk, "OK", "", "", "", true);
         }
 
         public static void DisplayListSystemPreference(Window owner, List<POSSPRO_Models.SystemPreference> list)
         {
-            string selecteded_keys = string.Empty;
-            foreach (var kvp in list)
+            string message = string.Empty;
+            foreach (var preference in list)
             {
-                selecteded_keys += kvp.preferenceDescription + ":" + kvp.preferenceValue + System.Environment.NewLine;
+                message += preference.preferenceDescription + ":" + preference.preferenceValue + System.Environment.NewLine;
             }
-            UINotification.ShowMessageBox(owner, selecteded_keys, "Results", MessageBoxButton.OK, MessageBoxImage.Asterisk, "OK", "", "", "", true);
+            UINotification.ShowMessageBox(owner, message, "Results", MessageBoxButton.OK, MessageBoxImage.Asterisk, "OK", "", "", "", true);
         }
     }
 }

@@ -766,11 +766,11 @@ namespace EVBEVEL
                 Message.Show(currentWindow, ex.ToString(), "POSSPRO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
 
                 //empty list
-                SortedDictionary<long, SnackSalesLine> phantomList = new SortedDictionary<long, SnackSalesLine>();
+                SortedDictionary<long, SnackSalesLine> emptyLines = new SortedDictionary<long, SnackSalesLine>();
                 // On any failure the error has already been shown and an empty dictionary is
                 // returned. Callers still load it into the sales form in return mode, so the form
                 // ends up with no lines.
-                return phantomList;
+                return emptyLines;
             }
         }
     }

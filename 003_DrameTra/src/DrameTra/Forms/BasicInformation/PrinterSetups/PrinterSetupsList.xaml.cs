@@ -131,8 +131,8 @@ namespace DrameTra.Forms.BasicInformation.PrinterSetups
                 List<UserPermission> permissions = UserPermissions.LoadRecordsByUserIdandAction("printer_setup", 0);
                 // Only the Add button depends on the "add" action for "printer_setup". Viewing and
                 // editing rows are not restricted here.
-                bool view = permissions.SearchForPermission("printer_setup", "add");
-                if (view == false) { list_add.IsEnabled = false; } else { list_add.IsEnabled = true; };
+                bool canAdd = permissions.SearchForPermission("printer_setup", "add");
+                if (canAdd == false) { list_add.IsEnabled = false; } else { list_add.IsEnabled = true; };
             }
             catch (Exception msg)
             {

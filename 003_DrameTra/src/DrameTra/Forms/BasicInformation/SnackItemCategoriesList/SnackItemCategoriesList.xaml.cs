@@ -128,8 +128,8 @@ namespace DrameTra.Forms.BasicInformation.SnackItemCategoriesList
                 List<UserPermission> permissions = UserPermissions.LoadRecordsByUserIdandAction("items_and_categories", 0);
                 // The permission check sets Add either way, so it has to come before the mirror
                 // check that follows.
-                bool view = permissions.SearchForPermission("items_and_categories", "add");
-                if (view == false) { list_add.IsEnabled = false; } else { list_add.IsEnabled = true; };
+                bool canAdd = permissions.SearchForPermission("items_and_categories", "add");
+                if (canAdd == false) { list_add.IsEnabled = false; } else { list_add.IsEnabled = true; };
                 // Must stay after the permission line, or that line would re-enable Add. With this
                 // order a mirrored terminal never gets Add, whatever the user's permissions.
                 if (!Session._POSMaster) { list_add.IsEnabled = false; };

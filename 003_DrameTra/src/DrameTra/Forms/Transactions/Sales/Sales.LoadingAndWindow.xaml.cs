@@ -462,9 +462,9 @@ namespace DrameTra.Forms.Transactions.Sales
             {
                 if (preferences["ScaleModel"].preferenceValue == "Zebra-MP7000")
                 {
-                    mp700ScannerScale = new MP7000ScannerScale();
-                    mp700ScannerScale.performGetScanner();
-                    mp700ScannerScale.OnEnableScanner();
+                    mp7000ScannerScale = new MP7000ScannerScale();
+                    mp7000ScannerScale.performGetScanner();
+                    mp7000ScannerScale.OnEnableScanner();
                 }
             }
             catch (Exception ex)
@@ -484,9 +484,9 @@ namespace DrameTra.Forms.Transactions.Sales
             {
                 if (preferences["ScaleModel"].preferenceValue == "Zebra-MP7000")
                 {
-                    mp700ScannerScale.OnDisableScanner();
-                    mp700ScannerScale.Disconnect();
-                    mp700ScannerScale = null;
+                    mp7000ScannerScale.OnDisableScanner();
+                    mp7000ScannerScale.Disconnect();
+                    mp7000ScannerScale = null;
                 }
             }
             catch (Exception ex)
@@ -503,8 +503,8 @@ namespace DrameTra.Forms.Transactions.Sales
         {
             try
             {
-                VerifoneHelper.TimeSyncVerfioneTerminal();
-                VerifoneHelper.SetPartialAuthorizationOffOnVerfioneTerminal();
+                VerifoneHelper.TimeSyncVerifoneTerminal();
+                VerifoneHelper.SetPartialAuthorizationOffOnVerifoneTerminal();
             }
             catch (Exception ex)
             {

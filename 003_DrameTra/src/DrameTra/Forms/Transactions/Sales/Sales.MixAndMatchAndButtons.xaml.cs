@@ -170,7 +170,7 @@ namespace DrameTra.Forms.Transactions.Sales
                     DateTime _tm = DateTime.UtcNow;
                     int _int_tm = (int)_tm.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;
 
-                    StringBuilder _SB_AssetsLog = new StringBuilder();
+                    StringBuilder paymentLog = new StringBuilder();
                     string longBarrier = "=================================";
                     // The time tag on each line uses local time, while the file name uses UTC
                     // seconds.
@@ -189,10 +189,10 @@ namespace DrameTra.Forms.Transactions.Sales
                         timeTag + "Sales Tips 1:" + sales_tips1 + Environment.NewLine +
                         timeTag + "Sales General Total:" + sales_general_total + Environment.NewLine +
                         timeTag + longBarrier;
-                    _SB_AssetsLog.AppendLine(_Sales_log_text);
+                    paymentLog.AppendLine(_Sales_log_text);
                     // The path is left in logFileName after the file is written.
                     logFileName = FilesAndFolders.GetPaymentLogFilePath(sales_number.ToString() + "_" + _int_tm.ToString() + ".log");
-                    File.WriteAllText(logFileName, _SB_AssetsLog.ToString());
+                    File.WriteAllText(logFileName, paymentLog.ToString());
                 }
             }
             catch (Exception err)

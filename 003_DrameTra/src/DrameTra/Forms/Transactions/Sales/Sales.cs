@@ -599,7 +599,7 @@ namespace DrameTra.Forms.Transactions.Sales
                     bool IsScaleFormOpen = UIFormsHelper.IsFormOpen("DrameTra.Forms.Transactions.ScaleZebraMP7000.ScaleZebraMP7000");
                     if (!IsScaleFormOpen)
                     {
-                        mp700ScannerScale.OnDisableScanner(); // on open scale zebra mp7000 the scanner will be reset
+                        mp7000ScannerScale.OnDisableScanner(); // on open scale zebra mp7000 the scanner will be reset
                         Session.SetFlashObject("scaleMP7000Item", item);
                         ScaleZebraMP7000.ScaleZebraMP7000 frmInstance = UIFormsHelper.OpenForm(
                                 "DrameTra.Forms.Transactions.ScaleZebraMP7000.ScaleZebraMP7000",
@@ -608,7 +608,7 @@ namespace DrameTra.Forms.Transactions.Sales
                                 ownerInvisible: true
                             );
                         // The scanner is re-enabled only after OpenForm returns.
-                        mp700ScannerScale.OnEnableScanner();// on close scale zebra mp7000 the scanner will be restored
+                        mp7000ScannerScale.OnEnableScanner();// on close scale zebra mp7000 the scanner will be restored
                     }
                 }
             }

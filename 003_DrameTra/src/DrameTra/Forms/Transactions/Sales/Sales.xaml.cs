@@ -36,7 +36,7 @@ namespace DrameTra.Forms.Transactions.Sales
         long correctionItem = 0;
         long storeCreditReceiptItem = 0;
 
-        public MP7000.MP7000ScannerScale mp700ScannerScale;
+        public MP7000.MP7000ScannerScale mp7000ScannerScale;
         static UIElement lastFocusedInputElement;
 
         bool ClientSelectionBarcodeOnly = true;

@@ -120,7 +120,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     ShowVerifonePaymentSolutionButtonEnabled(false);
                     credit_card_buttons_sp.IsEnabled = false;
 
-                    verifone_settings_btn.Visibility = verfioneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
+                    verifone_settings_btn.Visibility = verifoneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
                     // The card selector shows only for correction items.
                     credit_card_cmb.Visibility = correctionItem ? Visibility.Visible : Visibility.Collapsed;
                     separator_1.Visibility = Visibility.Visible;
@@ -207,7 +207,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 {
                     if (sales_payment_general_total < 0)
                     {
-                        pay_with_credit_Card_btn.IsEnabled = verfioneIntegrationActive && creditCardReturnsAllowed;
+                        pay_with_credit_Card_btn.IsEnabled = verifoneIntegrationActive && creditCardReturnsAllowed;
                         pay_with_check_btn.IsEnabled = false;
                         pay_with_more_options_btn.IsEnabled = false;
                     }
@@ -609,7 +609,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
 
                 verifone_pay_btn.IsEnabled = visible;
 
-                verifone_pay_btn.Visibility = visible && verfioneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
+                verifone_pay_btn.Visibility = visible && verifoneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
             }
             catch (Exception ex)
             {
@@ -671,7 +671,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
 
                 verifone_pay_btn.IsEnabled = enabled;
 
-                verifone_pay_btn.Visibility = verfioneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
+                verifone_pay_btn.Visibility = verifoneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
             }
             catch (Exception ex)
             {
@@ -828,7 +828,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
         /// </summary>
         private bool IsDualPricingActive()
         {
-            return verfioneIntegrationActive && dualPricingEnabled && (dualPricingPercentage > 0 || dualPricingAmount > 0) &&
+            return verifoneIntegrationActive && dualPricingEnabled && (dualPricingPercentage > 0 || dualPricingAmount > 0) &&
                     dualPricingProcessingFeesAccountId > 0 && (!IsEbtPaymentMode || ("1" != Session.stock_parameters.disableDualPricingEbtItems));
         }
 

@@ -128,7 +128,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
             }
         }
 
-        private void SaveSales(long paymentId = 0, string transactionId = "", bool ValidateForm = true, bool printReceipt = true, string verfioneTips = "")
+        private void SaveSales(long paymentId = 0, string transactionId = "", bool ValidateForm = true, bool printReceipt = true, string verifoneTips = "")
         {
             try
             {
@@ -254,14 +254,14 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                         // The fee row shares the card row's transaction id and paymentId so the
                         // two can be matched.
                         if (credit_card_fees != 0) SalesPayments.InsertRecord(LoadPaymentData(header_id, credit_card_fees, "Processing Fees", ccTransactionId, "", paymentId));
-                        if (string.Empty != verfioneTips)
+                        if (string.Empty != verifoneTips)
                         {
                             // Outflows are stored as negative amounts so the payment rows add up
                             // to what was actually kept. For example, cash 50.00 with 7.25
-                            // returned gives rows +50.00 and -7.25, and verfioneTips "3.50" gives
+                            // returned gives rows +50.00 and -7.25, and verifoneTips "3.50" gives
                             // -3.50.
-                            double verfioneTipsAmount = -1 * System.Convert.ToDouble(verfioneTips);
-                            SalesPayments.InsertRecord(LoadPaymentData(header_id, verfioneTipsAmount, "Tips 2", ccTransactionId, "", paymentId));
+                            double verifoneTipsAmount = -1 * System.Convert.ToDouble(verifoneTips);
+                            SalesPayments.InsertRecord(LoadPaymentData(header_id, verifoneTipsAmount, "Tips 2", ccTransactionId, "", paymentId));
                         }
                     }
                     if (other != 0)
@@ -415,7 +415,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     { "eoiDisc", SalesHeaders.GetSalesEOIDiscount(header_id) },
                     { "received_reward_points_txt", Numbers.SafeConvertToDouble(reward_pts_amount_txt.Text) },
                     { "reward_points_to_pay", Numbers.SafeConvertToDouble(reward_pts_to_pay_txt.Text) },
-                    { "verfioneIntegrationActive", verfioneIntegrationActive ? 1 : 0 },
+                    { "verifoneIntegrationActive", verifoneIntegrationActive ? 1 : 0 },
                     { "FooterImageLeftPadding(pt)", Numbers.SafeConvertToDouble(preferences["FooterImageLeftPadding(pt)"].preferenceValue) },
                     { "ShowInvoiceFooter", preferences["ShowInvoiceFooter"].preferenceValue == "yes" ? 1 : 0 },
                     { "sales_number", sales_number },
@@ -518,7 +518,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
         {
             try
             {
-				// Verfione Integration 
+				// Verifone Integration 
 				// Check if payment method is credit card then block the close
 				if (creditCardPaymentCharged)
 				{

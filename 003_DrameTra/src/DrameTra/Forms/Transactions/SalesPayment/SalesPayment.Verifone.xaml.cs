@@ -287,9 +287,9 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 // If the finish reply was not successful and the error form did not ask to skip
                 // it, a second SessionFinish is sent to clear the partial transaction off the
                 // terminal. The payment state is reset either way on this path.
-                bool emergencyCleanUp = VerifoneHelper.ResponseSuccessfull(finish, false, false);
+                bool finishSucceeded = VerifoneHelper.ResponseSuccessfull(finish, false, false);
                 bool skipCloseSession = Session.GetFlashVariable("VerifoneLoaderCommErrSkipCloseSession") == "true";
-                if (!emergencyCleanUp && !skipCloseSession)
+                if (!finishSucceeded && !skipCloseSession)
                 {
                     //We need to clean the verifone terminal from the previous partial transaction.
                     VerifoneRequests request = new VerifoneRequests(Session.GetVerifoneVariables(true));

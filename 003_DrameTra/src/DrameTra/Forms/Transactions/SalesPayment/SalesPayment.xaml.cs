@@ -62,7 +62,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
         private DateTime _startFattmerchant = new DateTime();
         private string msg = string.Empty;
         private bool fattmerchantIntegrationActive = false;
-        private bool verfioneIntegrationActive = false;
+        private bool verifoneIntegrationActive = false;
         private DispatcherTimer verifoneHeartBeatCheckTimer = new DispatcherTimer();
         private bool verifoneStopCaptureAndFinish = false;
         private Dictionary<string, object> salesMetaData = new Dictionary<string, object>();
@@ -87,7 +87,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                 preferences = SystemPreferences.LoadRecordsByDescription(new List<string> { "VerifonePaymentSolutionActive", "FattmerchantPaymentSolutionActive","CreditCardRefundsAllowed","LogSalesPayments","GiftCardInputAllowedOnlyWithBarcodeScanner", "PrintFattmerchantReceiptOnTerminal", "OpenDrawerAfterEachSalesIfNoReceiptPrinted", "SyncPaused", "ShowInvoiceFooter", "StoreCreditOtherPaymentMethod", "FooterImageLeftPadding(pt)", "InvoiceFooterText", "ShowConfirmationForSaveAndSaveAndPrintInSalesPayment", "ManualEbtActive", "ManualEbtCashCreditCardAccount", "ManualEbtSnapCreditCardAccount", "AllowEbtSplitTender" });
                 // Only the exact lowercase "yes" enables a feature; any other value, including
                 // "Yes", leaves it off.
-                verfioneIntegrationActive = preferences["VerifonePaymentSolutionActive"].preferenceValue == "yes";
+                verifoneIntegrationActive = preferences["VerifonePaymentSolutionActive"].preferenceValue == "yes";
                 fattmerchantIntegrationActive = preferences["FattmerchantPaymentSolutionActive"].preferenceValue == "yes";
                 creditCardReturnsAllowed = preferences["CreditCardRefundsAllowed"].preferenceValue == "yes";
                 logSalesPayments = preferences["LogSalesPayments"].preferenceValue == "yes";
@@ -419,13 +419,13 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     EnabledSaveAndSaveAndPrintButtons(true);
                     save_btn.Visibility = System.Windows.Visibility.Collapsed;
                     save_and_print_btn.Visibility = System.Windows.Visibility.Collapsed;
-                    verifone_settings_btn.Visibility = verfioneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
+                    verifone_settings_btn.Visibility = verifoneIntegrationActive ? Visibility.Visible : Visibility.Collapsed;
                     buttons_sp.Visibility = System.Windows.Visibility.Visible;
                     manual_credit_card_sp.Visibility = System.Windows.Visibility.Visible;
                     // Terminal integrations are never offered in correction mode, even when their
                     // preference is on.
                     ShowFattmerchantPaymentSolutionButton(!correctionItem && fattmerchantIntegrationActive);
-                    ShowVerifonePaymentSolutionButton(!correctionItem && verfioneIntegrationActive);
+                    ShowVerifonePaymentSolutionButton(!correctionItem && verifoneIntegrationActive);
                     EnableOrDisabledCreditCardButtons();
 
                 }));

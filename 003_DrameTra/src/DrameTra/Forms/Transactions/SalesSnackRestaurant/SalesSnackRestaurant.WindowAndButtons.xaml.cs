@@ -56,7 +56,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 // Show dual pricing totals if enabled
                 ToggleDualPricingTotals();
 
-                // send requests to verfione
+                // send requests to verifone
                 await Task.Run(() => SendVerifoneRequests());
             }
             catch (Exception err)
@@ -121,10 +121,10 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
             try
             {
                 //send times
-                VerifoneHelper.TimeSyncVerfioneTerminal();
+                VerifoneHelper.TimeSyncVerifoneTerminal();
 
                 //send part auth off
-                VerifoneHelper.SetPartialAuthorizationOffOnVerfioneTerminal();
+                VerifoneHelper.SetPartialAuthorizationOffOnVerifoneTerminal();
             }
             catch (Exception err)
             {

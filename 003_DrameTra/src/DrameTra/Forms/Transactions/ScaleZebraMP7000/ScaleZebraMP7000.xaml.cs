@@ -328,11 +328,11 @@ namespace DrameTra.Forms.Transactions.ScaleZebraMP7000
                     // Owner must be the Sales window. Any other owner makes this cast throw, and a
                     // null owner throws on the next line; both are caught below.
                     Sales.Sales senderForm = (Sales.Sales) Owner;
-                    if (senderForm.mp700ScannerScale != null)
+                    if (senderForm.mp7000ScannerScale != null)
                     {
                         // The read request comes first, and the "ZebraDecoded..." flash variables
                         // are read after it.
-                        senderForm.mp700ScannerScale.performReadWeight();
+                        senderForm.mp7000ScannerScale.performReadWeight();
                     } else
                     {
                         // With no instance nothing can be read, so reading stops after one notice.
