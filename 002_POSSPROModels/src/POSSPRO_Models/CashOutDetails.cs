@@ -92,7 +92,7 @@ namespace POSSPRO_Models
                 {
                     // With skipId true, the id column is left out so that SQLite assigns the row
                     // id.
-                    if (skipId && ((bool)(attr.Name == "id")))
+                    if (skipId && (attr.Name == "id"))
                     {
                         continue;
                     }

@@ -269,7 +269,7 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
                     // Integer milliseconds per character. For example, 13 characters over 260 ms
                     // gives 20 and counts as scanned, while 13 characters over 1300 ms gives 100
                     // and is rejected.
-                    averageKeyStroke = (long)totalMilliseconds / card_number_txt.Text.Length;
+                    averageKeyStroke = totalMilliseconds / card_number_txt.Text.Length;
 
                     //32 ms
                     if (averageKeyStroke > 32)

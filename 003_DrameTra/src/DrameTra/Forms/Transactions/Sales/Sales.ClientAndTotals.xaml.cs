@@ -399,8 +399,8 @@ namespace DrameTra.Forms.Transactions.Sales
                 }
 
                 // off-by-one rounding error fix
-                var fudge = (double)0.00001;
-                var generalTotalFudge = (double)0.0001;
+                var fudge = 0.00001;
+                var generalTotalFudge = 0.0001;
                 // Adding 0.00001 before rounding to two places nudges values that sit on or just
                 // below a half cent. Math.Round defaults to round-half-to-even, so 0.125 would
                 // become 0.12; with the nudge it is 0.12501 and becomes 0.13. These fields are

@@ -356,7 +356,7 @@ namespace DrameTra.Forms.Transactions.Sales
                         // Blank vat means not taxable; otherwise the first letter is capitalised,
                         // so "yes" becomes "Yes". Later tests compare against "Yes" and "No"
                         // exactly. Any other value gets no (T) mark but keeps its VAT rate.
-                        String Taxable = string.IsNullOrEmpty(item.vat) || string.IsNullOrWhiteSpace(item.vat) ? "No" : (string)StringManipulation.FirstCharToUpper(item.vat);
+                        String Taxable = string.IsNullOrEmpty(item.vat) || string.IsNullOrWhiteSpace(item.vat) ? "No" : StringManipulation.FirstCharToUpper(item.vat);
                         if (item.id == Session.gift_card_item.id)
                         {
                             if (giftCardSalesAccNum <= 0)
@@ -533,7 +533,7 @@ namespace DrameTra.Forms.Transactions.Sales
         {
             try
             {
-                String Taxable = string.IsNullOrEmpty(item.vat) || string.IsNullOrWhiteSpace(item.vat) ? "No" : (string)StringManipulation.FirstCharToUpper(item.vat);
+                String Taxable = string.IsNullOrEmpty(item.vat) || string.IsNullOrWhiteSpace(item.vat) ? "No" : StringManipulation.FirstCharToUpper(item.vat);
                 String UPInGrid = Taxable == "Yes" ? amount.ToString("N2") + " (T)" : amount.ToString("N2");
 
 

@@ -365,7 +365,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     // Average milliseconds per character, truncated to a whole number. Example: 12
                     // characters over 300 ms gives 25 and is accepted; over 600 ms it gives 50 and
                     // is rejected.
-                    averageStroke = (long)(totalMilliseconds / gift_card_number_txt.Text.Length);
+                    averageStroke = totalMilliseconds / gift_card_number_txt.Text.Length;
                     // Above 32 ms per character the number counts as typed by hand. Scanner input
                     // arrives faster than that.
                     if (averageStroke > 32)

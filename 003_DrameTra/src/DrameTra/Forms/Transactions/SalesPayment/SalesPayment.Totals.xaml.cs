@@ -429,7 +429,6 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     else
                         tips2 = Convert.ToDouble(tips2_txt.Text);
 
-                    var totalReceivedWithSolutions = flt_received_cash_amount + flt_received_credit_card_amount + flt_received_check_amount + flt_received_other_amount + flt_received_gift_card_amount;
                     var totalSalesAmount = (OverrideEbtItemsNonTaxable ? sales_payment_general_total_ebt : sales_payment_general_total) + flt_amount_returned + tips2;
                     // The loyalty cap is the full amount due, including the returned amount and
                     // the second tip. It does not subtract what the other tenders already cover.

@@ -190,7 +190,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
 
                 };
 
-                if (name != null) btn.Name = (string)name;
+                if (name != null) btn.Name = name;
                 // FindResource throws if "MenuButton" is not found. That lands in the catch and
                 // yields the blank fallback button.
                 if (menuButtonStyle) btn.Style = (Style)FindResource("MenuButton");

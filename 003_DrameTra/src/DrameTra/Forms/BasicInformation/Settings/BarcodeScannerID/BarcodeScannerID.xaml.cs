@@ -160,7 +160,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
 
                     // As in the other settings windows, zero affected rows means failure. The
                     // window then stays open so the user can try again.
-                    if((long)(res["number_of_affected_rows"]) <= 0)
+                    if(res["number_of_affected_rows"] <= 0)
                     {
                         POSSPRO_Notifications.Message.Notify("Barcode Scanner ID Save Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         return;

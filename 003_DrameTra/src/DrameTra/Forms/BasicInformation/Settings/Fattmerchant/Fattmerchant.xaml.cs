@@ -139,10 +139,8 @@ namespace DrameTra.Forms.BasicInformation.Settings.Fattmerchant
                     p.preferenceValue = api_key_txt.Text;
                     var res = POSSPRO_Models.SystemPreferences.UpdateRecordByDescription(p);   
                     
-                    // The update counts as failed when it reports zero affected rows. The result
-                    // is unboxed straight to long, so the value must be a boxed long or the cast
-                    // throws.
-                    if((long)(res["number_of_affected_rows"]) <= 0)
+                    // The update counts as failed when it reports zero affected rows.
+                    if(res["number_of_affected_rows"] <= 0)
                     {
                         POSSPRO_Notifications.Message.Notify("Fattmerchant API KEY Save Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                     }
@@ -151,7 +149,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Fattmerchant
                     pb.preferenceValue = api_base_url_txt.Text;
                     var res_ = POSSPRO_Models.SystemPreferences.UpdateRecordByDescription(pb);
 
-                    if ((long)(res_["number_of_affected_rows"]) <= 0)
+                    if (res_["number_of_affected_rows"] <= 0)
                     {
                         POSSPRO_Notifications.Message.Notify("Fattmerchant API Base URL Save Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                     }
@@ -172,7 +170,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Fattmerchant
                         p1.preferenceValue = row["Id"].ToString();
 
                         var r = POSSPRO_Models.SystemPreferences.UpdateRecordByDescription(p1);
-                        if ((long)(r["number_of_affected_rows"]) <= 0)
+                        if (r["number_of_affected_rows"] <= 0)
                         {
                             POSSPRO_Notifications.Message.Notify("Fattmerchant Terminal Save Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         }
@@ -191,7 +189,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.Fattmerchant
                         p2.preferenceValue = row["Id"].ToString();
 
                         var r = POSSPRO_Models.SystemPreferences.UpdateRecordByDescription(p2);
-                        if ((long)(r["number_of_affected_rows"]) <= 0)
+                        if (r["number_of_affected_rows"] <= 0)
                         {
                             POSSPRO_Notifications.Message.Notify("Fattmerchant Default Customer Save Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         }
