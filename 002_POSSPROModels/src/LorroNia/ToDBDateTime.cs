@@ -105,7 +105,7 @@ namespace LorroNia
                 if (date_time.Substring(date_time.Length - 1) == "M")
                 {
                     // The AM/PM designators that "tt" accepts come from the current culture.
-                    result = System.DateTime.ParseExact(date_time, "hh:mm:ss tt", culture_info); // 12 hr time
+                    result = System.DateTime.ParseExact(date_time, UIDateTime.TimeFormat, culture_info); // 12 hr time
                 }
 
                 else
@@ -146,7 +146,7 @@ namespace LorroNia
             }
         }
 
-        public static string FormatStringDateAsDateString(string date_time, string date_format_found_in_string = "MM/dd/yyyy")
+        public static string FormatStringDateAsDateString(string date_time, string date_format_found_in_string = UIDateTime.DateFormat)
         {
             try
             {

@@ -471,7 +471,7 @@ namespace POSSPRO_Models
             {
                 // A null result from the formatter becomes an empty string, and single quotes are
                 // doubled because the value is placed straight into the SQL text.
-                string formattedDate = (ToDBDateTime.FormatStringDateAsDateString(salesDate, "MM/dd/yyyy") ?? "").Replace("'", "''");
+                string formattedDate = (ToDBDateTime.FormatStringDateAsDateString(salesDate, UIDateTime.DateFormat) ?? "").Replace("'", "''");
                 // Dates are compared as text, so stored fromDate and tillDate values must use this
                 // same MM/dd/yyyy form for a text comparison to agree with date order. A blank or
                 // NULL bound counts as open on that side. DESC on fromDate picks the dated rule

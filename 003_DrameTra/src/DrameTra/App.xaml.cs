@@ -147,7 +147,7 @@ namespace DrameTra
 
             // Month 3, day 5 shows as 03/05/yyyy. Only the current thread's CurrentCulture
             // changes; CurrentUICulture and other threads keep the system format.
-            culture.DateTimeFormat.ShortDatePattern = "MM/dd/yyyy";
+            culture.DateTimeFormat.ShortDatePattern = UIDateTime.DateFormat;
             // This runs on the startup thread, which is the UI thread.
             System.Threading.Thread.CurrentThread.CurrentCulture = culture;
         }

@@ -423,9 +423,9 @@ namespace EVBEVEL
                     // values are printed as stored. In the output format, "/" stands for the
                     // current culture's date separator, so a parsed value can come back with a
                     // different separator.
-                    if (DateTime.TryParseExact(formattedValueDate, "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime validValueDate))
+                    if (DateTime.TryParseExact(formattedValueDate, UIDateTime.DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime validValueDate))
                     {
-                        formattedValueDate = validValueDate.ToString("MM/dd/yyyy");
+                        formattedValueDate = validValueDate.ToString(UIDateTime.DateFormat);
                     }
 
                     title = "Reward Points:";

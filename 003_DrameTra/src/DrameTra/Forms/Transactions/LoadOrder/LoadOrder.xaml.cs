@@ -329,7 +329,7 @@ namespace DrameTra.Forms.Transactions.LoadOrder
         {
             try
             {
-                SetDate(DateTimeHelper.ConvertStringDateToDateTime(this.date_txt.Text, "MM/dd/yyyy"));
+                SetDate(DateTimeHelper.ConvertStringDateToDateTime(this.date_txt.Text, UIDateTime.DateFormat));
             }
             catch (Exception ex)
             {
@@ -600,7 +600,7 @@ MessageBoxImage.Question, "", "", "Yes", "No", false);
                 }
                 else//by default refresh on the date 
                 {
-                    SetDate(DateTimeHelper.ConvertStringDateToDateTime(date_txt.Text, "MM/dd/yyyy"));
+                    SetDate(DateTimeHelper.ConvertStringDateToDateTime(date_txt.Text, UIDateTime.DateFormat));
                 }
 
             }

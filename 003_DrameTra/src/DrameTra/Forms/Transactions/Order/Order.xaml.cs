@@ -122,7 +122,7 @@ namespace DrameTra.Forms.Transactions.Order
                 date_txt.Text = order_date = LorroNia.UIDateTime.FormatStringDashSeperatedAsDateString(header.movementDate, "yyyy-MM-dd");
                 // The created stamp is read as 24-hour and shown as 12-hour, so 14:05:09 becomes
                 // 02:05:09 PM.
-                time_txt.Text = order_time = LorroNia.DateTimeHelper.ConvertStringDateTimeToString(header.created, "yyyy-MM-dd HH:mm:ss", "hh:mm:ss tt");
+                time_txt.Text = order_time = LorroNia.DateTimeHelper.ConvertStringDateTimeToString(header.created, "yyyy-MM-dd HH:mm:ss", LorroNia.UIDateTime.TimeFormat);
                 notes_txt.Text = header.user_notes;
                 // The customer display is updated only when one exists.
                 if (customerDisplay != null)

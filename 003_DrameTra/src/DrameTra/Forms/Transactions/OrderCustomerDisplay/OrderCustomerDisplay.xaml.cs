@@ -338,7 +338,7 @@ namespace DrameTra.Forms.Transactions.OrderCustomerDisplay
                 // The chained assignment keeps the static field and the text box equal. The
                 // created time is read as "yyyy-MM-dd HH:mm:ss" and shown in 12-hour form.
                 date_txt.Text = order_date = UIDateTime.FormatStringDashSeperatedAsDateString(header.movementDate, "yyyy-MM-dd");
-                time_txt.Text = order_time = DateTimeHelper.ConvertStringDateTimeToString(header.created, "yyyy-MM-dd HH:mm:ss", "hh:mm:ss tt");
+                time_txt.Text = order_time = DateTimeHelper.ConvertStringDateTimeToString(header.created, "yyyy-MM-dd HH:mm:ss", UIDateTime.TimeFormat);
             }
             catch (Exception ex)
             {

@@ -260,7 +260,7 @@ namespace DrameTra.Forms.Transactions.ReprintSales
 
                     // The number is looked up together with the picker's day, converted from
                     // "MM/dd/yyyy" to "yyyy-MM-dd".
-                    POSSPRO_Models.SalesHeader header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(sales_number_txt.Text), LorroNia.Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(date_txt.Text, "MM/dd/yyyy", "yyyy-MM-dd"));
+                    POSSPRO_Models.SalesHeader header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(sales_number_txt.Text), LorroNia.Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(date_txt.Text, LorroNia.UIDateTime.DateFormat, "yyyy-MM-dd"));
 
                     // An id of 0 is treated as "no such sale". The existence check comes first
                     // because the visibility check loads the sale's shift.
@@ -731,7 +731,7 @@ namespace DrameTra.Forms.Transactions.ReprintSales
             {
                 // The picker text is parsed as "MM/dd/yyyy". The same format is assumed wherever
                 // date_txt.Text is converted.
-                SetDate(LorroNia.DateTimeHelper.ConvertStringDateToDateTime(date_txt.Text, "MM/dd/yyyy"));
+                SetDate(LorroNia.DateTimeHelper.ConvertStringDateToDateTime(date_txt.Text, LorroNia.UIDateTime.DateFormat));
             }
             catch (Exception ex)
             {
@@ -774,7 +774,7 @@ namespace DrameTra.Forms.Transactions.ReprintSales
                     return;
                 }
 
-                POSSPRO_Models.SalesHeader header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(sales_number_txt.Text), LorroNia.Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(date_txt.Text, "MM/dd/yyyy", "yyyy-MM-dd"));
+                POSSPRO_Models.SalesHeader header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(sales_number_txt.Text), LorroNia.Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(date_txt.Text, LorroNia.UIDateTime.DateFormat, "yyyy-MM-dd"));
 
                 if (header.id == 0)
                 {
@@ -905,7 +905,7 @@ namespace DrameTra.Forms.Transactions.ReprintSales
                 LorroNia.Session.SetSessionVariable("ReturnVoidSalesNumber", sales_number_txt.Text);
                 LorroNia.Session.SetSessionVariable("ReturnVoidSalesDateTime", date_txt.Text);
 
-                POSSPRO_Models.SalesHeader header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(sales_number_txt.Text), LorroNia.Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(date_txt.Text, "MM/dd/yyyy", "yyyy-MM-dd"));
+                POSSPRO_Models.SalesHeader header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(Convert.ToInt64(sales_number_txt.Text), LorroNia.Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(date_txt.Text, LorroNia.UIDateTime.DateFormat, "yyyy-MM-dd"));
                 EVBEVEL.UIPrintVoidSales.VoidSalesReceipt(this, void_btn, sales_number_txt.Text, IsSalesVisibleToCurrentUser(header), header);
             }
             catch (Exception ex)

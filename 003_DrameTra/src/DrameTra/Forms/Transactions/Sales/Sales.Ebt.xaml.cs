@@ -559,7 +559,7 @@ namespace DrameTra.Forms.Transactions.Sales
                 // Convert.ToInt64 returns 0 for a null session value and throws FormatException
                 // for a non-numeric one, which the catch reports. The stored date is converted
                 // from MM/dd/yyyy to yyyy-MM-dd for the lookup.
-                POSSPRO_Models.SalesHeader sales_header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(System.Convert.ToInt64(returnVoidSalesNumber), Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(returnVoidSalesDateTime, "MM/dd/yyyy", "yyyy-MM-dd"));
+                POSSPRO_Models.SalesHeader sales_header = POSSPRO_Models.SalesHeaders.LoadRecordBySalesNumber(System.Convert.ToInt64(returnVoidSalesNumber), Session.isSnackRestaurantInstallation, LorroNia.DateTimeHelper.ConvertStringDateTimeToString(returnVoidSalesDateTime, UIDateTime.DateFormat, "yyyy-MM-dd"));
                 EVBEVEL.UIPrintVoidSales.VoidSalesReceipt(this, return_reset_btn, sales_number_txt.Text, true, sales_header);
             }
             catch (Exception ex)

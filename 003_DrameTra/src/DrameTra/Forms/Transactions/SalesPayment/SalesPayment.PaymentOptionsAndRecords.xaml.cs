@@ -485,11 +485,11 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                     // The "/" in the format is the culture's date separator. The invariant parse
                     // accepts only slashes; the retry accepts the current culture's separator, for
                     // example "." instead of "/".
-                    if (!DateTime.TryParseExact(sales_date, "MM/dd/yyyy", CultureInfo.InvariantCulture,
+                    if (!DateTime.TryParseExact(sales_date, UIDateTime.DateFormat, CultureInfo.InvariantCulture,
                         DateTimeStyles.None, out rewardDate))
                     {
                         // Try alternative parsing using current culture if invariant fails
-                        if (!DateTime.TryParseExact(sales_date, "MM/dd/yyyy", Thread.CurrentThread.CurrentCulture,
+                        if (!DateTime.TryParseExact(sales_date, UIDateTime.DateFormat, Thread.CurrentThread.CurrentCulture,
                             DateTimeStyles.None, out rewardDate))
                         {
                             Message.Notify("Invalid sales date format: " + sales_date + ". Expected format: MM/dd/yyyy", "Reward Points Error", ToastNotificationType.Error);

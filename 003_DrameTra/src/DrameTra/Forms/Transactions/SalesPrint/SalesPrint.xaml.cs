@@ -40,7 +40,7 @@ namespace DrameTra.Forms.Transactions.SalesPrint {
 				string reprintViewSalesDate = LorroNia.Session.GetFlashVariable("ReprintViewSalesDate");
 				// Converts the flash date from month/day/year to year-month-day form, which is the
 				// form passed to the header load below.
-				string reprintDate = LorroNia.DateTimeHelper.ConvertStringDateTimeToString(reprintViewSalesDate, "MM/dd/yyyy", "yyyy-MM-dd");
+				string reprintDate = LorroNia.DateTimeHelper.ConvertStringDateTimeToString(reprintViewSalesDate, LorroNia.UIDateTime.DateFormat, "yyyy-MM-dd");
 
 
 				//We'll Now Check if this is a snack restaurant installation, if yes, we'll also send reprint date

@@ -450,8 +450,8 @@ namespace DrameTra.Forms.BasicInformation.Clients.ClientDiscount
             {
                 Dictionary<string, long> result = new Dictionary<string, long>();
                 // Dates are written locally as MM/dd/yyyy. An empty date stays an empty string.
-                discount.fromDate = String.IsNullOrEmpty(discount.fromDate) ? "" : ToDBDateTime.FormatStringDateAsDateString(discount.fromDate, "MM/dd/yyyy");
-                discount.toDate = String.IsNullOrEmpty(discount.toDate) ? "" : ToDBDateTime.FormatStringDateAsDateString(discount.toDate, "MM/dd/yyyy");
+                discount.fromDate = String.IsNullOrEmpty(discount.fromDate) ? "" : ToDBDateTime.FormatStringDateAsDateString(discount.fromDate, UIDateTime.DateFormat);
+                discount.toDate = String.IsNullOrEmpty(discount.toDate) ? "" : ToDBDateTime.FormatStringDateAsDateString(discount.toDate, UIDateTime.DateFormat);
                 if (disc_sellprice_matrix_id == 0)
                 {
                     result = DiscSellpriceMatrices.InsertRecord(discount, false);
