@@ -917,7 +917,7 @@ namespace ZALTEVIK
                     //logo exist
                     if ("1" == response["logoExists"])
                     {
-                        string name = "CompanyLogo.png";
+                        string name = FilesAndFolders.LogoFileName;
 
                         // we donwload the new company logo if applicable
                         if (!string.IsNullOrEmpty(response["logoURL"]) && !string.IsNullOrEmpty(response["fileMd5Hash"]))

@@ -92,7 +92,7 @@ namespace EVBEVEL
             string formatted_amount = Formatting.FormatNumber(tb.Text);
 
             // When Formatting returns "Cannot Format", the box keeps the text as typed.
-            if (formatted_amount != "Cannot Format")
+            if (formatted_amount != Formatting.CannotFormat)
             {
                 tb.Text = formatted_amount;
             }
@@ -102,7 +102,7 @@ namespace EVBEVEL
         {
             string formatted_amount = Formatting.FormatNumber4Decimals(tb.Text);
 
-            if (formatted_amount != "Cannot Format")
+            if (formatted_amount != Formatting.CannotFormat)
             {
                 tb.Text = formatted_amount;
             }

@@ -182,7 +182,7 @@ namespace DrameTra.Forms.Loaders
 
                     // This is a substring match, not an equality test, so any result code
                     // containing "-50" opens the Verifone settings form.
-                    if (Dictionary.GetDictionaryEntry(response, "RESULT_CODE").Contains("-50"))
+                    if (Dictionary.GetDictionaryEntry(response, "RESULT_CODE").Contains(POSSPRO_Verifone.VerifoneHelper.CommunicationErrorCode))
                     {
                         UIFormsHelper.OpenForm("DrameTra.Forms.BasicInformation.Settings.Verifone.Verifone", this, true);
                     }
@@ -268,7 +268,7 @@ namespace DrameTra.Forms.Loaders
 
                     // Same substring test as in DisplayStatusResponse. Here it opens the
                     // communication error loader instead of the settings form.
-                    if (Dictionary.GetDictionaryEntry(response, "RESULT_CODE").Contains("-50"))
+                    if (Dictionary.GetDictionaryEntry(response, "RESULT_CODE").Contains(POSSPRO_Verifone.VerifoneHelper.CommunicationErrorCode))
                     {
                         UIFormsHelper.OpenForm("DrameTra.Forms.Loaders.VerifoneLoaderCommErr", this, false, true);
                     }

@@ -212,7 +212,7 @@ namespace DrameTra.Forms.Loaders
                                 UILoader.CloseLoader(this, loader);
                             }
                             // If no comm error occurred
-                            else if (Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != "-50")
+                            else if (Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != VerifoneHelper.CommunicationErrorCode)
                             {
                                 // If last transaction matches current
                                 if (LastTransactionMatches(lastTransactionResponse))

@@ -378,7 +378,7 @@ namespace DrameTra.Forms.Transactions.SalesPayment
                                     // A last-transaction RESULT_CODE of "-50" is handed to the
                                     // communication error form rather than treated as a match or a
                                     // failure.
-                                    if (Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != "-50")
+                                    if (Dictionary.GetDictionaryEntry(lastTransactionResponse, "RESULT_CODE") != VerifoneHelper.CommunicationErrorCode)
                                     {
                                         // Only a last transaction with the same invoice and amount
                                         // is trusted. Its reply is stored in session so the
