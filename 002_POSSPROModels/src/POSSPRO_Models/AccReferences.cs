@@ -119,13 +119,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string columns = "INSERT INTO [" + table_name + "](";
                 string values = "";
-                foreach (dynamic property in className.GetType().GetProperties())
+                foreach (dynamic property in model.GetType().GetProperties())
                 {
                     if (skipId && property.Name.ToString() == "id")
                     {

@@ -563,13 +563,13 @@ namespace POSSPRO_Models
 		/// <summary>
 		/// CREATE TABLE UPDATE CLAUSE
 		/// </summary>
-		private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+		private static string GetUpdateSQLCommand(object model, bool skipId, long id)
 		{
 			try
 			{
 				string sqlcmd = "UPDATE [" + table_name + "] SET ";
 
-				foreach (PropertyInfo field in className.GetType().GetProperties())
+				foreach (PropertyInfo field in model.GetType().GetProperties())
 				{
 					if (skipId && field.Name == "id")
 					{

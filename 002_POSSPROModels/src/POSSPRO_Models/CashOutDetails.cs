@@ -81,14 +81,14 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId = true)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId = true)
         {
             try
             {
                 string InsertSQL = "INSERT INTO [" + table_name + "](";
                 string InsertValues = "";
 
-                foreach (var attr in className.GetType().GetProperties())
+                foreach (var attr in model.GetType().GetProperties())
                 {
                     // With skipId true, the id column is left out so that SQLite assigns the row
                     // id.

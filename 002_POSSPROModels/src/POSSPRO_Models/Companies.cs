@@ -130,14 +130,14 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string str_qry_column = "INSERT INTO [" + table_name + "](";
                 string str_qry_value = "";
 
-                foreach (var item in className.GetType().GetProperties())
+                foreach (var item in model.GetType().GetProperties())
                 {
                     // When skipId is true, only the property named exactly "id" is left out, which
                     // lets the database assign the key.

@@ -108,13 +108,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string query_insert_partition = "INSERT INTO [" + table_name + "](";
                 string query_value_partition = "";
-                foreach (var piObject in className.GetType().GetProperties())
+                foreach (var piObject in model.GetType().GetProperties())
                 {
                     if (skipId && piObject.Name.ToString() == "id")
                     { }

@@ -29,14 +29,14 @@ namespace POSSPRO_Models
             "toDate",
         };
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string SQL = @"INSERT INTO [" + table_name + "](";
                 string values = "";
 
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId == true && property.Name.ToString() == "id")
                         continue;
@@ -58,13 +58,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string SQL = @"UPDATE [" + table_name + "] SET ";
 
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId == true && property.Name.ToString() == "id")
                         continue;
@@ -396,13 +396,13 @@ namespace POSSPRO_Models
 					string SQL = GetInsertSQLCommand(new DiscSellpriceMatrix(), false);
 					var transaction = DBConnect.sql_con.BeginTransaction();
 					
-					foreach (var className in list)
+					foreach (var model in list)
 					{
 						DBConnect.sql_cmd.CommandText = SQL;
 						
-						foreach (var property in className.GetType().GetProperties())
+						foreach (var property in model.GetType().GetProperties())
 						{
-							DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + property.Name.ToString(), (string_fields_allowed_null.Contains(property.Name) && string.IsNullOrWhiteSpace(property.GetValue(className)?.ToString())) ? DBNull.Value : property.GetValue(className)));
+							DBConnect.sql_cmd.Parameters.Add(new System.Data.SQLite.SQLiteParameter("@" + property.Name.ToString(), (string_fields_allowed_null.Contains(property.Name) && string.IsNullOrWhiteSpace(property.GetValue(model)?.ToString())) ? DBNull.Value : property.GetValue(model)));
 						}
 
 						DBConnect.sql_cmd.ExecuteNonQuery();

@@ -117,13 +117,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string return_string = "INSERT INTO [" + table_name + "](";
                 string valueString = "";
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     // With skipId set, the id column and its parameter are left out so the
                     // database can assign the key.

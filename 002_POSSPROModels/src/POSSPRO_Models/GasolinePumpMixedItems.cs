@@ -498,13 +498,13 @@ namespace POSSPRO_Models
                 DBConnect.CloseDBConnection();
             }
         }
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string strSql = "UPDATE [" + table_name + "] SET ";
                 // generate the sql command
-                foreach (dynamic prop in className.GetType().GetProperties())
+                foreach (dynamic prop in model.GetType().GetProperties())
                 {
                     if (skipId && prop.Name.ToString() == "id")
                     {

@@ -651,17 +651,17 @@ namespace POSSPRO_Models
         /// <summary>
         /// Create the update statement for the class
         /// </summary>
-        /// <param name="className"></param>
+        /// <param name="model"></param>
         /// <param name="skipId"></param>
         /// <param name="id"></param>
         /// <returns></returns>
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string sql = "UPDATE [" + GasolinePumps.table_name + "] SET ";
 
-                foreach (PropertyInfo prop in className.GetType().GetProperties())
+                foreach (PropertyInfo prop in model.GetType().GetProperties())
                 {
                     if (skipId == true && prop.Name == "id")
                         continue;

@@ -190,13 +190,13 @@ namespace POSSPRO_Models
             return new ObservableCollection<InventoryAuditLine>();
         }
 
-        private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 string command = $"UPDATE [{table_name}] SET ";
 
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     // When skipId is set, the "id" property is left out so the primary key is
                     // never rewritten.

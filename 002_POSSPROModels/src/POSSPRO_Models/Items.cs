@@ -577,13 +577,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 string strUpdate = "UPDATE [" + table_name + "] SET ";
 
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     if ((skipId && prop.Name.ToString() != "id") || !skipId)
                     {

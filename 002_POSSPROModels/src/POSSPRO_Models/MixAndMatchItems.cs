@@ -362,13 +362,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string sql = "UPDATE [" + table_name + "] SET ";
 
-                foreach (var field in className.GetType().GetProperties())
+                foreach (var field in model.GetType().GetProperties())
                 {
                     if (skipId && field.Name.ToString() == "id")
                     {

@@ -149,16 +149,16 @@ namespace POSSPRO_Models
         /// <summary>
         ///  Utility function Get the SQLite insert command out of a class
         /// </summary>
-        /// <param name="className"></param>
+        /// <param name="model"></param>
         /// <param name="skipId"></param>
         /// <returns></returns>
-        private static string GetInsertSQLCommand(dynamic className, bool skipId = true)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId = true)
         {
             try
             {
                 string sql_columns = "INSERT INTO [" + table_name + "](";
                 string sql_values = "";
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId && property.Name.ToString() == "id")
                     {

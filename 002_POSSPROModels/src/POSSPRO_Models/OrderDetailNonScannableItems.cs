@@ -178,13 +178,13 @@ namespace POSSPRO_Models
         #endregion
         #region "HELPER FUNCTIONS"
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 var query = "INSERT INTO [" + table_name + "](";
                 var values = "";
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     // The id column is skipped only when skipId is true. Otherwise every property
                     // becomes a column.

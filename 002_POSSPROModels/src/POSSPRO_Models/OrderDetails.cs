@@ -239,7 +239,7 @@ namespace POSSPRO_Models
         /// <summary>
         /// Returns string to be used for INSERT query_str
         /// </summary>
-        private static string GetInsertSQLCommand(object className, bool skipId)
+        private static string GetInsertSQLCommand(object model, bool skipId)
         {
             try
             {
@@ -248,7 +248,7 @@ namespace POSSPRO_Models
 
                 // Column order follows property order, and each placeholder name equals its column
                 // name. That match is what lets parameters be bound by name.
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     if (skipId && prop.Name.ToString() == "id")
                     {

@@ -434,7 +434,7 @@ namespace POSSPRO_Models
         /// <summary>
         /// Gets SQL update query string by reflecting the params of a class.
         /// </summary>
-        static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
@@ -442,7 +442,7 @@ namespace POSSPRO_Models
                 // overwrite stored values with their defaults.
                 var sql = "UPDATE [" + table_name + "] SET ";
 
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     if (skipId && (prop.Name.ToString() == "id"))
                     {

@@ -487,14 +487,14 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(object className, bool skipId)
+        private static string GetInsertSQLCommand(object model, bool skipId)
         {
             try
             {
                 string sqlString = "INSERT INTO [" + table_name + "](";
                 string sqlParameters = "";
 
-                foreach (PropertyInfo prop in className.GetType().GetProperties())
+                foreach (PropertyInfo prop in model.GetType().GetProperties())
                 {
                     if (skipId)
                     {
@@ -597,13 +597,13 @@ namespace POSSPRO_Models
         /// Same property-to-column rule as GetInsertSQLCommand. The id is inlined from a long, so
         /// the WHERE value is always plain digits.
         /// </summary>
-        private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 string sqlString = "UPDATE [" + table_name + "] SET ";
 
-                foreach (PropertyInfo prop in className.GetType().GetProperties())
+                foreach (PropertyInfo prop in model.GetType().GetProperties())
                 {
                     if (skipId)
                     {

@@ -170,7 +170,7 @@ namespace POSSPRO_Models
             }
         }
 
-        static string GetInsertSQLCommand(Object className, bool skipId)
+        static string GetInsertSQLCommand(Object model, bool skipId)
         {
             try
             {
@@ -180,7 +180,7 @@ namespace POSSPRO_Models
                 // Every public property becomes a column, so POSPaySetting property names must
                 // match the table's column names. With skipId set, only the property named exactly
                 // "id" is left out.
-                foreach (dynamic field in className.GetType().GetProperties())
+                foreach (dynamic field in model.GetType().GetProperties())
                 {
                     if (!skipId || field.Name.ToString() != "id")
                     {

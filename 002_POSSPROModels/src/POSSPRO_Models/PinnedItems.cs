@@ -458,12 +458,12 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 var sql = "UPDATE [" + table_name + "] SET ";
-                foreach (var item in className.GetType().GetProperties())
+                foreach (var item in model.GetType().GetProperties())
                 {
                     if (item.Name.ToString() == "id" && skipId)
                     {

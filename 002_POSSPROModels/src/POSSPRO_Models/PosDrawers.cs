@@ -232,12 +232,12 @@ namespace POSSPRO_Models
             finally { DBConnect.CloseDBConnection(); }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string sql = "UPDATE [" + table_name + "] SET ";
-                foreach (var f in className.GetType().GetProperties())
+                foreach (var f in model.GetType().GetProperties())
                 {
                     if (f.Name.ToString() == "id" && skipId == true)
                         continue;

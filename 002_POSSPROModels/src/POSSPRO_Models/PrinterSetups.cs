@@ -776,14 +776,14 @@ namespace POSSPRO_Models
         }
 
         private static string GetUpdateSQLCommand(
-            dynamic className,
+            dynamic model,
             bool skipId,
             long id)
         {
             try
             {
                 string firstStringBuilder = "UPDATE [" + table_name + "] SET ";
-                foreach (dynamic prop in className.GetType().GetProperties())
+                foreach (dynamic prop in model.GetType().GetProperties())
                 {
                     if (skipId && prop.Name.ToString() == "id")
                     {

@@ -22,7 +22,7 @@ namespace POSSPRO_Models
             "fromDate","tillDate","notes",
         };
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
@@ -34,7 +34,7 @@ namespace POSSPRO_Models
                 string sql = "INSERT INTO [" + table_name + "](";
                 string sql_values = "";
 
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId == true && property.Name.ToString() == "id")
                         continue;
@@ -241,7 +241,7 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, Int64 id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, Int64 id)
         {
             try
             {
@@ -251,7 +251,7 @@ namespace POSSPRO_Models
 
                 string sql = "UPDATE [" + table_name + "] SET ";
 
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId == true && property.Name.ToString() == "id")
                         continue;

@@ -301,13 +301,13 @@ namespace POSSPRO_Models
         }
 
         //USED TO UPDATE AN EXISTING RECORD INTO DATABASE
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 var SQL = "UPDATE [" + table_name + "] SET ";
                 //WRITE UPDATE COMMAND TO HANDLE A DYNAMIC TABLE WITH DICTIONARIES
-                foreach (var i in className.GetType().GetProperties())
+                foreach (var i in model.GetType().GetProperties())
                 {
                     if (skipId && i.Name.ToString() == "id") continue;
                     SQL += "[" + i.Name.ToString() + "] = @" + i.Name.ToString() + ", ";

@@ -343,12 +343,12 @@ namespace POSSPRO_Models
             }
         }        
 
-        static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 string fieldString = "UPDATE [" + table_name + "] SET ";
-                foreach (var p in className.GetType().GetProperties())
+                foreach (var p in model.GetType().GetProperties())
                 {
                     if (!(skipId) || (!(p.Name.ToString() == "id")))
                     {

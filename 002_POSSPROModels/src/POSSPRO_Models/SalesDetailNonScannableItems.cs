@@ -193,7 +193,7 @@ namespace POSSPRO_Models
 
 
 
-        private static String GetInsertSQLCommand(Object className, bool skipId)
+        private static String GetInsertSQLCommand(Object model, bool skipId)
         {
             try
             {
@@ -201,7 +201,7 @@ namespace POSSPRO_Models
 
                 String paramData = "";
 
-                foreach (dynamic prop in className.GetType().GetProperties())
+                foreach (dynamic prop in model.GetType().GetProperties())
                 {
                     // With skipId, the id column and its parameter are both left out, so the two
                     // lists stay the same length.

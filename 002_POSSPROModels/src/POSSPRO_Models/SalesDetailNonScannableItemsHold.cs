@@ -126,14 +126,14 @@ namespace POSSPRO_Models
 
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string insertSQLColumns = "INSERT INTO [" + table_name + "](";
                 string VALUES = "";
 
-                foreach (dynamic prop_info in className.GetType().GetProperties())
+                foreach (dynamic prop_info in model.GetType().GetProperties())
                 {
                     if (skipId == true && prop_info.Name.ToString() == "id")
                     {

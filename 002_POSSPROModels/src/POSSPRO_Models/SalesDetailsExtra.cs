@@ -308,12 +308,12 @@ namespace POSSPRO_Models
                 DBConnect.CloseDBConnection();
             }
         }
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string sql_command_string = "UPDATE [" + table_name + "] SET ";
-                foreach (dynamic prop in className.GetType().GetProperties())
+                foreach (dynamic prop in model.GetType().GetProperties())
                 {
                     if (true == skipId && "id" == prop.Name.ToString()) { continue; }
                     sql_command_string += "[" + prop.Name.ToString() + "] = @" + prop.Name.ToString() + ", ";

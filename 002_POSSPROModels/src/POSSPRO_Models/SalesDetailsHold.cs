@@ -126,13 +126,13 @@ namespace POSSPRO_Models
                 DBConnect.CloseDBConnection();
             }
         }
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string sql = "INSERT INTO [" + SalesDetailsHold.table_name + "](";
                 string sqlparams = "";
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId && property.Name == "id")
                     {

@@ -524,12 +524,12 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string queryStr = "UPDATE [" + table_name + "] SET ";
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     if (skipId && prop.Name.ToString() == "id")
                         continue;

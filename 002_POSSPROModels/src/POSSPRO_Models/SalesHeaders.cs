@@ -586,14 +586,14 @@ namespace POSSPRO_Models
         /// Returns:
         ///     if query succeeds, return insert SQL for SQLite
         ///     if query fails, return empty string
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string cols = "INSERT INTO [" + table_name + "](";
                 string vals = "";
 
-                foreach (dynamic col in className.GetType().GetProperties())
+                foreach (dynamic col in model.GetType().GetProperties())
                 {
                     if (skipId && col.Name == "id")
                         continue;
@@ -713,12 +713,12 @@ namespace POSSPRO_Models
         /// Returns:
         ///     if query succeeds, return update SQL for SQLite
         ///     if query fails, return empty string
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string sql = "UPDATE ["+ table_name + "] SET ";
-                foreach (dynamic col in className.GetType().GetProperties())
+                foreach (dynamic col in model.GetType().GetProperties())
                 {
                     if (skipId && col.Name == "id")
                         continue;

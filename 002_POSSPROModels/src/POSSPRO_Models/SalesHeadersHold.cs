@@ -78,7 +78,7 @@ namespace POSSPRO_Models
         }
 
         //get the insert sql command
-        static string GetInsertSQLCommand(dynamic className, bool skipId)
+        static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
@@ -86,7 +86,7 @@ namespace POSSPRO_Models
                 //INSERT INTO table_name (column1,column2,…) VALUES (value1,value2,…);
                 string insert_statement = "INSERT INTO [" + table_name + "](";
                 string param_fields = "";
-                foreach (var p in className.GetType().GetProperties())
+                foreach (var p in model.GetType().GetProperties())
                 {
                     // Lets the database assign id when skipId is true.
                     if (p.Name.ToString() == "id" && skipId) { continue; }

@@ -150,14 +150,14 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(object className, bool skipId)
+        private static string GetInsertSQLCommand(object model, bool skipId)
         {
             try
             {
                 string SQLCommand = "INSERT INTO [" + table_name + "](";
                 string values = "";
 
-                foreach (PropertyInfo property in className.GetType().GetProperties())
+                foreach (PropertyInfo property in model.GetType().GetProperties())
                 {
                     // With skipId false the condition is always true and every property, including
                     // id, becomes a column.

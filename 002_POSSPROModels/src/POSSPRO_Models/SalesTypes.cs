@@ -859,13 +859,13 @@ namespace POSSPRO_Models
        * RETURNS QUERY SQL TO BE USED FOR UPDATE
        * 
        * */
-        private static string GetUpdateSQLCommand(Object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(Object model, bool skipId, long id)
         {
             try
             {
                 var sqlString = "UPDATE [" + table_name + "] SET ";
 
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
 
                     if ((skipId && property.Name.ToString() != "id") || !skipId)

@@ -167,14 +167,14 @@ namespace POSSPRO_Models
         /// <summary>
         /// Gets the Insert SQL command to be used to insert all the rows of the table
         /// </summary>
-        static string GetInsertSQLCommand(dynamic className, bool skipId)
+        static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string sql_field_names = "INSERT INTO [" + table_name + "](";
                 string sql_field_values = "";
 
-                foreach (PropertyInfo property in className.GetType().GetProperties())
+                foreach (PropertyInfo property in model.GetType().GetProperties())
                 {
                     if (skipId && property.Name.ToString() == "id")
                     {

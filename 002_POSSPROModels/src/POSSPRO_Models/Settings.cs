@@ -178,14 +178,14 @@ namespace POSSPRO_Models
       }
     }
 
-    private static string GetInsertSQLCommand(object className, bool skipId)
+    private static string GetInsertSQLCommand(object model, bool skipId)
     {
       try
       {
         string sql_opener = "INSERT INTO [" + table_name + "](";
         string sql_closer = "";
 
-        foreach (PropertyInfo propertyInfo in className.GetType().GetProperties())
+        foreach (PropertyInfo propertyInfo in model.GetType().GetProperties())
         {
           if (skipId == true && propertyInfo.Name == "id") continue;
           sql_opener += "[" + propertyInfo.Name + "], ";
@@ -318,13 +318,13 @@ namespace POSSPRO_Models
       }
     }
 
-    private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+    private static string GetUpdateSQLCommand(object model, bool skipId, long id)
     {
       try
       {
         string sql_query = "UPDATE [" + table_name + "] SET ";
 
-        foreach (PropertyInfo propertyInfo in className.GetType().GetProperties())
+        foreach (PropertyInfo propertyInfo in model.GetType().GetProperties())
         {
           if (skipId == true && propertyInfo.Name == "id") continue;
           sql_query += "[" + propertyInfo.Name + "] = @" + propertyInfo.Name + ", ";

@@ -609,12 +609,12 @@ namespace POSSPRO_Models
         /// <summary>
         /// Returns an sql "update command" string for the module, based on Table Name and Properties & Values of the class passed (reflection)
         /// </summary>
-        private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 string sqlCommand = "UPDATE [" + table_name + "] SET ";
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     if (skipId)
                     {

@@ -663,12 +663,12 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string sql = $"UPDATE [{table_name}] SET ";
-                foreach (PropertyInfo prop in className.GetType().GetProperties())
+                foreach (PropertyInfo prop in model.GetType().GetProperties())
                 {
                     if (skipId && prop.Name == "id")
                     {

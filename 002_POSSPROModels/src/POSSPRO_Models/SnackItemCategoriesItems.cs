@@ -712,12 +712,12 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, Int64 id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, Int64 id)
         {
             try
             {
                 string query = "UPDATE [" + table_name + "] SET ";
-                foreach (var property in className.GetType().GetProperties())
+                foreach (var property in model.GetType().GetProperties())
                 {
                     if (skipId && property.Name.ToString() == "id")
                     {

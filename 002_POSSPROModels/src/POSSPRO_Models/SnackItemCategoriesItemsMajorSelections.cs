@@ -740,13 +740,13 @@ namespace POSSPRO_Models
         }
       }
 
-    static string GetUpdateSQLCommand( dynamic className, bool skipId, long id )
+    static string GetUpdateSQLCommand( dynamic model, bool skipId, long id )
       {
       try
         {
         string sql_to_update_record = "UPDATE [" + table_name + "] SET ";
 
-        foreach (var item in className.GetType().GetProperties())
+        foreach (var item in model.GetType().GetProperties())
           {
           if (skipId && (item.Name.ToString() == "id"))
             continue;

@@ -897,14 +897,14 @@ namespace POSSPRO_Models
         /// <summary>
         /// This is used to get the update SQL command. This may be used in other methods.
         /// </summary>
-        private static string GetUpdateSQLCommand(object className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(object model, bool skipId, long id)
         {
             try
             {
                 string sqlstringline = "UPDATE [" + SnackItemCategoriesItemsQuickNotes.table_name + "] SET ";
 
                 //Loop through the property fields to create string of fields
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     //Standard field name
                     if (!(skipId && prop.Name.ToString() == "id"))

@@ -445,7 +445,7 @@ namespace POSSPRO_Models
         /// <summary>
         /// Builds an UPDATE that sets every property column from the matching "@" parameter.
         /// </summary>
-        private static string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        private static string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
@@ -454,7 +454,7 @@ namespace POSSPRO_Models
 
 
                 //loop through all the properties in the class
-                foreach (var item in className.GetType().GetProperties())
+                foreach (var item in model.GetType().GetProperties())
                 {
                     //dont add column if primary key
                     if (skipId == true && item.Name == "id")

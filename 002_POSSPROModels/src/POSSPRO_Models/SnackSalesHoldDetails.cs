@@ -203,14 +203,14 @@ namespace POSSPRO_Models
             }
         }
 
-        static string GetInsertSQLCommand(dynamic className, bool skipId)
+        static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string query = "INSERT INTO [" + table_name + "](";
                 string temp = "";
 
-                foreach (var item in className.GetType().GetProperties())
+                foreach (var item in model.GetType().GetProperties())
                 {
                     if (
                         (skipId && item.Name.ToString() == "id") ||

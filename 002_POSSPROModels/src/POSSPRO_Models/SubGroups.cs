@@ -139,13 +139,13 @@ namespace POSSPRO_Models
                 DBConnect.CloseDBConnection();
             }
         }
-        static string GetInsertSQLCommand(dynamic className, bool skipId)
+        static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string sqlOfColumns = "INSERT INTO [" + table_name + "](";
                 string sqlOfValues = ""; 
-                foreach (var prop in className.GetType().GetProperties())
+                foreach (var prop in model.GetType().GetProperties())
                 {
                     if (skipId && prop.Name == "id") { } else { 
                         sqlOfColumns += "[" + prop.Name.ToString() + "], ";

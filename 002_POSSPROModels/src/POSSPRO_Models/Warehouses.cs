@@ -174,7 +174,7 @@ namespace POSSPRO_Models
         }
 
        //======================================================================
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
 
             try
@@ -183,7 +183,7 @@ namespace POSSPRO_Models
                 var sql = "INSERT INTO [" + table_name + "](";
                 var sql_values = "";
 
-                foreach (dynamic propertyInfo in className.GetType().GetProperties())
+                foreach (dynamic propertyInfo in model.GetType().GetProperties())
                 {
                     // With skipId false the id column is inserted too, so each row's id comes from
                     // the Warehouse object rather than being assigned by the database.

@@ -100,13 +100,13 @@ namespace POSSPRO_Models
             }
         }
 
-        private static string GetInsertSQLCommand(dynamic className, bool skipId)
+        private static string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string query_leftSide = "INSERT INTO [" + table_name + "](";
                 string query_rightSide = "";
-                foreach (var p in className.GetType().GetProperties())
+                foreach (var p in model.GetType().GetProperties())
                 {
                     if (skipId && p.Name == "id") //skip overwriting id
                         continue;

@@ -56,14 +56,14 @@ namespace POSSPRO_Models
             }
         }
 
-        public string GetInsertSQLCommand(dynamic className, bool skipId)
+        public string GetInsertSQLCommand(dynamic model, bool skipId)
         {
             try
             {
                 string result = "INSERT INTO [" + table_name + "](";
                 string params_joined = "";
 
-                foreach (dynamic property in className.GetType().GetProperties())
+                foreach (dynamic property in model.GetType().GetProperties())
                 {
                     if ((skipId) && (property.Name.ToString() == "id")) { continue; }
                     result += "[" + property.Name.ToString() + "], ";
@@ -85,13 +85,13 @@ namespace POSSPRO_Models
             }
         }
 
-        public string GetUpdateSQLCommand(dynamic className, bool skipId, long id)
+        public string GetUpdateSQLCommand(dynamic model, bool skipId, long id)
         {
             try
             {
                 string result = "UPDATE [" + table_name + "] SET ";
 
-                foreach (dynamic property in className.GetType().GetProperties())
+                foreach (dynamic property in model.GetType().GetProperties())
                 {
                     if ((skipId) && (property.Name.ToString() == "id")) { continue; }
                     result += "[" + property.Name.ToString() + "] = @" + property.Name.ToString() + ", ";
@@ -125,7 +125,7 @@ namespace POSSPRO_Models
             ""
         };
 
-        public Dictionary<string, long> InsertRecord(dynamic className)
+        public Dictionary<string, long> InsertRecord(dynamic model)
         {
             try
             {
@@ -142,7 +142,7 @@ namespace POSSPRO_Models
                     {
                     DBConnect.sql_cmd.CommandText = query;
                     
-                    foreach (dynamic property in className.GetType().GetProperties())
+                    foreach (dynamic property in model.GetType().GetProperties())
                     {
                         // The id property gets no parameter, which matches the statement built
                         // with skipId true.
@@ -152,14 +152,14 @@ namespace POSSPRO_Models
                             // converts to 0 is stored as NULL. A property listed in
                             // string_fields_allowed_null whose value is empty or whitespace is
                             // also stored as NULL. Any other value is bound as it is.
-                            if (((numeric_fields_allowed_null.Contains(property.Name)) && (Convert.ToDouble(property.GetValue(className)) == 0))
+                            if (((numeric_fields_allowed_null.Contains(property.Name)) && (Convert.ToDouble(property.GetValue(model)) == 0))
                                 ||
-                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(className)?.ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(className)?.ToString())))))
+                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(model)?.ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(model)?.ToString())))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), DBNull.Value));
                             }
                             else
-                                DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), property.GetValue(className)));
+                                DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), property.GetValue(model)));
                         }
                     }
 
@@ -193,7 +193,7 @@ namespace POSSPRO_Models
             }
         }
 
-        public Dictionary<string, long> UpdateRecord(long id, dynamic className)
+        public Dictionary<string, long> UpdateRecord(long id, dynamic model)
         {
             try
             {
@@ -206,18 +206,18 @@ namespace POSSPRO_Models
                     {
                     DBConnect.sql_cmd.CommandText = query;
 
-                    foreach (dynamic property in className.GetType().GetProperties())
+                    foreach (dynamic property in model.GetType().GetProperties())
                     {
                         if (property.Name.ToString() != "id")
                         {
-                            if (((numeric_fields_allowed_null.Contains(property.Name)) && (Convert.ToDouble(property.GetValue(className)) == 0))
+                            if (((numeric_fields_allowed_null.Contains(property.Name)) && (Convert.ToDouble(property.GetValue(model)) == 0))
                                 ||
-                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(className)?.ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(className)?.ToString())))))
+                                ((string_fields_allowed_null.Contains(property.Name)) && ((string.IsNullOrEmpty(property.GetValue(model)?.ToString())) || (string.IsNullOrWhiteSpace(property.GetValue(model)?.ToString())))))
                             {
                                 DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), DBNull.Value));
                             }
                             else
-                                DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), property.GetValue(className)));
+                                DBConnect.sql_cmd.Parameters.Add(new SQLiteParameter("@" + property.Name.ToString(), property.GetValue(model)));
                         }
                     }
 
