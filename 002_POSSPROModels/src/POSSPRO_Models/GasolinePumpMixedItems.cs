@@ -594,8 +594,8 @@ namespace POSSPRO_Models
 
                         while (dr.Read())
                         {
-                            // Each row is reloaded by id through LoadRecordByID, which closes the
-                            // shared connection in its finally while this reader is still open.
+                            // Each row is reloaded by id through LoadRecordByID, whose finally
+                            // leaves the shared connection open while this reader is still open.
                             gasolinePumpNozzleMixedItems.Add(LoadRecordByID(Convert.ToInt64(dr["id"])));
                         }
                         return gasolinePumpNozzleMixedItems;

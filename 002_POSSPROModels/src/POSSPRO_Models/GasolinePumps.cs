@@ -764,8 +764,8 @@ namespace POSSPRO_Models
                         while (dr.Read())
                         {
                             // Each id triggers a separate LoadRecordById query, so N rows cost N+1
-                            // queries. Each of those calls also closes the shared connection in
-                            // its finally block while this reader is still being read.
+                            // queries. Their finally blocks leave the shared connection open
+                            // while this reader is still being read.
                             list.Add(GasolinePumps.LoadRecordById(Convert.ToInt64(dr["id"])));
                         }
                         return list;

@@ -472,8 +472,9 @@ namespace POSSPRO_Models
                 // A null result from the formatter becomes an empty string, and single quotes are
                 // doubled because the value is placed straight into the SQL text.
                 string formattedDate = (ToDBDateTime.FormatStringDateAsDateString(salesDate, UIDateTime.DateFormat) ?? "").Replace("'", "''");
-                // Dates are compared as text, so stored fromDate and tillDate values must use this
-                // same MM/dd/yyyy form for a text comparison to agree with date order. A blank or
+                // Dates are compared as text, so stored fromDate and tillDate values must use the
+                // same yyyy-MM-dd form as formattedDate for a text comparison to agree with date
+                // order. A blank or
                 // NULL bound counts as open on that side. DESC on fromDate picks the dated rule
                 // with the latest start, and LIMIT 1 keeps only that one.
                 string sql = $"SELECT * FROM {table_name} WHERE (fromDate IS NULL OR fromDate = '' OR fromDate <= '{formattedDate}') AND (tillDate IS NULL OR tillDate = '' OR tillDate >= '{formattedDate}') ORDER BY fromDate DESC LIMIT 1";

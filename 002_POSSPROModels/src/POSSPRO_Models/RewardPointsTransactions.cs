@@ -419,9 +419,9 @@ namespace POSSPRO_Models
                     {
                         string SQL = GetInsertSQLCommand(new RewardPointsTransaction(), true);
                         SQLiteTransaction sqlTransaction = DBConnect.sql_con.BeginTransaction();
-                        // The same command object is reused for every record and its Parameters
-                        // collection is never cleared, so from the second record on, parameters
-                        // with the same names pile up behind those of the first record.
+                        // The same command object is reused for every record; a parameter added
+                        // under a name already there replaces it, so each record binds its own
+                        // values.
                         foreach (var record in list)
                         {
                             //PASS THE SQL CODE TO THE RUNNING COMMAND

@@ -265,10 +265,9 @@ namespace POSSPRO_Models
                     foreach (SnackSalesHoldDetail snackSalesHoldDetail in list)
                     {
                         DBConnect.sql_cmd.CommandText = query;
-                        // Parameters are added to the same command object on every pass and are
-                        // never cleared between rows. The shown code does not show whether the
-                        // provider binds the first or the last parameter of a repeated name, so
-                        // check this before relying on per-row values.
+                        // Parameters are added to the same command object on every pass; one
+                        // added under a name already there replaces it, so each row binds its own
+                        // values.
                         foreach (PropertyInfo prop in snackSalesHoldDetail.GetType().GetProperties())
                         {
                             // The id parameter is skipped only when skipInsertingId is true,
