@@ -226,6 +226,15 @@ namespace DrameTra.Forms.Loaders.SyncNowLoader
         }
 
         /// <summary>
+        /// Any status outside the list that doesn't contain "Retrying" counts as an error.
+        /// </summary>
+        private static bool IsErrorStatus(string value)
+        {
+            List<string> successStatuses = new List<string>() { "Success", "No New Data", "No Logo for Current Company", "Starting", "Processing", "Fetching Data", "Downloading", "Completed Successfully" };
+            return !successStatuses.Contains(value) && !value.Contains("Retrying");
+        }
+
+        /// <summary>
         /// Update Line based on Passed Variables Called from Connector Method. Also checks for errors.
         /// </summary>
         /// <param name="key">Received String Key</param>
@@ -234,11 +243,9 @@ namespace DrameTra.Forms.Loaders.SyncNowLoader
         {
             try
             {
-                List<string> successStatuses = new List<string>() { "Success", "No New Data", "No Logo for Current Company", "Starting", "Processing", "Fetching Data", "Downloading", "Completed Successfully" };
-                // Any status outside the list that doesn't contain "Retrying" counts as an error.
                 // That includes "No Connection to Server" and "Sync Paused", so those lines get
                 // the red cross and are written to syncErrorM2.
-                bool isErrorStatus = !successStatuses.Contains(value) && !value.Contains("Retrying");
+                bool isErrorStatus = IsErrorStatus(value);
 
                 FontAwesome.WPF.FontAwesomeIcon stageIcon = FontAwesome.WPF.FontAwesomeIcon.ClockOutline;
                 Brush stageColor = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF9E9E9E"));
@@ -399,12 +406,11 @@ namespace DrameTra.Forms.Loaders.SyncNowLoader
 
                 // Only ErrorMessage values from progress events land in allErrors, so failure
                 // statuses held in infoDictionary, such as "No Connection to Server" read from a
-                // flash variable, are counted as well, using UpdateLine's rules.
-                var passStatuses = new List<string> { "Success", "No New Data", "No Logo for Current Company", "Starting", "Processing", "Fetching Data", "Downloading", "Completed Successfully" };
+                // flash variable, are counted as well, by IsErrorStatus.
                 int failedStatuses = 0;
                 foreach (var status in this.infoDictionary.Values)
                 {
-                    if (!string.IsNullOrEmpty(status) && !passStatuses.Contains(status) && !status.Contains("Retrying"))
+                    if (!string.IsNullOrEmpty(status) && IsErrorStatus(status))
                     {
                         failedStatuses++;
                     }

@@ -186,14 +186,19 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
 
         }
 
+        // Any value outside the pass list that isn't a retry is shown as a failure,
+        // including statuses this list doesn't know.
+        static bool IsFailure(string value)
+        {
+            var pass_messages = new List<string> { "Success", "Starting", "Processing", "Fetching Data" };
+            return !pass_messages.Contains(value) && !value.Contains("Retrying");
+        }
+
         void UpdateLine(string key, string value)
         {
             try
             {
-                var pass_messages = new List<string> { "Success", "Starting", "Processing", "Fetching Data" };
-                // Any value outside the pass list that isn't a retry is shown as a failure,
-                // including statuses this list doesn't know.
-                bool fail_messages = !pass_messages.Contains(value) && !value.Contains("Retrying");
+                bool fail_messages = IsFailure(value);
                 
                 FontAwesome.WPF.FontAwesomeIcon icon = FontAwesome.WPF.FontAwesomeIcon.ArrowCircleRight;
                 Brush satus_color = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#FF9E9E9E"));
@@ -297,12 +302,11 @@ namespace DrameTra.Forms.Loaders.UsersSyncLoader
                 }
                 
                 // Only ErrorMessage values from progress events land in allErrors, so failure
-                // statuses held in infoDictionary are counted as well, using UpdateLine's rules.
-                var passStatuses = new List<string> { "Success", "Starting", "Processing", "Fetching Data" };
+                // statuses held in infoDictionary are counted as well, by IsFailure.
                 int failedStatuses = 0;
                 foreach (var status in infoDictionary.Values)
                 {
-                    if (!string.IsNullOrEmpty(status) && !passStatuses.Contains(status) && !status.Contains("Retrying"))
+                    if (!string.IsNullOrEmpty(status) && IsFailure(status))
                     {
                         failedStatuses++;
                     }
