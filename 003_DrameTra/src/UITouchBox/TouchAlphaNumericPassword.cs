@@ -108,12 +108,7 @@ namespace UITouchBox
                         return;
                     }
 
-                    foreach (TextChange change in e.Changes)
-                    {
-                        int removed = Math.Min(change.RemovedLength, Math.Max(0, actualPassword.Length - change.Offset));
-                        string added = textBox.Text.Substring(change.Offset, change.AddedLength);
-                        actualPassword = actualPassword.Remove(change.Offset, removed).Insert(change.Offset, added);
-                    }
+                    actualPassword = ApplyTextChanges(actualPassword, textBox.Text, e.Changes);
 
                     Password = actualPassword;
                     // Writing the dots back, here or through OnPasswordChanged, raises TextChanged
@@ -127,6 +122,21 @@ namespace UITouchBox
             {
 
             }
+        }
+
+        /// <summary>
+        /// Applies each change of a masked box to the plain password: the removed length goes at
+        /// the change's offset and the characters added there are inserted.
+        /// </summary>
+        internal static string ApplyTextChanges(string password, string text, ICollection<TextChange> changes)
+        {
+            foreach (TextChange change in changes)
+            {
+                int removed = Math.Min(change.RemovedLength, Math.Max(0, password.Length - change.Offset));
+                string added = text.Substring(change.Offset, change.AddedLength);
+                password = password.Remove(change.Offset, removed).Insert(change.Offset, added);
+            }
+            return password;
         }
 
         /// <summary>

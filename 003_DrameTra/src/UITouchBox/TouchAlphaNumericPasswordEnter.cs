@@ -74,10 +74,8 @@ namespace UITouchBox
         }
 
         /// <summary>
-        /// Works out the real password from the masked text: the dots kept at the start and at the
-        /// end keep their characters from actualPassword, and whatever lies between them replaces
-        /// the rest. A deletion among dots alone is taken to be at the end, and the caret is forced
-        /// back to the end below.
+        /// Works out the real password from the masked text by applying each change at its offset,
+        /// as TouchAlphaNumericPassword does; the caret is then put back at the end.
         /// </summary>
         private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -85,18 +83,15 @@ namespace UITouchBox
             {
                 if (textBox != null)
                 {
-                    string newText = textBox.Text;
-                    int oldLength = actualPassword.Length;
-                    int prefix = 0;
-                    while (prefix < oldLength && prefix < newText.Length && newText[prefix] == '•')
-                        prefix++;
-                    int suffix = 0;
-                    while (suffix < oldLength - prefix && suffix < newText.Length - prefix && newText[newText.Length - 1 - suffix] == '•')
-                        suffix++;
+                    // Writing the dots back below raises TextChanged again; that call finds Text
+                    // already equal to the dots and returns.
+                    if (textBox.Text == MaskPassword(actualPassword))
+                    {
+                        return;
+                    }
+
                     // Example: actualPassword "abc" and Text "•x••" give "axbc".
-                    actualPassword = actualPassword.Substring(0, prefix)
-                        + newText.Substring(prefix, newText.Length - prefix - suffix)
-                        + actualPassword.Substring(oldLength - suffix);
+                    actualPassword = TouchAlphaNumericPassword.ApplyTextChanges(actualPassword, textBox.Text, e.Changes);
 
                     // Update the actual password
                     Password = actualPassword;
@@ -115,8 +110,7 @@ namespace UITouchBox
         }
 
         /// <summary>
-        /// Gives one dot per character, so the masked length always equals the password length. The
-        /// length comparison in TextBox_TextChanged depends on this.
+        /// Gives one dot per character, so the masked length always equals the password length.
         /// </summary>
         private string MaskPassword(string password)
         {
