@@ -28,11 +28,12 @@ namespace ZALTEVIK
 
         /// <summary>
         /// Replaces only clients whose type is not 'Cr', keeping the 'Cr' rows, and deletes even
-        /// when the download returns an empty list.
+        /// when the download returns an empty list. A failed download changes nothing.
         /// </summary>
         public static void GetSettingsCashClients(long cash_group_id)
         {
             List<Client> clients = SetupRequests.GetSettingsCashClientsByCashGroup(cash_group_id);
+            if (clients == null) { return; }
 
             DBConnect.ExecuteQuery("Delete from clients where type <> 'Cr'", null, "");
             Clients.InsertBatch(clients);
@@ -91,22 +92,25 @@ namespace ZALTEVIK
         }
 
         /// <summary>
-        /// A failed request yields an empty list, so the clients table is truncated and left empty.
+        /// A failed request yields null and leaves the clients table and the last sync time as
+        /// they were.
         /// </summary>
         public static void GetClients(long company_id)
         {
             List<Client> clients = SetupRequests.GetClients(company_id);
+            if (clients == null) { return; }
             DBConnect.TruncateTable("clients");
             POSSPRO_Models.Clients.InsertBatch(clients);
             SystemPreferences.SetLastSyncTime(DateTime.Now);
         }
 
         /// <summary>
-        /// As with GetClients, a failed download empties the items table.
+        /// As with GetClients, a failed download leaves the items table as it was.
         /// </summary>
         public static void GetItems(long company_id)
         {
             List<Item> items = SetupRequests.GetItems(company_id);
+            if (items == null) { return; }
             DBConnect.TruncateTable("items");
             POSSPRO_Models.Items.InsertBatch(items);
             SystemPreferences.SetLastSyncTime(DateTime.Now);

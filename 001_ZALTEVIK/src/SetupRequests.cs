@@ -8,8 +8,9 @@ using System.Threading.Tasks;
 namespace ZALTEVIK
 {
     /// <summary>
-    /// Builds the setup requests to the head-office server. Every method turns a null response into
-    /// an empty collection, so callers never get null.
+    /// Builds the setup requests to the head-office server. The dictionary requests turn a null
+    /// response into an empty dictionary; the client and item lists stay null when the request
+    /// fails, so a failed download is told apart from an empty one.
     /// </summary>
     public class SetupRequests
     {
@@ -62,9 +63,7 @@ namespace ZALTEVIK
             RestRequest request = new RestRequest();
 
             List<Client> response = RequestHelper.Instance.ExecuteGet<List<Client>>(request, "setup/fetch_cash_clients/" + cash_group_id.ToString(), true);
-            if (response != null) { return response; }
-
-            return new List<Client>();
+            return response;
         }
 
         public static Dictionary<string, string> GetBasicInformationDataDictionary(long company_id)
@@ -84,9 +83,7 @@ namespace ZALTEVIK
 
             List<Client> response = RequestHelper.Instance.ExecuteGet<List<Client>>
                 (request, "setup/fetch_clients/" + company_id.ToString(), true);
-            if (response != null) { return response; }
-
-            return new List<Client>();
+            return response;
         }
 
         public static List<Item> GetItems(long company_id)
@@ -95,9 +92,7 @@ namespace ZALTEVIK
 
             List<Item> response = RequestHelper.Instance.ExecuteGet<List<Item>>
                 (request, "setup/fetch_items/" + company_id.ToString(), true);
-            if (response != null) { return response; }
-
-            return new List<Item>();
+            return response;
         }
     }
 

@@ -29,6 +29,9 @@ namespace POSSPRO.Tests
             Assert.Contains("displayNumber", TestDatabase.Columns("pos_pinned_items"));
             Assert.Contains("enableFuelSales", TestDatabase.Columns("stock_parameters"));
             Assert.Contains("posted", TestDatabase.Columns("order_mvtheaders"));
+            // An order's lines belong to its order header.
+            Assert.Equal(new[] { "order_mvtheaders", "order_mvtheaders" }, new[] { "order_mvtdetails", "order_mvtdetails_nonscannable" }
+                .Select(table => TestDatabase.Query("SELECT \"table\" FROM pragma_foreign_key_list('" + table + "') WHERE \"from\" = 'header_id'").Single()));
             Assert.Contains("listOrder", TestDatabase.Columns("pos_system_preferences"));
             Assert.Equal("no", TestDatabase.Preference("InitialSynchronizationSuccessful"));
             Assert.Equal("no", TestDatabase.Preference("PrintLoginSlip"));

@@ -796,9 +796,9 @@ namespace POSSPRO_Models
         {
             try
             {
-                // Filters on item_id only; the result is sorted by description.
-                string sql = "select * from [" + GasolinePumps.table_name + "] where " + table_name + ".item_id = " + item_id.ToString() + " order by description ASC";
-                using (SQLiteDataReader dr = DBConnect.GetDatareaderFromQueryString(sql))
+                // Filters on the item and the warehouse; the result is sorted by description.
+                string sql = "select * from [" + GasolinePumps.table_name + "] where " + table_name + ".item_id = " + item_id.ToString() + " and " + table_name + ".pos_warehouse_id = @pos_warehouse_id order by description ASC";
+                using (SQLiteDataReader dr = DBConnect.GetDatareaderFromQueryString(sql, new Dictionary<string, string>() { { "@pos_warehouse_id", pos_warehouse_id.ToString() } }))
                 {
                     if (dr.HasRows)
                     {

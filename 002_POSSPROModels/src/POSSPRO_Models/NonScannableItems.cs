@@ -192,7 +192,7 @@ namespace POSSPRO_Models
         /// </summary>
         /// <param name="list"></param>
         /// <returns></returns>
-        public static Dictionary<string, long> InsertBatch(List<NonScannableItems> list)
+        public static Dictionary<string, long> InsertBatch(List<NonScannableItem> list)
         {
             try
             {
@@ -216,11 +216,11 @@ namespace POSSPRO_Models
                 {
                     // skipId is false, so the id column is written too and each row keeps its
                     // given id.
-                    string sql = GetInsertSQLCommand(new NonScannableItems(), skipId: false);
+                    string sql = GetInsertSQLCommand(new NonScannableItem(), skipId: false);
                     SQLiteTransaction transaction = DBConnect.sql_con.BeginTransaction();
 
                     // Executes each insert command
-                    foreach (NonScannableItems item in list)
+                    foreach (NonScannableItem item in list)
                     {
                         DBConnect.sql_cmd.CommandText = sql;
 

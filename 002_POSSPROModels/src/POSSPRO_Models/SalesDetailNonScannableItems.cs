@@ -238,7 +238,7 @@ namespace POSSPRO_Models
             }
         }
 
-        public static Dictionary<string, long> InsertBatch(List<SalesDetailNonScannableItems> list)
+        public static Dictionary<string, long> InsertBatch(List<SalesDetailNonScannableItem> list)
         {
             try
             {
@@ -260,13 +260,13 @@ namespace POSSPRO_Models
                 using (DBConnect.sql_cmd = DBConnect.sql_con.CreateCommand())
                 {
                     /* build sql string */
-                    String sql = GetInsertSQLCommand(new SalesDetailNonScannableItems(), false);
+                    String sql = GetInsertSQLCommand(new SalesDetailNonScannableItem(), false);
 
                     // One transaction covers the whole batch, so every row is committed together
                     // at the end.
                     var transaction = DBConnect.sql_con.BeginTransaction();
 
-                    foreach (SalesDetailNonScannableItems item in list)
+                    foreach (SalesDetailNonScannableItem item in list)
                     {
                         DBConnect.sql_cmd.CommandText = sql;
 

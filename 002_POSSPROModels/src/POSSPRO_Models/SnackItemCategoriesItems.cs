@@ -226,6 +226,8 @@ namespace POSSPRO_Models
         {
             try
             {
+                // customizable carries the item's name for the sales screen's buttons; the flag
+                // itself is read again when an item is picked.
                 string query = "SELECT c.id, c.snack_item_categories_id, c.item_id, c.printer_setup_id, c.autoOpenCustomizationScreen, items.name as customizable FROM snack_item_categories_items AS c INNER JOIN items ON c.item_id = items.id WHERE snack_item_categories_id = @categoryId LIMIT @skip,@limit";
                 Dictionary<string, string> queryValues = new Dictionary<string, string>() {
                     {"@skip",skip.ToString()},

@@ -53,8 +53,12 @@ namespace EVBEVEL
                         }
                         if (ShowDialog)
                         {
-                            // ShowDialog blocks until the dialog closes, so the Focus and Maximize
-                            // steps that follow run on a closed window.
+                            // ShowDialog blocks until the dialog closes, so the window is
+                            // maximized before it is shown.
+                            if (Maximize)
+                            {
+                                t.GetProperty("WindowState").SetValue(obj, WindowState.Maximized);
+                            }
                             t.GetMethod("ShowDialog").Invoke(obj, null);
                             t.GetMethod("Focus").Invoke(obj, null);
                         }

@@ -8,8 +8,8 @@ namespace LorroNia.Migration
     {
         protected override string[] GetUpdates()
         {
-            // The headers table is created after the detail tables. This order works because the
-            // detail tables reference stock_mvtheaders, not order_mvtheaders.
+            // The headers table is created after the detail tables that reference it. SQLite
+            // checks a reference only when a row is written, so this order works.
             return new[]{ "order_mvtdetails_create", "order_mvtdetails_extra_create",
                 "order_mvtdetails_nonscannable_create", "order_mvtheaders_create",
                 "order_mvtheaders_update_1", "order_mvtheaders_update_2", "order_mvtheaders_update_3"
@@ -20,9 +20,9 @@ namespace LorroNia.Migration
         {
 
 
-            // header_id references stock_mvtheaders, not order_mvtheaders. Cascades and item
-            // checks apply only when SQLite foreign keys are enabled on the connection.
-            return @"CREATE TABLE order_mvtdetails ( id INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,header_id INTEGER NOT NULL REFERENCES stock_mvtheaders (id)ON DELETE CASCADE ON UPDATE CASCADE,company_id INTEGER NOT NULL,item_id INTEGER NOT NULL REFERENCES items(id),costcenter_id INTEGER DEFAULT NULL,warehouse_id INTEGER NOT NULL,zone_id INTEGER NOT NULL,batchInput VARCHAR(50) DEFAULT NULL,batch VARCHAR(50) DEFAULT NULL,qty DOUBLE NOT NULL,unitPriceFC DOUBLE NOT NULL,unitPriceLC DOUBLE NOT NULL,unitPriceSC DOUBLE NOT NULL,costPriceFC DOUBLE NOT NULL,costPriceLC DOUBLE NOT NULL,costPriceSC DOUBLE NOT NULL,inOut INTEGER NOT NULL,transferToWarehouse_id INTEGER DEFAULT NULL,transferToZone_id INTEGER DEFAULT NULL,recPercentage DOUBLE DEFAULT NULL,discRate DOUBLE DEFAULT NULL,disc1 DOUBLE DEFAULT NULL,disc2 DOUBLE DEFAULT NULL,disc3 DOUBLE DEFAULT NULL,disc4 DOUBLE DEFAULT NULL,disc5 DOUBLE DEFAULT NULL,disc6 DOUBLE DEFAULT NULL,disc7 DOUBLE DEFAULT NULL,disc8 DOUBLE DEFAULT NULL,disc9 DOUBLE DEFAULT NULL,disc10 DOUBLE DEFAULT NULL,calculatedDisc DOUBLE DEFAULT NULL,origCalcDisc DOUBLE DEFAULT NULL,mainLineNbr INTEGER DEFAULT NULL,rewardPoints DOUBLE DEFAULT NULL,vatRate DOUBLE DEFAULT NULL,updatedAvgItemPriceLC DOUBLE DEFAULT '0',updatedAvgItemPriceSC DOUBLE DEFAULT '0',updatedAvgItemPriceFC DOUBLE DEFAULT '0',relatedTo INTEGER DEFAULT NULL,loyaltyCardNumber VARCHAR(30) DEFAULT NULL,itemCode VARCHAR(255),giftCardNumber VARCHAR(30)); ";
+            // Cascades and item checks apply only when SQLite foreign keys are enabled on the
+            // connection.
+            return @"CREATE TABLE order_mvtdetails ( id INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,header_id INTEGER NOT NULL REFERENCES order_mvtheaders (id)ON DELETE CASCADE ON UPDATE CASCADE,company_id INTEGER NOT NULL,item_id INTEGER NOT NULL REFERENCES items(id),costcenter_id INTEGER DEFAULT NULL,warehouse_id INTEGER NOT NULL,zone_id INTEGER NOT NULL,batchInput VARCHAR(50) DEFAULT NULL,batch VARCHAR(50) DEFAULT NULL,qty DOUBLE NOT NULL,unitPriceFC DOUBLE NOT NULL,unitPriceLC DOUBLE NOT NULL,unitPriceSC DOUBLE NOT NULL,costPriceFC DOUBLE NOT NULL,costPriceLC DOUBLE NOT NULL,costPriceSC DOUBLE NOT NULL,inOut INTEGER NOT NULL,transferToWarehouse_id INTEGER DEFAULT NULL,transferToZone_id INTEGER DEFAULT NULL,recPercentage DOUBLE DEFAULT NULL,discRate DOUBLE DEFAULT NULL,disc1 DOUBLE DEFAULT NULL,disc2 DOUBLE DEFAULT NULL,disc3 DOUBLE DEFAULT NULL,disc4 DOUBLE DEFAULT NULL,disc5 DOUBLE DEFAULT NULL,disc6 DOUBLE DEFAULT NULL,disc7 DOUBLE DEFAULT NULL,disc8 DOUBLE DEFAULT NULL,disc9 DOUBLE DEFAULT NULL,disc10 DOUBLE DEFAULT NULL,calculatedDisc DOUBLE DEFAULT NULL,origCalcDisc DOUBLE DEFAULT NULL,mainLineNbr INTEGER DEFAULT NULL,rewardPoints DOUBLE DEFAULT NULL,vatRate DOUBLE DEFAULT NULL,updatedAvgItemPriceLC DOUBLE DEFAULT '0',updatedAvgItemPriceSC DOUBLE DEFAULT '0',updatedAvgItemPriceFC DOUBLE DEFAULT '0',relatedTo INTEGER DEFAULT NULL,loyaltyCardNumber VARCHAR(30) DEFAULT NULL,itemCode VARCHAR(255),giftCardNumber VARCHAR(30)); ";
         }
 
         public string order_mvtdetails_extra_create()
@@ -36,7 +36,7 @@ namespace LorroNia.Migration
         {
             // mainLineNbr is NOT NULL here but nullable in order_mvtdetails. Inserts must always
             // supply it.
-            return @"CREATE TABLE order_mvtdetails_nonscannable (id INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,header_id INTEGER NOT NULL REFERENCES stock_mvtheaders (id)ON DELETE CASCADE ON UPDATE CASCADE,company_id INTEGER NOT NULL,item_id INTEGER NOT NULL REFERENCES items(id),itemCode VARCHAR(30) DEFAULT NULL,description VARCHAR(255) NOT NULL,qty DOUBLE NOT NULL,unitPriceLC DOUBLE NOT NULL DEFAULT '0',vatRate DOUBLE NOT NULL,notes VARCHAR(255) DEFAULT NULL,mainLineNbr INTEGER NOT NULL);";
+            return @"CREATE TABLE order_mvtdetails_nonscannable (id INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL,header_id INTEGER NOT NULL REFERENCES order_mvtheaders (id)ON DELETE CASCADE ON UPDATE CASCADE,company_id INTEGER NOT NULL,item_id INTEGER NOT NULL REFERENCES items(id),itemCode VARCHAR(30) DEFAULT NULL,description VARCHAR(255) NOT NULL,qty DOUBLE NOT NULL,unitPriceLC DOUBLE NOT NULL DEFAULT '0',vatRate DOUBLE NOT NULL,notes VARCHAR(255) DEFAULT NULL,mainLineNbr INTEGER NOT NULL);";
         }
 
         public string order_mvtheaders_create()

@@ -44,7 +44,7 @@ namespace DrameTra.Forms.Transactions.GiftCardSales
                 this.GiftCardSelectionBarcodeOnly = SystemPreferences.LoadRecordByDescription("GiftCardInputAllowedOnlyWithBarcodeScanner").preferenceValue == "yes" ? true : false;
 
                 List<UserPermission> p_list = UserPermissions.LoadRecordsByUserIdandAction("pos_manager", 0L);
-                // The exemption is looked up for the pos_manager action with id 0.
+                // User id 0 stands for the logged-in user, whose pos_manager rights are read.
                 manager_can_fill_gift_card_without_barcode = permissions.SearchForPermission(p_list, "pos_manager", "fill_gift_card_number_without_scanning");
 
                 // Only the exact string "true" marks this sale as coming from an order.

@@ -120,13 +120,15 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
 
         /// <summary>
         /// Converts every line and saves them in one batch, then reloads from storage whatever the
-        /// outcome, so the grid shows what was actually stored.
+        /// batch's outcome, so the grid shows what was actually stored. A line that does not
+        /// convert stops the save before anything is stored.
         /// </summary>
         private void SaveAllRecords()
         {
+            Loader loader = null;
             try
             {
-                Loader loader = UILoader.OpenLoader(this, "Saving Data ...");
+                loader = UILoader.OpenLoader(this, "Saving Data ...");
 
                 List<POSSPRO_Models.InventoryAudit> inventoryAuditList = new List<POSSPRO_Models.InventoryAudit>();
                 foreach (InventoryAuditLine line in InventoryAuditLines)
@@ -151,6 +153,10 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
             }
             catch (Exception ex)
             {
+                if (loader != null)
+                {
+                    UILoader.CloseLoader(this, loader);
+                }
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
             }
@@ -203,7 +209,7 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
             {
                 Log.LogError(ex);
                 Message.Show(this, ex.ToString(), "TELBEVIO ERROR - " + MethodBase.GetCurrentMethod().Name, MessageBoxButton.OK, MessageBoxImage.Error, "OK", "", "", "", true);
-                return new POSSPRO_Models.InventoryAudit();
+                throw;
             }
         }
 
@@ -244,9 +250,8 @@ namespace DrameTra.Forms.Transactions.InventoryAudit
                     if (!Validation.StringIsNumeric(selected_line.QTYCounted))
                     {
                         Message.Notify("Physical QTY Should be Numeric", "Warning", ToastNotificationType.Warning);
-                        // A non-numeric count is replaced with "0" and still sent on as a count of
-                        // zero.
-                        selected_line.QTYCounted = "0";
+                        // A non-numeric count is neither sent nor saved.
+                        return;
                     }
                 }
 

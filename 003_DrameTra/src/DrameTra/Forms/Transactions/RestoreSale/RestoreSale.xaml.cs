@@ -135,15 +135,14 @@ namespace DrameTra.Forms.Transactions.RestoreSale
                 {
                     restoreStarted = true;
 
-                    ((Sales.Sales)Owner).NewSales(false, true);
-
-                    // NewSales has already run at this point, so the owner's sale is reset even
-                    // when no row is selected.
+                    // With no row selected the owner's sale is left as it is.
                     if (RestoreDataGrid.SelectedItem == null)
                     {
                         restoreStarted = false;
                         return;
                     }
+
+                    ((Sales.Sales)Owner).NewSales(false, true);
 
                     // Only the first selected row is used. A non-numeric ID makes Convert.ToInt64
                     // throw.

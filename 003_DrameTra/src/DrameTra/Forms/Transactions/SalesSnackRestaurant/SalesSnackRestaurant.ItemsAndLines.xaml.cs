@@ -149,6 +149,7 @@ namespace DrameTra.Forms.Transactions.SalesSnackRestaurant
                 item_btn.Click += new RoutedEventHandler(item_button_Click);
 
                 TextBlock item_tb = new TextBlock();
+                // The page query brings the item's name in customizable.
                 item_tb.Text = item.customizable;
                 item_tb.Foreground = Brushes.White;
                 item_tb.FontSize = 13;

@@ -102,7 +102,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
                 //close the window
                 this.Close();
 
-                // Close raises Window_Closing, so its prompt and toast appear before the owner is
+                // Close raises Window_Closing, so its prompt appears before the owner is
                 // restored.
                 if(this.Owner != null)
                 {
@@ -165,6 +165,7 @@ namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
                         POSSPRO_Notifications.Message.Notify("Barcode Scanner ID Save Operation Failed", "Error", POSSPRO_Notifications.ToastNotificationType.Error);
                         return;
                     } 
+                    POSSPRO_Notifications.Message.Notify("Barcode Scanner ID Registered", "Success", POSSPRO_Notifications.ToastNotificationType.Success);
 
                     //close the window
                     this.Close();
@@ -188,15 +189,15 @@ namespace DrameTra.Forms.BasicInformation.Settings.BarcodeScannerID
         }
 
         /// <summary>
-        /// This runs on every close, whether from Back or after a save. e.Cancel is never set here,
-        /// so the window always closes after the prompt.
+        /// This runs on every close, whether from Back or after a save. Answering No keeps the
+        /// window open so a scan can be registered.
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
 
             var ans = POSSPRO_Notifications.Message.Show(this, "Make sure you Registered a Scan from the Barcode Reader and not a Keyboard Click", "Alert", MessageBoxButton.YesNo, MessageBoxImage.Exclamation, "", "", "Yes", "No");
 
-            POSSPRO_Notifications.Message.Notify("Barcode Scanner ID Registered", "Success", POSSPRO_Notifications.ToastNotificationType.Success);
+            e.Cancel = ans == "No";
             
         }
     }
